@@ -1,0 +1,18 @@
+using Newtonsoft.Json;
+using SQLite;
+
+namespace Meldaro.Models.Database
+{
+    [Table("AssessmentSupportMethods")]
+    public class AssessmentSupportMethods
+    {
+        /// <summary>
+        /// Links an assessment by MobileID to a method by its server ID.
+        /// </summary>
+        [JsonProperty("AssessmentMobileID")]
+        public int AssessmentMobileID { get; set; }
+
+        [JsonProperty("MethodID")]
+        public int MethodID { get; set; }
+    }
+}

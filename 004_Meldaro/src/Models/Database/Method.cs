@@ -1,0 +1,89 @@
+using Newtonsoft.Json;
+using Meldaro.Enums;
+
+using SQLite;
+using System;
+using System.Collections.Generic;
+using System.Linq;
+
+namespace Meldaro.Models.Database
+{
+    /// <summary>
+    /// An assessment method. SettingID, SettingName, SettingDefaultValue and MethodSettingValue are
+    /// ignored, in-memory values only.
+    /// </summary>
+    [Table("Method")]
+    public class Method
+    {
+        int organisationID;
+
+        private List<MethodSettings> methodSettings;
+
+        [JsonProperty("MobileID")]
+        [PrimaryKey]
+        [AutoIncrement]
+        public int MobileID { get; set; }
+
+        [JsonProperty("ID")]
+        public int ID { get; set; }
+
+        public int Version { get; set; }
+
+        [JsonProperty("Name")]
+        public string Name { get; set; }
+
+        [JsonProperty("Ref")]
+        public string Ref { get; set; }
+
+        [JsonProperty("MethodCategory")]
+        public Meldaro.Enums.MethodCategory MethodCategory { get; set; }
+
+        /// <summary>
+        /// OrganisationID is backed by an explicit field but behaves like an auto-property.
+        /// </summary>
+        [JsonProperty("OrganisationID")]
+        public int OrganisationID { get => organisationID; set => organisationID = value; }
+        
+        [Ignore]
+        public int SettingID { get; set; }
+
+        [Ignore]
+        public string SettingName { get; set; }
+
+        [Ignore]
+        public string SettingDefaultValue { get; set; }
+
+        [Ignore]
+        public bool MethodSettingValue { get; set; }
+
+        public Method() { }
+
+        [Ignore]
+        [JsonProperty("Settings")]
+        public List<MethodSettings> MethodSettings
+        {
+            get
+            {
+                return methodSettings;
+            }
+            // Settings with MethodID 0 take this method's ID. ID must therefore be set before
+            // MethodSettings is assigned, or they keep 0. During JSON reads this depends on "ID"
+            // being deserialised before "Settings".
+            set
+            {
+                methodSettings = value;
+                methodSettings?.Where(m => m.MethodID == 0).ToList().ForEach(b => { b.MethodID = ID; });
+            }
+        }
+
+        /// <summary>
+        /// Newtonsoft honours ShouldSerialize only when the name matches a property. This one is
+        /// named after the JSON key "Settings", not the property MethodSettings, so it may not take
+        /// effect.
+        /// </summary>
+        public bool? ShouldSerializeSettings()
+        {
+            return MethodSettings?.Any();
+        }
+    }
+}

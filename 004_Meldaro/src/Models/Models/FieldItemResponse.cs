@@ -1,0 +1,16 @@
+using Newtonsoft.Json;
+
+namespace Meldaro.Models.Models
+{
+    /// <summary>
+    /// Links an uploaded field item's device id to its server id.
+    /// </summary>
+    public class FieldItemResponse
+    {
+        [JsonProperty("MobileID")]
+        public int MobileID { get; set; }
+
+        [JsonProperty("ServerID")]
+        public int ServerID { get; set; }
+    }
+}

@@ -1,0 +1,7 @@
+namespace Meldaro.Models.Models
+{
+    public class SettingValue
+    {
+        public string Value { get; set; }
+    }
+}

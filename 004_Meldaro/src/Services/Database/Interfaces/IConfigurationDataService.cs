@@ -1,0 +1,13 @@
+using Meldaro.Models.Database;
+
+namespace Meldaro.Services.Database.Interfaces
+{
+    /// <summary>
+    /// Stores the configuration with separate insert and update calls.
+    /// </summary>
+    public interface IConfigurationDataService
+    {
+        void InsertConfiguration(Configuration config);
+        void UpdateConfiguration(Configuration config);
+    }
+}

@@ -1,0 +1,15 @@
+using Meldaro.Api.Responses;
+
+namespace Meldaro.Services.Util.Interfaces
+{
+    /// <summary>
+    /// Contract for syncing methods; completion comes only through the events.
+    /// </summary>
+    public interface IMethodUtilService
+    {
+        event System.EventHandler<System.EventArgs> OnUtilSyncSuccess;
+        event ErrorHandler<Api.Responses.ErrorEventArgs> OnUtilSyncError;
+
+        void Sync();
+    }
+}

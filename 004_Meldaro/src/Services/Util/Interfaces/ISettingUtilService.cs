@@ -1,0 +1,14 @@
+using Meldaro.Api.Responses;
+
+namespace Meldaro.Services.Util.Interfaces
+{
+	/// <summary>
+	/// Contract for syncing settings; completion comes only through the events.
+	/// </summary>
+	public interface ISettingUtilService
+	{
+		event System.EventHandler<System.EventArgs> OnUtilSyncSuccess;
+		event ErrorHandler<Api.Responses.ErrorEventArgs> OnUtilSyncError;
+		void Sync();
+	}
+}

@@ -1,0 +1,19 @@
+using Xamarin.Forms;
+using Xamarin.Forms.Xaml;
+
+namespace JalraTo.ViewTemplates
+{
+	[XamlFilePath("ViewTemplates/Grid/BackNextNavigationView.xaml")]
+	[XamlCompilation(XamlCompilationOptions.Compile)]
+	public partial class BackNextNavigationView : Grid
+	{
+		/// <summary>
+		/// BackButtonCommand and NextButtonCommand bind to whatever BindingContext the host page
+		/// passes down.
+		/// </summary>
+		public BackNextNavigationView()
+		{
+			InitializeComponent();
+		}
+	}
+}

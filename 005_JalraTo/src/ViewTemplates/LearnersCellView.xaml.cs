@@ -1,0 +1,16 @@
+using Xamarin.Forms;
+using Xamarin.Forms.Xaml;
+
+namespace JalraTo.ViewTemplates
+{
+    [XamlCompilation(XamlCompilationOptions.Compile)]
+    public partial class LearnersCellView : Grid
+    {
+        public LearnersCellView()
+        {
+            // Builds the compiled XAML layout; the chevron button needs AssessorLearnerListCV in
+            // scope.
+            InitializeComponent();
+        }
+    }
+}
