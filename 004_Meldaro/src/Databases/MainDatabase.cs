@@ -5,6 +5,10 @@ using Meldaro.Configuration.Enums;
 
 using Meldaro.Models.Database;
 using Meldaro.Models.Models;
+using Classroom = Meldaro.Models.Database.Classroom;
+using File = System.IO.File;
+using Rule = Meldaro.Models.Database.Rule;
+using RuleCategory = Meldaro.Models.Database.RuleCategory;
 
 using SQLite;
 
@@ -578,7 +582,7 @@ namespace Meldaro.Databases
         /// </summary>
         static string GetPath(ServerType serverType, int userId, string databaseName)
         {
-            var path = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.MyDocuments), String.Format("s{0}_u{1}_{2}", serverType, userId, databaseName));
+            var path = System.IO.Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.MyDocuments), String.Format("s{0}_u{1}_{2}", serverType, userId, databaseName));
             System.Console.WriteLine(String.Format("MainDatabase : GetPath: s{0}_u{1}_{2}", serverType, userId, databaseName));
             return path;
 

@@ -51,6 +51,7 @@ namespace Meldaro.Enums
 
     public enum AssessmentType
     {
+        NONE = 0,
         Holistic = 1,
         PerCriteria = 2,
         /// <summary>

@@ -1,6 +1,5 @@
 using Newtonsoft.Json;
 using Meldaro.Enums;
-using Meldaro.Helpers;
 using SQLite;
 using System;
 using System.Collections.Generic;

@@ -84,6 +84,6 @@ namespace Meldaro.Models.Models
         public List<Evidence> TaskAttachments { get; set; }
 
         [JsonProperty("Criteria")]
-        public List<Rule> Criteria { get; set; }
+        public List<Database.Rule> Criteria { get; set; }
     }
 }

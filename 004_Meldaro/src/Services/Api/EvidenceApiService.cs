@@ -16,6 +16,8 @@ using System.IO;
 using System.Net.Http;
 using System.Net.Http.Headers;
 using System.Threading.Tasks;
+using ErrorEventArgs = Meldaro.Api.Responses.ErrorEventArgs;
+using Task = System.Threading.Tasks.Task;
 
 namespace Meldaro.Services.Api
 {

@@ -14,6 +14,7 @@ using Meldaro.Services.Database.Interfaces;
 using Meldaro.Services.Util.Interfaces;
 using Newtonsoft.Json;
 using Xamarin.Essentials;
+using Task = System.Threading.Tasks.Task;
 
 namespace Meldaro.Services.Api
 {
@@ -98,7 +99,7 @@ namespace Meldaro.Services.Api
                     // KeychainLoginSuccess; anything else gets a session token directly.
                     if (_utilService.IsEmail(_appStateHolder.Username))
                     {
-                        var request = new EportfolioApiRequest("keychain/auth/", SyncMethods.Post,
+                        var request = new EportfolioApiRequest("keychain/auth/", SyncMethods.POST,
                             _appStateHolder.SelectedServer);
                         request.Headers.Email = _appStateHolder.Username;
                         request.Headers.Password = _appStateHolder.Password;
@@ -106,7 +107,7 @@ namespace Meldaro.Services.Api
                     }
                     else
                     {
-                        var request = new EportfolioApiRequest("User/Auth/", SyncMethods.Post,
+                        var request = new EportfolioApiRequest("User/Auth/", SyncMethods.POST,
                             _appStateHolder.SelectedServer);
                         request.Headers.Username = _appStateHolder.Username;
                         request.Headers.Password = _appStateHolder.Password;
@@ -155,7 +156,7 @@ namespace Meldaro.Services.Api
 
             await Task.Run(() =>
             {
-                var request = new EportfolioApiRequest("keychain/IsMFAEnabled", SyncMethods.Post, _appStateHolder.SelectedServer);
+                var request = new EportfolioApiRequest("keychain/IsMFAEnabled", SyncMethods.POST, _appStateHolder.SelectedServer);
                 request.Headers.KeychainToken = _appStateHolder.KeychainToken;
                 _apiService.Request(request,MFAEnabledSuccess,MFAEnabledFailed);
             });
@@ -207,7 +208,7 @@ namespace Meldaro.Services.Api
 
         private void FetchKeychainAccounts()
         {
-            var request = new EportfolioApiRequest("keychain/", SyncMethods.Get, _appStateHolder.SelectedServer);
+            var request = new EportfolioApiRequest("keychain/", SyncMethods.GET, _appStateHolder.SelectedServer);
             request.Headers.UserId = _appStateHolder.UserID.ToString();
             request.Headers.KeychainToken = _appStateHolder.KeychainToken;
             _apiService?.Request(request, FetchKeychainAccountsSuccess, LoginError);
@@ -289,7 +290,7 @@ namespace Meldaro.Services.Api
             _appStateHolder.SetAppStateKeychainUser(keychainUser.UserID);
             _loginDataService.UpdateKeychainUserLastLoggedIn(keychainUser);
             // Fetch new SessionID
-            var request = new EportfolioApiRequest("user/keychainauth", SyncMethods.Post, _appStateHolder.SelectedServer);
+            var request = new EportfolioApiRequest("user/keychainauth", SyncMethods.POST, _appStateHolder.SelectedServer);
             request.Headers.UserId = _appStateHolder.KeychainUserID.ToString();
             request.Headers.KeychainToken = _appStateHolder.KeychainToken;
             _apiService?.Request(request, SessionTokenReceived, LoginError);
@@ -310,7 +311,7 @@ namespace Meldaro.Services.Api
 
         private void GetLoggedInUser()
         {
-            var request = new EportfolioApiRequest("User/", SyncMethods.Get, _appStateHolder.SelectedServer);
+            var request = new EportfolioApiRequest("User/", SyncMethods.GET, _appStateHolder.SelectedServer);
             request.Headers.SessionId = _appStateHolder.SessionID;
             _apiService?.Request(request, GetLoggedInUserSuccess, LoginError);
         }
@@ -428,7 +429,7 @@ namespace Meldaro.Services.Api
         public async Task<byte[]> GetProfileImageAsync(int userID)
         {
             // Example: user 120 requests "Mugshot/120".
-            var request = new EportfolioApiRequest($"{"Mugshot"}/{userID}", SyncMethods.Get, _appStateHolder.SelectedServer);
+            var request = new EportfolioApiRequest($"{"Mugshot"}/{userID}", SyncMethods.GET, _appStateHolder.SelectedServer);
             request.Headers.SessionId = _appStateHolder.SessionID;
 
             var responseBytes = await _apiService.RequestBytesAsync(request);
@@ -442,13 +443,13 @@ namespace Meldaro.Services.Api
         /// </summary>
         public void LoginFacebook(string token)
         {
-            var request = new EportfolioApiRequest("keychain/facebookauth", SyncMethods.Post, _appStateHolder.SelectedServer);
+            var request = new EportfolioApiRequest("keychain/facebookauth", SyncMethods.POST, _appStateHolder.SelectedServer);
             _apiService.Request(request, token, KeychainLoginSuccess, LoginError);
         }
 
         public void LoginAzure(string token)
         {
-            var request = new EportfolioApiRequest("keychain/azureAuth", SyncMethods.Post, _appStateHolder.SelectedServer);
+            var request = new EportfolioApiRequest("keychain/azureAuth", SyncMethods.POST, _appStateHolder.SelectedServer);
             _apiService.Request(request, token, KeychainLoginSuccess, LoginError);
         }
 
@@ -466,7 +467,7 @@ namespace Meldaro.Services.Api
 
         public void RefreshKeychainUser()
         {
-            var request = new EportfolioApiRequest("user/keychainauth", SyncMethods.Post, _appStateHolder.SelectedServer);
+            var request = new EportfolioApiRequest("user/keychainauth", SyncMethods.POST, _appStateHolder.SelectedServer);
             request.Headers.UserId = _appStateHolder.KeychainUserID.ToString();
             request.Headers.KeychainToken = _appStateHolder.KeychainToken;
             _apiService?.Request(request, SessionTokenRefreshed, SessionTokenRefreshError);
@@ -493,14 +494,14 @@ namespace Meldaro.Services.Api
 
             if (_utilService.IsKeychainUser())
             {
-                var request = new EportfolioApiRequest("keychain/auth/", SyncMethods.Post, _appStateHolder.SelectedServer);
+                var request = new EportfolioApiRequest("keychain/auth/", SyncMethods.POST, _appStateHolder.SelectedServer);
                 request.Headers.Email = _appStateHolder.Username;
                 request.Headers.Password = _appStateHolder.Password;
                 _apiService.Request(request, RefreshKeychainTokenSuccess, SessionTokenRefreshError);
             }
             else
             {
-                var request = new EportfolioApiRequest("User/Auth/", SyncMethods.Post, _appStateHolder.SelectedServer);
+                var request = new EportfolioApiRequest("User/Auth/", SyncMethods.POST, _appStateHolder.SelectedServer);
                 request.Headers.Username = _appStateHolder.Username;
                 request.Headers.Password = _appStateHolder.Password;
                 _apiService.Request(request, SessionTokenRefreshed, SessionTokenRefreshError);
@@ -529,7 +530,7 @@ namespace Meldaro.Services.Api
         /// </summary>
         public void ValidateUserPin()
         {
-            var request = new EportfolioApiRequest("keychain/ValidateUserPin", SyncMethods.Post, _appStateHolder.SelectedServer);
+            var request = new EportfolioApiRequest("keychain/ValidateUserPin", SyncMethods.POST, _appStateHolder.SelectedServer);
             request.Headers.KeychainToken = _appStateHolder.KeychainToken;
             request.Headers.UserPin = _appStateHolder.MFACode;
             
@@ -552,7 +553,7 @@ namespace Meldaro.Services.Api
         /// </summary>
         public void SendCodeViaEmail()
         {
-            var request = new EportfolioApiRequest("keychain/EmailUserPin", SyncMethods.Post, _appStateHolder.SelectedServer);
+            var request = new EportfolioApiRequest("keychain/EmailUserPin", SyncMethods.POST, _appStateHolder.SelectedServer);
             request.Headers.KeychainToken = _appStateHolder.KeychainToken;
             
             _apiService.Request(request, SendCodeViaEmailSuccess, SendCodeViaEmailFailed);  

@@ -3,6 +3,7 @@ using Meldaro.Models.Database;
 
 namespace Meldaro.Services.Database
 {
+    using Configuration = Meldaro.Models.Database.Configuration;
     /// <summary>
     /// Holds the app configuration as a single row.
     /// </summary>

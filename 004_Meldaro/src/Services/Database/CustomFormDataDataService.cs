@@ -227,7 +227,7 @@ namespace Meldaro.Services.Database
         /// 
         public List<int> GetAllCustomFormIDs()
         {
-            string strOrganisationID = _appStateHolder.LoggedInUser.OrganisationID;
+            string strOrganisationID = _appStateHolder.LoggedInUser.OrganisationID.ToString();
 
             // Returns one ID per stored FormData row in ascending form order. A form stored more
             // than once appears more than once.

@@ -1,5 +1,4 @@
 using Meldaro.Enums;
-using Meldaro.Models.Interfaces;
 using Meldaro.Services.Database.Interfaces;
 using Meldaro.Models.Database;
 using Meldaro.Api;
@@ -9,7 +8,6 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using Meldaro.Models.Models.Interfaces;
-using Meldaro.Functions.Helpers;
 
 namespace Meldaro.Services.Database
 {

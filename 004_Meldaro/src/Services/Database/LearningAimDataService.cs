@@ -4,6 +4,8 @@ using SQLite;
 using Meldaro.Services.Database.Interfaces;
 using Meldaro.Models.Database;
 using Meldaro.Models.Models;
+using Rule = Meldaro.Models.Database.Rule;
+using RuleCategory = Meldaro.Models.Database.RuleCategory;
 
 namespace Meldaro.Services.Database
 {

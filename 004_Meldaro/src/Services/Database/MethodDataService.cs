@@ -3,6 +3,7 @@ using System.Linq;
 using Meldaro.Models.Database;
 using Meldaro.Services.Database.Interfaces;
 using Meldaro.Enums;
+using MethodCategory = Meldaro.Enums.MethodCategory;
 
 namespace Meldaro.Services.Database
 {

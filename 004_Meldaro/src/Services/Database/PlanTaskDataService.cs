@@ -2,12 +2,11 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Threading.Tasks;
-using Meldaro.Models.Api;
 using Meldaro.Models.Database;
 using Meldaro.Models.Models;
 using Meldaro.Services.Database.Interfaces;
-using Xamarin.CommunityToolkit.Helpers;
 using Task = System.Threading.Tasks.Task;
+using Rule = Meldaro.Models.Database.Rule;
 
 namespace Meldaro.Services.Database
 {

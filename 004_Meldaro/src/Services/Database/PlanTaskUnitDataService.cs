@@ -1,4 +1,3 @@
-using Meldaro.Models.Api;
 using Meldaro.Models.Database;
 using Meldaro.Services.Database.Interfaces;
 using Meldaro.Services.Api.Interfaces;

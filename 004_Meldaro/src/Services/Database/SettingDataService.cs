@@ -39,6 +39,7 @@ namespace Meldaro.Services.Database
             if (setting != null && setting.ID > 0)
             {
                 var existingSetting = _connection.DbMain.Setting.FirstOrDefault(e => e.ID == setting.ID);
+                if (existingSetting != null) setting.MobileID = existingSetting.MobileID;
 
                 return existingSetting != null && existingSetting.ID > 0;
             }

@@ -1,4 +1,3 @@
-using Meldaro.Core.Helpers;
 using Meldaro.Models.Database;
 using Meldaro.Services.Database.Interfaces;
 using SQLite;

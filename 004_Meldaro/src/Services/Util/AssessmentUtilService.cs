@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Threading;
 using Meldaro.Api.Responses;
 using Meldaro.Api.Services;
-using Meldaro.Models.Api;
 using Meldaro.Models.Database;
 using Meldaro.Models.Models;
 using Meldaro.Models.Models.Interfaces;

@@ -3,7 +3,6 @@ using Meldaro.Models.Models.Interfaces;
 using Meldaro.Services.Api.Interfaces;
 using Meldaro.Services.Database.Interfaces;
 using Meldaro.Services.Util.Interfaces;
-using Meldaro.Utils;
 using System;
 using System.Collections.Generic;
 using static Meldaro.Database.ClassRoom.ClassRoomDtos;

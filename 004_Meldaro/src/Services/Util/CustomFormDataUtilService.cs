@@ -7,9 +7,7 @@ using Meldaro.Models.Database;
 using Meldaro.Models.Models.Interfaces;
 using Meldaro.Services.Api.Interfaces;
 using Meldaro.Services.Database.Interfaces;
-using Meldaro.Services.DependencyInjection;
 using Meldaro.Services.Util.Interfaces;
-using Meldaro.Utils;
 using Xamarin.Forms;
 
 namespace Meldaro.Services.Util

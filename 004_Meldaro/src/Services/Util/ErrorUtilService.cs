@@ -6,11 +6,9 @@ using Newtonsoft.Json;
 using Meldaro.Api.Responses;
 using Meldaro.Configuration;
 using Meldaro.Enums;
-using Meldaro.Models.ApiModels.Responses.Evidences;
 using Meldaro.Models.Models;
 using Meldaro.Services.Api.Interfaces;
 using Meldaro.Services.Database.Interfaces;
-using Meldaro.Services.Database.Models;
 using Meldaro.Services.Util.Interfaces;
 using Xamarin.Forms;
 

@@ -9,6 +9,7 @@ using Meldaro.Services.Database.Interfaces;
 using Meldaro.Services.Util.Interfaces;
 using System;
 using System.Collections.Generic;
+using Rule = Meldaro.Models.Database.Rule;
 
 namespace Meldaro.Services.Util
 {
@@ -275,7 +276,7 @@ namespace Meldaro.Services.Util
                     Title = planTemplate.Title,
                     Issues = planTemplate.PlannedComments,
                     Attachments = planTemplate.Attachments,
-                    ModeID = planTemplate.Mode,
+                    ModeID = (PlanMode)planTemplate.Mode,
                     LearnerID = learner.ID,
                     AssessorID = assessor.ID,
                     LearnerFeedback = planTemplate.LearnerFeedback,
@@ -354,13 +355,13 @@ namespace Meldaro.Services.Util
                                 DueOn = !planTemplateTask.DueOn.HasValue ? tasksCompletionDate : planTemplateTask.DueOn,
                                 DateString = planTemplateTask.DateString,
                                 Description = planTemplateTask.Description,
-                                EvidenceType = planTemplateTask.EvidenceType,
+                                EvidenceType = (EvidenceType)planTemplateTask.EvidenceType,
                                 MethodID = planTemplateTask.MethodID,
                                 MethodString = planTemplateTask.MethodString,
-                                StartedBy = planTemplateTask.StartedBy,
+                                StartedBy = (PlanTaskStartBy)planTemplateTask.StartedBy,
                                 StartedByString = planTemplateTask.StartedByString,
                                 TypeString = planTemplateTask.TypeString,
-                                Type = planTemplateTask.Type,
+                                Type = (PlanTaskType)planTemplateTask.Type,
                                 WrittenQuestionFormID = planTemplateTask.WrittenQuestionFormID,
                                 Criteria = criterias,
                                 Elements = planTemplateTask.Elements,

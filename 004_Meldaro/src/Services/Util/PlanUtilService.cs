@@ -991,7 +991,7 @@ namespace Meldaro.Services.Util
                             {
                                 if (Unit != null)
                                 {
-                                    int Progress = Unit.Progress;
+                                    int.TryParse(Unit.Progress, out int Progress);
                                     PlanTaskUnits planTaskUnit = new PlanTaskUnits
                                     {
                                         PlanTaskMobileID = 0

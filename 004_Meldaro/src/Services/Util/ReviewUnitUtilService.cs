@@ -1,7 +1,3 @@
-using Meldaro.Api.DTOs.ReviewUnit;
-using Meldaro.Models.Reviews;
-using Meldaro.Models.Support;
-using Meldaro.Models.SyncLog;
 using Xamarin.Forms;
 using Meldaro.Services.Util.Interfaces;
 

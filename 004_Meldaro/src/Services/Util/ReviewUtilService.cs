@@ -14,7 +14,6 @@ using Meldaro.Models.Models.Interfaces;
 using Meldaro.Services.Api.Interfaces;
 using Meldaro.Services.Database.Interfaces;
 using Meldaro.Services.Util.Interfaces;
-using Meldaro.Util;
 
 namespace Meldaro.Services.Util
 {

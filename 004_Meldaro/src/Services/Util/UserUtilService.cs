@@ -9,6 +9,7 @@ using Meldaro.Models.Models.Interfaces;
 using Meldaro.Services.Api.Interfaces;
 using Meldaro.Services.Database.Interfaces;
 using Meldaro.Services.Util.Interfaces;
+using ErrorEventArgs = Meldaro.Api.Responses.ErrorEventArgs;
 
 namespace Meldaro.Services.Util
 {

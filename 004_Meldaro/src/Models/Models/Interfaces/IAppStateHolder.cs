@@ -5,7 +5,6 @@ using Meldaro.Models.Database;
 using Meldaro.Configuration.Models.Interfaces;
 using Meldaro.Configuration.Enums;
 using Meldaro.Models.Configuration;
-using Meldaro.Models.Configuration.Interfaces;
 using Meldaro.Enums;
 
 namespace Meldaro.Models.Models.Interfaces
@@ -353,5 +352,17 @@ namespace Meldaro.Models.Models.Interfaces
         int ElementID { get; set; }
         string UnitID { get; set; }
         string Title { get; set; }
+    }
+
+    public interface IUnitOutcomes
+    {
+    }
+
+    public interface IUserRequestBody
+    {
+        int Role { get; set; }
+        bool WithLearningAimLink { get; set; }
+        bool WithUnitLink { get; set; }
+        bool WithAdditionalLink { get; set; }
     }
 }

@@ -32,6 +32,6 @@ namespace Meldaro.Models.Models.Interfaces
         List<int> Elements { get; set; }
         List<Element> ElementObjects { get; set; }
         List<Evidence> TaskAttachments { get; set; }
-        List<Rule> Criteria { get; set; }
+        List<Database.Rule> Criteria { get; set; }
     }
 }

@@ -3,6 +3,7 @@ using Meldaro.Models.Database;
 using System;
 using System.Threading.Tasks;
 using Xamarin.Essentials;
+using Task = System.Threading.Tasks.Task;
 
 namespace Meldaro.Services.Api.Interfaces
 {

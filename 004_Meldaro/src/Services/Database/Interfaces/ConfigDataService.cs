@@ -18,7 +18,7 @@ namespace Meldaro.Services.Database.Interfaces
         }
 
         private bool CheckConfigStorageExists(ConfigStorage configStorage){
-            SQLite.SQLiteConnection x = _connection.DbConfig;
+            SQLite.SQLiteConnection x = _connection.DbConfig.GetConnection();
             SQLite.TableQuery<ConfigStorage> y =  ConfigStorage;
             // One query by ID; a match copies the stored MobileID onto the caller's object so the
             // following Update targets the existing row.

@@ -2,6 +2,7 @@ using Meldaro.Models.Database;
 
 namespace Meldaro.Services.Database.Interfaces
 {
+    using Configuration = Meldaro.Models.Database.Configuration;
     /// <summary>
     /// Stores the configuration with separate insert and update calls.
     /// </summary>

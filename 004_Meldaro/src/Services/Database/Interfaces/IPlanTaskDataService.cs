@@ -4,6 +4,7 @@ namespace Meldaro.Services.Database.Interfaces
 
     using Meldaro.Models.Database;
     using Meldaro.Models.Models;
+    using Rule = Meldaro.Models.Database.Rule;
 
     /// <summary>
     /// Tasks inside a plan, with their evidence, units, elements and criteria.

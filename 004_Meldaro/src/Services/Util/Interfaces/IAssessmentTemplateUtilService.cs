@@ -2,6 +2,7 @@ using Meldaro.Models.Database;
 
 namespace Meldaro.Services.Util.Interfaces
 {
+    using Api = Meldaro.Api;
     /// <summary>
     /// Contract for syncing assessment templates; the outcome arrives through the events rather
     /// than a return value.

@@ -5,6 +5,7 @@ using Meldaro.Models.Database;
 
 namespace Meldaro.Services.Util.Interfaces
 {
+    using Api = Meldaro.Api;
     /// <summary>
     /// Contract for assessment sync, drafts, sign-off, pass-around and evidence links for
     /// assessments and their criteria.

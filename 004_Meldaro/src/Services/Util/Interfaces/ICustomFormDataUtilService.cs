@@ -2,10 +2,10 @@ using System.Collections.Generic;
 using Meldaro.Api.Responses;
 using Meldaro.Enums;
 using Meldaro.Models.Database;
-using Xamarin.CommunityToolkit.UI.Views.Options;
 
 namespace Meldaro.Services.Util.Interfaces
 {
+    using Api = Meldaro.Api;
     /// <summary>
     /// Contract for custom-form sync, validation and saving single control values.
     /// </summary>

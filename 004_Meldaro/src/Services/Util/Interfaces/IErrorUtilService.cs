@@ -6,6 +6,7 @@ using Xamarin.Forms;
 
 namespace Meldaro.Services.Util.Interfaces
 {
+    using Api = Meldaro.Api;
 	/// <summary>
 	/// Contract for gathering, logging and showing errors, with lists kept apart for general,
 	/// assessment, review, plan and CDF errors.

@@ -5,6 +5,7 @@ using Meldaro.Models.Models;
 
 namespace Meldaro.Services.Util.Interfaces
 {
+    using Api = Meldaro.Api;
 	/// <summary>
 	/// Contract for uploading evidence for a user, assessment, criteria, feedback, review, plan or
 	/// plan task.

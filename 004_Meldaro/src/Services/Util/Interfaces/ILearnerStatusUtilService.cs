@@ -4,6 +4,7 @@ using Meldaro.Models.Database;
 
 namespace Meldaro.Services.Util.Interfaces
 {
+    using Api = Meldaro.Api;
 	/// <summary>
 	/// Contract for syncing, updating and clearing learner statuses for one learner or many.
 	/// </summary>

@@ -2,6 +2,7 @@ using Meldaro.Api.Responses;
 
 namespace Meldaro.Services.Util.Interfaces
 {
+    using Api = Meldaro.Api;
     /// <summary>
     /// Contract for syncing methods; completion comes only through the events.
     /// </summary>

@@ -4,6 +4,7 @@ using Meldaro.Models.Database;
 
 namespace Meldaro.Services.Util.Interfaces
 {
+    using Api = Meldaro.Api;
 	/// <summary>
 	/// Contract for syncing outcomes; success hands the outcome list to listeners.
 	/// </summary>

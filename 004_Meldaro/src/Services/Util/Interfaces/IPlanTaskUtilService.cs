@@ -1,12 +1,12 @@
 using System;
 using System.Collections.Generic;
 using Meldaro.Api.Responses;
-using Meldaro.Api.Resources;
 using Meldaro.Models.Database;
 using Meldaro.Models.Models;
 
 namespace Meldaro.Services.Util.Interfaces
 {
+    using Api = Meldaro.Api;
 	/// <summary>
 	/// Contract for plan task sync, create, load and save, and their rule, unit and outcome links.
 	/// </summary>

@@ -3,6 +3,7 @@ using Meldaro.Models.Database;
 
 namespace Meldaro.Services.Util.Interfaces
 {
+    using Api = Meldaro.Api;
 	/// <summary>
 	/// Contract for plan template sync and building plans from a template.
 	/// </summary>

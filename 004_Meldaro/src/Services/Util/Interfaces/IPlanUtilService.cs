@@ -5,6 +5,7 @@ using Meldaro.Models.Models;
 
 namespace Meldaro.Services.Util.Interfaces
 {
+    using Api = Meldaro.Api;
 	/// <summary>
 	/// Contract for plan sync, drafts, visits, CDF checks, pass-around and upload state.
 	/// </summary>

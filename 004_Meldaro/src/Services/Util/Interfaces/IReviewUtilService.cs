@@ -5,6 +5,7 @@ using Meldaro.Models.Models;
 
 namespace Meldaro.Services.Util.Interfaces
 {
+    using Api = Meldaro.Api;
 	/// <summary>
 	/// Contract for review sync, drafts, CDF checks, sign-off, pass-around and upload state.
 	/// </summary>

@@ -5,6 +5,7 @@ using Meldaro.Models.Database;
 
 namespace Meldaro.Services.Util.Interfaces
 {
+    using Api = Meldaro.Api;
 	/// <summary>
 	/// Contract for syncing standards for one user and reading complete standards.
 	/// </summary>

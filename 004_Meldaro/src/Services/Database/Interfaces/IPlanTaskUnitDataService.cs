@@ -1,0 +1,6 @@
+namespace Meldaro.Services.Database.Interfaces
+{
+    public interface IPlanTaskUnitDataService
+    {
+    }
+}

@@ -1,0 +1,7 @@
+namespace Meldaro.Services.Util.Interfaces
+{
+    public interface IReviewUnitUtilService
+    {
+        void GetReviewUnits(int ReviewMobileID);
+    }
+}

@@ -1,0 +1,6 @@
+namespace Meldaro.Services.Util.Interfaces
+{
+    public interface IThumbnailUtilService
+    {
+    }
+}

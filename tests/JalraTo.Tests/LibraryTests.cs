@@ -1,0 +1,54 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using Meldaro.Api.Enums;
+using Meldaro.Api.Requests;
+using Meldaro.Api.Services;
+using Meldaro.Configuration.Enums;
+using Meldaro.Models.Database;
+using Meldaro.Services.Database;
+using Xunit;
+
+namespace JalraTo.Tests
+{
+    public class LibraryTests : TempHome
+    {
+        [Fact]
+        public void MainDatabaseIsCreatedAtTheLatestVersionAndStoresRows()
+        {
+            var connection = new DatabaseConnectionService();
+            connection.InitDbMain(ServerType.Development, 7);
+
+            Assert.True(File.Exists(Path.Combine(Home, "sDevelopment_u7_maindb.sqlite")));
+            Assert.Equal(5, connection.DbMain.GetVersion());
+
+            var settings = new SettingDataService(connection);
+            settings.InsertUpdateSettings(new List<Setting> { new Setting { ID = 3, Name = "MaxUploadMB", DefaultValue = "10" } });
+            settings.InsertUpdateSettings(new List<Setting> { new Setting { ID = 3, Name = "MaxUploadMB", DefaultValue = "20" } });
+
+            Assert.Equal("20", settings.GetValueForSetting("MaxUploadMB").DefaultValue);
+            Assert.Single(connection.DbMain.Setting.ToList());
+        }
+
+        [Fact]
+        public void LinkHeaderFindsTheNextLinkAndToleratesAnAbsentHeader()
+        {
+            var links = LinkHeader.LinksFromHeader("<http://localhost:14688/api/v2.1/mobile/review/search/Feedback/1/10>; rel=\"first\", " +
+                                                   "<http://localhost:14688/api/v2.1/mobile/review/search/Feedback/2/10>; rel=\"next\"");
+
+            Assert.Equal("http://localhost:14688/api/v2.1/mobile/review/search/Feedback/2/10", links.NextLink);
+            Assert.Null(LinkHeader.LinksFromHeader(null).NextLink);
+            Assert.Null(LinkHeader.LinksFromHeader("<http://localhost:14688/x/1/10>; rel=\"first\"").NextLink);
+        }
+
+        [Fact]
+        public void RequestsGoToTheSelectedServer()
+        {
+            var request = EportfolioApiRequest.ForGet("Organisation", "s1", ServerType.Development);
+
+            Assert.Equal("http://localhost:14688/api/v2.1/mobile/", request.BaseUrl);
+            Assert.Equal(SyncMethods.GET, request.Method);
+            Assert.Throws<InvalidOperationException>(() => EportfolioApiRequest.ForGet("Organisation", "s1", ServerType.None).BaseUrl);
+        }
+    }
+}
