@@ -65,6 +65,7 @@ namespace Meldaro.Constants
         public const string PROFILE_IMAGE_DIRECTORY = "ProfileImages";
         public const string ZIP_DIRECTORY = "ZipFiles";
         public const string UNZIP_DIRECTORY = "UnZipFiles";
+        public const string DISASTER_LOG_FILE = "DisasterLogFile.json";
 
         /// <summary>
         /// The character classes list only lowercase a-z, so uppercase addresses fail unless

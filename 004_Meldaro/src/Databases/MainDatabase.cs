@@ -191,6 +191,9 @@ namespace Meldaro.Databases
                         this.CreateTables5();
                     }
                 }
+                // No version step creates Terminology, so every database gets it here; an
+                // existing table is left as it is.
+                this.Connection.CreateTable<Terminology>();
             }
             catch (Exception e)
             {

@@ -53,9 +53,7 @@ namespace Meldaro.Services.Api
                 // 0.
                 if (response.StatusCode != HttpStatusCode.NoContent)
                 {
-                    // The response body is not deserialised, so subscribers always get a null list
-                    // and must load outcomes elsewhere.
-                    OnSyncSuccess?.Invoke(this, null);
+                    OnSyncSuccess?.Invoke(this, response.Deserialize<List<Outcome>>());
                 }
                 else
                 {

@@ -12,7 +12,7 @@ namespace Meldaro.Services.Database
 
         private SQLite.TableQuery<Element> Element { get { return _connection.DbMain.Element; } }
 
-        public ElementDataService(IDatabaseConnectionService databaseConnectionService, RuleDataService ruleDataService)
+        public ElementDataService(IDatabaseConnectionService databaseConnectionService, IRuleDataService ruleDataService)
         {
             _connection = databaseConnectionService;
             _ruleDataService = ruleDataService;

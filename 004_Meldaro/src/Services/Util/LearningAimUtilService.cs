@@ -2,8 +2,8 @@ using System;
 using System.Collections.Generic;
 using Meldaro.Api.Responses;
 using Meldaro.Models.Database;
-using Meldaro.Services.Api;
-using Meldaro.Services.Database;
+using Meldaro.Services.Api.Interfaces;
+using Meldaro.Services.Database.Interfaces;
 using Meldaro.Services.Util.Interfaces;
 
 namespace Meldaro.Services.Util
@@ -13,8 +13,8 @@ namespace Meldaro.Services.Util
     /// </summary>
     public class LearningAimUtilService : ILearningAimUtilService
     {
-        private readonly LearningAimApiService _learningAimApiService;
-        private readonly LearningAimDataService _learningAimDataService;
+        private readonly ILearningAimApiService _learningAimApiService;
+        private readonly ILearningAimDataService _learningAimDataService;
         private readonly IFirebaseAnalyticService _firebaseAnalyticService;
         private readonly IErrorUtilService _errorUtilService;
         
@@ -30,7 +30,7 @@ namespace Meldaro.Services.Util
         /// <summary>
         /// Constructor
         /// </summary>
-        public LearningAimUtilService(LearningAimApiService learningAimApiService, LearningAimDataService learningAimDataService, IFirebaseAnalyticService firebaseAnalyticService, IErrorUtilService errorUtilService)
+        public LearningAimUtilService(ILearningAimApiService learningAimApiService, ILearningAimDataService learningAimDataService, IFirebaseAnalyticService firebaseAnalyticService, IErrorUtilService errorUtilService)
         {
             _learningAimApiService = learningAimApiService;
             _learningAimDataService = learningAimDataService;
