@@ -161,15 +161,13 @@ namespace Meldaro.Models.Models
         #region AppState getters
 
         /// <summary>
-        /// Puts the values kept across starts back to a fresh install's, then clears the session.
+        /// Puts the values kept across starts back to a fresh install's, then logs out.
         /// </summary>
         public void ClearOnReinstall()
         {
             SelectedServer = ServerType.Live;
             InDeveloperMode = false;
             RememberMe = false;
-            Username = null;
-            Password = null;
             DatabasePin = StringConstants.DATABASE_PIN_DEFAULT_STRING;
             ShowTutorial = true;
             ShowPrivacyMessage = true;
@@ -178,9 +176,8 @@ namespace Meldaro.Models.Models
             MFARegistrationKeyAvailable = false;
             MFASetup = false;
             MFAGuid = null;
-            MFACode = null;
             MFADate = default;
-            ClearAppStateHolder();
+            LogOut();
         }
 
         /// <summary>

@@ -1,3 +1,4 @@
+using System;
 using System.Collections.Generic;
 using System.IO;
 using Meldaro.Enums;
@@ -16,7 +17,7 @@ namespace Meldaro.Services.Util
         /// <summary>
         /// Keys include the leading dot and are matched whatever their case.
         /// </summary>
-        private static readonly Dictionary<string, string> _mimeTypes = new Dictionary<string, string>(System.StringComparer.OrdinalIgnoreCase)
+        private static readonly Dictionary<string, string> _mimeTypes = new Dictionary<string, string>(StringComparer.OrdinalIgnoreCase)
         {
             { ".jpg", "image/jpeg" },
             { ".jpeg", "image/jpeg" },

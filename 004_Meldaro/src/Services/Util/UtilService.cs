@@ -178,6 +178,7 @@ namespace Meldaro.Services.Util
                 }
 
                 var batch = new List<ExtendFileInfo>();
+                long batchSize = 0;
                 foreach (var file in _files)
                 {
                     if (file.Size > Constants.Constants.DefaultMaxUpload)
@@ -185,12 +186,14 @@ namespace Meldaro.Services.Util
                         log.ExcludedFiles.Add(ToDisasterFile(file, false));
                         continue;
                     }
-                    if (batch.Sum(f => f.Size) + file.Size > Constants.Constants.DefaultMaxUpload)
+                    if (batchSize + file.Size > Constants.Constants.DefaultMaxUpload)
                     {
                         log.ZipFiles.Add(Zip($"Evidence{log.ZipFiles.Count + 1}.zip", batch));
                         batch = new List<ExtendFileInfo>();
+                        batchSize = 0;
                     }
                     batch.Add(file);
+                    batchSize += file.Size;
                 }
                 if (batch.Count > 0)
                 {
