@@ -7,11 +7,20 @@ namespace Plugin.Permissions
 {
     public static class CrossPermissions
     {
-        public static IPermissions Current { get; } = new PermissionsImplementation();
+        public static IPermissions Current => PermissionsImplementation.Current;
     }
 
     public class PermissionsImplementation : IPermissions
     {
+        public static PermissionsImplementation Current { get; } = new PermissionsImplementation();
+
+        /// <summary>
+        /// Requests complete at once on this device, so no request waits for the result.
+        /// </summary>
+        public void OnRequestPermissionsResult(int requestCode, string[] permissions, Android.Content.PM.Permission[] grantResults)
+        {
+        }
+
         public Task<PermissionStatus> CheckPermissionStatusAsync<T>() where T : BasePermission, new()
         {
             return Task.FromResult(PermissionStatus.Granted);

@@ -3,7 +3,6 @@ using Xamarin.Forms.Xaml;
 
 namespace JalraTo.ViewTemplates
 {
-	[XamlFilePath("ViewTemplates/Grid/BackNextNavigationView.xaml")]
 	[XamlCompilation(XamlCompilationOptions.Compile)]
 	public partial class BackNextNavigationView : Grid
 	{

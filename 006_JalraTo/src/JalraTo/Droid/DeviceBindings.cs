@@ -5,7 +5,6 @@ using Meldaro.Services.Database;
 using Meldaro.Services.Database.Interfaces;
 using JalraTo.Services;
 using JalraTo.Services.Interfaces;
-using JalraTo.Droid.Utils;
 using Meldaro.Services.Util.Interfaces;
 using Meldaro.Services.Api;
 using Meldaro.Api.Client;
