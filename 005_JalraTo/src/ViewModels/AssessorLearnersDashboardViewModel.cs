@@ -9,7 +9,6 @@ using System.IO;
 using System.Windows.Input;
 using Xamarin.Essentials;
 using Xamarin.Forms;
-using Xamvvm;
 using Ninject;
 
 namespace JalraTo.ViewModels

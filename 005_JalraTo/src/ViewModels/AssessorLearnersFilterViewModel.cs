@@ -3,7 +3,6 @@ using Meldaro.Services.Database.Interfaces;
 using System.Collections.Generic;
 using System.Windows.Input;
 using Xamarin.Forms;
-using Xamvvm;
 using Ninject;
 
 namespace JalraTo.ViewModels

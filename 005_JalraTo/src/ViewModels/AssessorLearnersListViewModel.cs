@@ -8,7 +8,6 @@ using System.Collections.ObjectModel;
 using System.IO;
 using System.Windows.Input;
 using Xamarin.Forms;
-using Xamvvm;
 using Ninject;
 
 namespace JalraTo.ViewModels
