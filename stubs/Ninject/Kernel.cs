@@ -9,16 +9,15 @@ using Ninject.Syntax;
 
 namespace Ninject
 {
-    public interface IKernel
+    public interface IKernel : IResolutionRoot
     {
-        object Get(Type service);
     }
 
     public static class ResolutionExtensions
     {
-        public static T Get<T>(this IKernel kernel)
+        public static T Get<T>(this IResolutionRoot root)
         {
-            return (T)kernel.Get(typeof(T));
+            return (T)root.Get(typeof(T));
         }
     }
 
@@ -146,6 +145,11 @@ namespace Ninject.Modules
 
 namespace Ninject.Syntax
 {
+    public interface IResolutionRoot
+    {
+        object Get(Type service);
+    }
+
     public interface IBindingToSyntax<T>
     {
         IBindingInSyntax<TImplementation> To<TImplementation>() where TImplementation : T;

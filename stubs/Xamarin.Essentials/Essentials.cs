@@ -111,6 +111,34 @@ namespace Xamarin.Essentials
         }
     }
 
+    public class ShareFile
+    {
+        public ShareFile(string fullPath)
+        {
+            FullPath = fullPath;
+        }
+
+        public string FullPath { get; }
+    }
+
+    public class ShareFileRequest
+    {
+        public string Title { get; set; }
+        public ShareFile File { get; set; }
+    }
+
+    /// <summary>
+    /// The phone's share sheet: what is offered for sharing is written to standard error.
+    /// </summary>
+    public static class Share
+    {
+        public static Task RequestAsync(ShareFileRequest request)
+        {
+            System.Console.Error.WriteLine($"(shares) {request.Title}: {request.File?.FullPath}");
+            return Task.CompletedTask;
+        }
+    }
+
     public static class Platform
     {
         public static Android.App.Activity CurrentActivity { get; private set; }

@@ -58,7 +58,11 @@ namespace Meldaro.Enums
         /// WrittenQuestion is negative so it cannot clash with the positive evidence codes it
         /// shares this type with.
         /// </summary>
-        WrittenQuestion = -1
+        WrittenQuestion = -1,
+        /// <summary>
+        /// Marks a plan activity task, which has no assessment of its own.
+        /// </summary>
+        IsReasonableAdjustment = 3
     }
 
     /// <summary>
@@ -96,6 +100,10 @@ namespace Meldaro.Enums
         DataTable = 6,
         Attachment = 7,
         Label = 8,
+        /// <summary>
+        /// Rich text (HTML) shown with the form; 9 is the number the server's codes leave free.
+        /// </summary>
+        RichText = 9,
         Section = 10
     }
 
@@ -154,10 +162,18 @@ namespace Meldaro.Enums
         GlobalEvidence = 255
     }
 
+    /// <summary>
+    /// Only Reviews and Plans tie custom form answers and their attachments to a parent; the others
+    /// save answers unlinked.
+    /// </summary>
     public enum FeatureType
     {
         Reviews = 1,
-        Plans = 2
+        Plans = 2,
+        ePortfolio = 3,
+        CDF = 4,
+        CustomForm = 5,
+        Other = 6
     }
 
     /// <summary>
@@ -174,7 +190,7 @@ namespace Meldaro.Enums
 
     /// <summary>
     /// MethodSetting, OrganisationSetting and Settings take numbers from one shared code space
-    /// (1-50 and 78-80 organisation, 51-55 method, 71-75 control), so a new member must not reuse a
+    /// (1-50 and 78-80 organisation, 51-55 method, 71-77 control), so a new member must not reuse a
     /// number from another of these enums.
     /// </summary>
     public enum MethodSetting
@@ -416,7 +432,27 @@ namespace Meldaro.Enums
         BusinessSupportAdministrator = 93,
         API_USER = 99,
         Administrator = 100,
-        ArchivedInternalVerifier = 310
+        ArchivedInternalVerifier = 310,
+        /// <summary>
+        /// Roles the screens name that have no server code here; they take numbers from 1001 so
+        /// that none can match a server role.
+        /// </summary>
+        TrainingProvider = 1001,
+        SystemOwner = 1002,
+        External = 1003,
+        Internal = 1004,
+        Peer = 1005,
+        Teacher = 1006,
+        Student = 1007,
+        Manager = 1008,
+        Annotator = 1009,
+        Mentor = 1010,
+        TUTOR = 1011,
+        ADMIN_STAFF = 1012,
+        Regional_Assessor = 1013,
+        SecondaryAssessor = 1014,
+        TeacherAssessor = 1015,
+        LearnerAssessor = 1016
     }
 
     public enum ServerValues
@@ -449,7 +485,9 @@ namespace Meldaro.Enums
         MaxLength = 72,
         Mandatory = 73,
         MinLength = 74,
-        Rows = 75
+        Rows = 75,
+        ListLayout = 76,
+        ControlCDFTextValidation = 77
     }
 
     public enum TemplateEvidenceType

@@ -6,7 +6,6 @@ using System.Windows.Input;
 using FFImageLoading.Svg.Forms;
 using Ninject;
 using Meldaro.Enums;
-using Meldaro.Helpers;
 using Meldaro.Models;
 using Meldaro.Models.Database;
 using Meldaro.Services.Database.Interfaces;
@@ -180,7 +179,7 @@ namespace JalraTo.ViewModels
             // or change the active evidence context.
             if (!_appStateHolder.PoppingViews)
             {
-                _appStateHolder.EvidenceViewActive = EvidenceViewActive.ASSESSMENT;
+                _appStateHolder.EvidenceViewActive = EvidenceViewActive.AssessmentAttachment;
                 // Id 0 is passed here, so the current assessment is whatever the util service
                 // treats as the one in progress, not one looked up by id.
                 Assessment = _assessmentUtilService.LoadAssessment(0);
@@ -197,7 +196,7 @@ namespace JalraTo.ViewModels
                     {
                         AddAttachmentVisible = Assessment.AssessorSignature == null;
                     }
-                    else if (_appStateHolder.LoggedInUser.Role == RoleType.LEARNER)
+                    else if (_appStateHolder.LoggedInUser.Role == RoleType.Learner)
                     {
                         AddAttachmentVisible = Assessment.LearnerSignature == null;
                     }
@@ -260,7 +259,7 @@ namespace JalraTo.ViewModels
                         {
                             // Images with a stored path and file name show the real photo; without
                             // one they fall back to the audio thumbnail icon.
-                            if (evidence.MimeCategory == MimeCategory.IMAGE)
+                            if (evidence.MimeCategory == MimeCategory.Picture)
                             {
                                 var eg = new EvidenceGallery()
                                 {
@@ -293,15 +292,15 @@ namespace JalraTo.ViewModels
                                 };
                                 // Categories other than audio, video and file leave SvgImageSource
                                 // unset, so the tile shows no icon image.
-                                if (evidence.MimeCategory == MimeCategory.AUDIO)
+                                if (evidence.MimeCategory == MimeCategory.Audio)
                                 {
                                     eg.SvgImageSource = SvgImageSource.FromResource("JalraTo.Resources.Svgs.thumbnail.audio.svg");
                                 }
-                                if (evidence.MimeCategory == MimeCategory.VIDEO)
+                                if (evidence.MimeCategory == MimeCategory.Movie)
                                 {
                                     eg.SvgImageSource = SvgImageSource.FromResource("JalraTo.Resources.Svgs.thumbnail.video.svg");
                                 }
-                                if (evidence.MimeCategory == MimeCategory.FILE)
+                                if (evidence.MimeCategory == MimeCategory.File)
                                 {
                                     eg.SvgImageSource = SvgImageSource.FromResource("JalraTo.Resources.Svgs.thumbnail.file.svg");
                                 }

@@ -180,8 +180,8 @@ namespace JalraTo.ViewModels
                 {
                     // allow complete user control
                     AllowPerCriteria = true;
-                    Holistic = (Assessment.AssessmentType == AssessmentType.Overall);
-                    PerCriteria = (Assessment.AssessmentType == AssessmentType.Criteria);
+                    Holistic = (Assessment.AssessmentType == AssessmentType.Holistic);
+                    PerCriteria = (Assessment.AssessmentType == AssessmentType.PerCriteria);
 
                 }
                 else
@@ -378,7 +378,7 @@ namespace JalraTo.ViewModels
                         PerCriteria = false;
                         if (Assessment != null)
                         {
-                            Assessment.AssessmentType = AssessmentType.Overall;
+                            Assessment.AssessmentType = AssessmentType.Holistic;
                         }
                     }
 
@@ -406,7 +406,7 @@ namespace JalraTo.ViewModels
                         Holistic = false;
                         if (Assessment != null)
                         {
-                            Assessment.AssessmentType = AssessmentType.Criteria;
+                            Assessment.AssessmentType = AssessmentType.PerCriteria;
                         }
                     }
 

@@ -2,10 +2,8 @@ using FFImageLoading.Svg.Forms;
 using Ninject;
 using Meldaro.Enums;
 using Meldaro.Models.Database;
-using Meldaro.Resources;
 using Meldaro.Services.Database.Interfaces;
 using JalraTo.Models;
-using JalraTo.ViewModels.Base;
 using System.Collections.ObjectModel;
 using System.Linq;
 using System.Windows.Input;
@@ -158,7 +156,7 @@ namespace JalraTo.ViewModels
             if (Assessment != null)
             {
                 // Per-criteria evidence is offered only for summative assessments.
-                ShowPerCriteriaEvidence = (Assessment.AssessmentType == AssessmentType.Summative);
+                ShowPerCriteriaEvidence = (Assessment.AssessmentType == AssessmentType.PerCriteria);
                 CriteriaRuleUI = new ObservableCollection<object>();
                 if (Assessment.Criteria != null)
                 {

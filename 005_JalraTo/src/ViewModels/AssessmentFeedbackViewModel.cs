@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.ComponentModel;
 using System.IO;
 using System.Threading.Tasks;
+using Task = System.Threading.Tasks.Task;
 using System.Windows.Input;
 using Ninject;
 using JalraTo.Views;
@@ -560,7 +561,7 @@ namespace JalraTo.ViewModels
             var audioRecordViewModel = (AudioRecorderViewModel)audioRecordView.BindingContext;
             // Tells the recorder which screen opened it. The recorder's reply to this view model
             // depends on this value.
-            audioRecordViewModel.FromEvidenceViewActive = EvidenceViewActive.AssessmentFeedback;
+            audioRecordViewModel.FromEvidenceViewActive = EvidenceViewActive.AssessmentFeedbackAttachment;
 
             await MainPage.Navigation.PushModalAsync(audioRecordView);
         }
@@ -686,7 +687,7 @@ namespace JalraTo.ViewModels
                     // only being applicable to the screen for the time it takes to sign off for that person.
 
                     var employerVisibility = _methodDataService.GetPrimaryMethodSettings(Assessment.MethodID, 
-                        MethodSetting.AggregateAssessmentToDefaultLearner) && Assessment.EmployerID > 0;
+                        MethodSetting.EmployerMethod) && Assessment.EmployerID > 0;
                     
                     AssessorFeedbackActive = true;
                     LearnerFeedbackActive = true;

@@ -7,13 +7,11 @@ using System.Linq;
 using System.Windows.Input;
 using Ninject;
 using JalraTo.Models;
-using JalraTo.ViewModels.Abstract;
 using Meldaro.Models.Database;
-using Meldaro.Services.Database.Implementations;
-using Meldaro.Services.Utils.Abstract;
 using Xamarin.Essentials;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
+using Element = Meldaro.Models.Database.Element;
 
 namespace JalraTo.ViewModels
 {

@@ -6,11 +6,11 @@ using System.Windows.Input;
 using Ninject;
 using Meldaro.Models.Database;
 using Meldaro.Models.Models;
-using Meldaro.Services.Database.Implementations;
 using JalraTo.Models;
-using JalraTo.ViewModels.Abstract;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
+using Element = Meldaro.Models.Database.Element;
+using Rule = Meldaro.Models.Database.Rule;
 
 namespace JalraTo.ViewModels
 {

@@ -7,8 +7,6 @@ using Ninject;
 using Meldaro.Models;
 using Meldaro.Models.Database;
 using Meldaro.Models.Models;
-using Meldaro.Services.Database.Implementations;
-using JalraTo.ViewModels.Abstract;
 using Xamarin.Essentials;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;

@@ -1,15 +1,10 @@
 using Ninject;
-using Meldaro.DependencyService.Interfaces;
 using Meldaro.Enums;
 using Meldaro.Extensions;
 using Meldaro.Models.Database;
 using Meldaro.Services.Database.Interfaces;
-using JalraTo.Features.Main.Services.Interfaces;
-using JalraTo.Messages;
 using JalraTo.Models;
-using JalraTo.Resources.FontAwesome;
 using JalraTo.Services.Interfaces;
-using JalraTo.ViewModels.EPortfolio.Methods;
 using JalraTo.Views;
 using SignaturePad.Forms;
 using System;
@@ -20,7 +15,7 @@ using System.Timers;
 using System.Windows.Input;
 using Xamarin.Forms;
 using Xamarin.Forms.Internals;
-using Xamvvm;
+using MethodCategory = Meldaro.Enums.MethodCategory;
 
 namespace JalraTo.ViewModels
 {
@@ -123,7 +118,7 @@ namespace JalraTo.ViewModels
 
             Method method = _methodDataService.GetPrimaryMethodByID(Assessment.MethodID);
 
-            if (method.MethodCategory == MethodCategory.WrittenMethod)
+            if (method.MethodCategory == MethodCategory.WrittenQuestions)
             {
                 await _navigationService.NavigateToAsync<AssessmentWrittenQuestionListViewModel>(this);
             }

@@ -4,20 +4,14 @@ using Meldaro.Extensions;
 using Meldaro.Models.Database;
 using Meldaro.Services.Database.Interfaces;
 using Meldaro.Services.Util.Interfaces;
-using JalraTo.Features.Main.Services.Interfaces;
-using JalraTo.Messages;
 using JalraTo.Models;
-using JalraTo.Resources.FontAwesome;
 using JalraTo.Services.Interfaces;
-using JalraTo.ViewModels.EPortfolio.Methods;
-using JalraTo.ViewModels.EPortfolio.Methods.Sheets;
 using System;
 using System.Collections.Generic;
 using System.ComponentModel;
 using System.Linq;
 using System.Windows.Input;
 using Xamarin.Forms;
-using Xamvvm;
 
 namespace JalraTo.ViewModels
 {
@@ -186,7 +180,7 @@ namespace JalraTo.ViewModels
 
         public void OnAppearing()
         {
-            _appStateHolder.EvidenceViewActive = EvidenceViewActive.PerCriteria;
+            _appStateHolder.EvidenceViewActive = EvidenceViewActive.AssessmentCriteriaAttachment;
 
             
             // This provisional load with ID 0 decides the unlock/edit button state.
@@ -300,7 +294,7 @@ namespace JalraTo.ViewModels
                     {
                         EvidenceGallery evidenceUI;
 
-                        if (evidence.MimeCategory == Meldaro.Enums.MimeCategory.Image)
+                        if (evidence.MimeCategory == Meldaro.Enums.MimeCategory.Picture)
                         {
 
                             evidenceUI = new EvidenceGallery()
@@ -329,12 +323,12 @@ namespace JalraTo.ViewModels
                                 evidenceUI.SvgImageSource = FFImageLoading.Svg.Forms.SvgImageSource.FromResource("JalraTo.Resources.Svgs.thumbnail.audio.svg");
                             }
 
-                            if (evidence.MimeCategory == Meldaro.Enums.MimeCategory.Video)
+                            if (evidence.MimeCategory == Meldaro.Enums.MimeCategory.Movie)
                             {
                                 evidenceUI.SvgImageSource = FFImageLoading.Svg.Forms.SvgImageSource.FromResource("JalraTo.Resources.Svgs.thumbnail.video.svg");
                             }
                             
-                            if (evidence.MimeCategory == Meldaro.Enums.MimeCategory.Other)
+                            if (evidence.MimeCategory == Meldaro.Enums.MimeCategory.File)
                             {
                                 evidenceUI.SvgImageSource = FFImageLoading.Svg.Forms.SvgImageSource.FromResource("JalraTo.Resources.Svgs.thumbnail.file.svg");
                             }

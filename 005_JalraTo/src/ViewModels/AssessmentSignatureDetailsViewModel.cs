@@ -4,7 +4,6 @@ using System.Globalization;
 using System.Windows.Input;
 using Ninject;
 using Meldaro.Enums;
-using JalraTo.Services.Util.Interfaces;
 using Meldaro.Services.Database.Interfaces;
 using Meldaro.Services.Util.Interfaces;
 using JalraTo.Views;

@@ -2,7 +2,6 @@ using System;
 using System.Windows.Input;
 using Ninject;
 using Meldaro.Models.Database;
-using JalraTo.Pages.Assessments;
 using Xamarin.Forms;
 
 namespace JalraTo.ViewModels
@@ -274,7 +273,7 @@ namespace JalraTo.ViewModels
 
                 // Employer sign-off needs both the method setting and a linked employer. An
                 // EmployerID of zero or less turns it off even when the setting is on.
-                var employerAvailable = _methodDataService.GetPrimaryMethodSettings(Assessment.MethodID, Meldaro.Enums.MethodSetting.EnableEmployerSignOff) && Assessment.EmployerID > 0;
+                var employerAvailable = _methodDataService.GetPrimaryMethodSettings(Assessment.MethodID, Meldaro.Enums.MethodSetting.EmployerMethod) && Assessment.EmployerID > 0;
 
                 // External and Internal users sign as assessor and may hand the device on. Any
                 // other role only sees the learner pad.

@@ -12,6 +12,7 @@ using System.Collections.ObjectModel;
 using System.Collections.Specialized;
 using System.ComponentModel;
 using System.Threading.Tasks;
+using Task = System.Threading.Tasks.Task;
 using System.Windows.Input;
 using Xamarin.Forms;
 
@@ -704,7 +705,7 @@ namespace JalraTo.ViewModels
         {
             AssessmentsUi = new ObservableCollection<object>();
             SelectedAssessments = new ObservableCollection<object>();
-            _appStateHolder.EvidenceViewActive = EvidenceViewActive.None;
+            _appStateHolder.EvidenceViewActive = EvidenceViewActive.Unset;
 
             AssessmentsSelected = false;
 

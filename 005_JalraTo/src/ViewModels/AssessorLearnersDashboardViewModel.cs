@@ -214,7 +214,7 @@ namespace JalraTo.ViewModels
         {
             RefreshView();
             Online = Connectivity.NetworkAccess == NetworkAccess.Internet;
-            List<Evidence> files = _evidenceDataService.GetFilteredEvidenceForUser(MimeCategory.All);
+            List<Evidence> files = _evidenceDataService.GetFilteredEvidenceForUser(MimeCategory.Unknown);
 
             // Shown as plain text, e.g. 12 evidence items give "12 files".
             NumberOfEvidence = $"{files.Count} files";

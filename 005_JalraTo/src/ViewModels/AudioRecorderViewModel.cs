@@ -157,7 +157,7 @@ namespace JalraTo.ViewModels
             string audioRecordingTitle;
             // Feedback recordings get a fixed title with no prompt, so on this path the clip can
             // never be discarded.
-            if (FromEvidenceViewActive == EvidenceViewActive.ASSESSMENT_FEEDBACK)
+            if (FromEvidenceViewActive == EvidenceViewActive.AssessmentFeedbackAttachment)
             {
                 audioRecordingTitle = "feedback-audio-recording";
             }
@@ -200,70 +200,70 @@ namespace JalraTo.ViewModels
             // Each calling screen listens for its own message name, so FromEvidenceViewActive must
             // be set by the caller before recording. Any value not listed here falls through to
             // the gallery attachment message.
-            if (FromEvidenceViewActive == EvidenceViewActive.PLAN_ATTACHMENT)
+            if (FromEvidenceViewActive == EvidenceViewActive.PlanAttachment)
             {
                 Console.WriteLine("AudioRecorderVM - NameAudioRecording - Send UpdatePlanAttachmentLinkMessage");
                 MessagingCenter.Send(this, "UpdatePlanAttachmentLinkMessage", evidence);
             }
-            else if (FromEvidenceViewActive == EvidenceViewActive.PLAN_CDF_ATTACHMENT)
+            else if (FromEvidenceViewActive == EvidenceViewActive.PlanCDFAttachment)
             {
                 Console.WriteLine("AudioRecorderVM - NameAudioRecording - Send UpdatePlanCDFAttachmentLinkMessage");
                 MessagingCenter.Send(this, "UpdatePlanCDFAttachmentLinkMessage", evidence);
             }
-            else if (FromEvidenceViewActive == EvidenceViewActive.PLAN_ACTIVITY_TASK_ATTACHMENT)
+            else if (FromEvidenceViewActive == EvidenceViewActive.PlanActivityTaskAttachment)
             {
                 Console.WriteLine(
                     "AudioRecorderVM - NameAudioRecording - Send UpdatePlanActivityTaskAttachmentLinkMessage");
                 MessagingCenter.Send(this, "UpdatePlanActivityTaskAttachmentLinkMessage", evidence);
             }
-            else if (FromEvidenceViewActive == EvidenceViewActive.PLAN_ASSESSMENT_TASK_ATTACHMENT)
+            else if (FromEvidenceViewActive == EvidenceViewActive.PlanAssessmentTaskAttachment)
             {
                 Console.WriteLine(
                     "AudioRecorderVM - NameAudioRecording - Send UpdatePlanAssessmentTaskAttachmentLinkMessage");
                 MessagingCenter.Send(this, "UpdatePlanAssessmentTaskAttachmentLinkMessage", evidence);
             }
-            else if (FromEvidenceViewActive == EvidenceViewActive.REVIEW_ATTACHMENT)
+            else if (FromEvidenceViewActive == EvidenceViewActive.ReviewAttachment)
             {
                 Console.WriteLine("AudioRecorderVM - NameAudioRecording - Send UpdateReviewAttachmentLinkMessage");
                 MessagingCenter.Send(this, "UpdateReviewAttachmentLinkMessage", evidence);
             }
-            else if (FromEvidenceViewActive == EvidenceViewActive.REVIEW_CDF_ATTACHMENT)
+            else if (FromEvidenceViewActive == EvidenceViewActive.ReviewCDFAttachment)
             {
                 Console.WriteLine(
                     "AudioRecorderVM - NameAudioRecording - Send UpdateReviewCDFAttachmentLinkMessage");
                 MessagingCenter.Send(this, "UpdateReviewCDFAttachmentLinkMessage", evidence);
             }
-            else if (FromEvidenceViewActive == EvidenceViewActive.ASSESSMENT_CRITERIA_GRADE_ATTACHMENT)
+            else if (FromEvidenceViewActive == EvidenceViewActive.ReviewCriteriaAttachment)
             {
                 Console.WriteLine(
                     "AudioRecorderVM - NameAudioRecording - Send UpdateReviewCriteriaAttachmentLinkMessage");
                 MessagingCenter.Send(this, "UpdateReviewCriteriaAttachmentLinkMessage", evidence);
             }
-            else if (FromEvidenceViewActive == EvidenceViewActive.ASSESSMENT_FEEDBACK_ATTACHMENT)
+            else if (FromEvidenceViewActive == EvidenceViewActive.ReviewFeedbackAttachment)
             {
                 Console.WriteLine(
                     "AudioRecorderVM - NameAudioRecording - Send UpdateReviewFeedbackAttachmentLinkMessage");
                 MessagingCenter.Send(this, "UpdateReviewFeedbackAttachmentLinkMessage", evidence);
             }
-            else if (FromEvidenceViewActive == EvidenceViewActive.ASSESSMENT_ATTACHMENT)
+            else if (FromEvidenceViewActive == EvidenceViewActive.AssessmentAttachment)
             {
                 Console.WriteLine(
                     "AudioRecorderVM - NameAudioRecording - Send UpdateAssessmentAttachmentLinkMessage");
                 MessagingCenter.Send(this, "UpdateAssessmentAttachmentLinkMessage", evidence);
             }
-            else if (FromEvidenceViewActive == EvidenceViewActive.ASSESSMENT_CRITERIA_ATTACHMENT)
+            else if (FromEvidenceViewActive == EvidenceViewActive.AssessmentCriteriaAttachment)
             {
                 Console.WriteLine(
                     "AudioRecorderVM - NameAudioRecording - Send UpdateAssessmentCriteriaAttachmentLinkMessage");
                 MessagingCenter.Send(this, "UpdateAssessmentCriteriaAttachmentLinkMessage", evidence);
             }
-            else if (FromEvidenceViewActive == EvidenceViewActive.ASSESSMENT_FEEDBACK)
+            else if (FromEvidenceViewActive == EvidenceViewActive.AssessmentFeedbackAttachment)
             {
                 Console.WriteLine(
                     "AudioRecorderVM - NameAudioRecording - Send UpdateAssessmentFeedbackAttachmentLinkMessage");
                 MessagingCenter.Send(this, "UpdateAssessmentFeedbackAttachmentLinkMessage", evidence);
             }
-            else if (FromEvidenceViewActive == EvidenceViewActive.GALLERY)
+            else if (FromEvidenceViewActive == EvidenceViewActive.EvidenceGalleryAttachment)
             {
                 Console.WriteLine("AudioRecorderVM - NameAudioRecording - Send ReloadEvidenceMessage");
                 // Unlike the other branches, the gallery screen is sent "ReloadEvidence", which is

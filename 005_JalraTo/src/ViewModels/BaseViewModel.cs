@@ -134,6 +134,12 @@ namespace JalraTo.ViewModels
 		public virtual void OnNavigationBackButton() { }
 		public virtual void OnNavigationSaveButton() { }
 
+		/// <summary>
+		/// Called by the page as it appears and disappears; the base does nothing.
+		/// </summary>
+		public virtual void OnAppearing() { }
+		public virtual void OnDisappearing() { }
+
 		#region INotifyPropertyChanged
 
 		public event PropertyChangedEventHandler PropertyChanged;

@@ -417,7 +417,7 @@ namespace JalraTo.ViewModels
         private void PlayAudio()
         {
             // Image evidence is never played.
-            if (SelectedEvidence.MimeCategory != Meldaro.Enums.MimeCategory.Image)
+            if (SelectedEvidence.MimeCategory != Meldaro.Enums.MimeCategory.Picture)
             {
                 // The element is created lazily on the first press, with playback controls shown.
                 if (MediaElement == null)

@@ -11,7 +11,6 @@ using Meldaro.Services.Database.Interfaces;
 using Meldaro.Services.Util.Interfaces;
 using Xamarin.CommunityToolkit.Core;
 using Xamarin.CommunityToolkit.UI.Views;
-using Xamarin.CommunityToolkit.UI.Views.Options;
 using Xamarin.Essentials;
 using Xamarin.Forms;
 using System;
@@ -463,7 +462,7 @@ namespace JalraTo.ViewModels
         /// </summary>
         private void PlayVideo()
         {
-            if (SelectedEvidence.MimeCategory != MimeCategory.Image) 
+            if (SelectedEvidence.MimeCategory != MimeCategory.Picture) 
             {
                 if (MediaElement == null)
                 {

@@ -367,7 +367,7 @@ namespace JalraTo.ViewModels
         {
             string[] actions;
             if ((_appStateHolder.LoggedInUser.Role == RoleType.Assessor
-                    || _appStateHolder.LoggedInUser.Role == RoleType.Admin) && _appStateHolder.LoggedInUser.ID == SelectedEvidence.UserID)
+                    || _appStateHolder.LoggedInUser.Role == RoleType.Administrator) && _appStateHolder.LoggedInUser.ID == SelectedEvidence.UserID)
             {
                 if (IsOnline)
                 {
@@ -618,7 +618,7 @@ namespace JalraTo.ViewModels
 
  
 
-            if (SelectedEvidence.MimeCategory == MimeCategory.Photo)
+            if (SelectedEvidence.MimeCategory == MimeCategory.Picture)
             {
                 SelectedImageSource = _utilityService.RetriveImageFromLocation(SelectedEvidence.Path, SelectedEvidence.FileName);
 

@@ -11,9 +11,7 @@ using JalraTo.Views;
 using Meldaro.Enums;
 using Meldaro.Services.Api.Interfaces;
 using Meldaro.Services.Database.Interfaces;
-using Meldaro.Services.Database.DataSenders;
 using Meldaro.Api.Responses;
-using Meldaro.Models.Responses;
 using Meldaro.Models.Database;
 using Meldaro.Services.Util.Interfaces;
 
@@ -303,7 +301,7 @@ namespace JalraTo.ViewModels
             // Assessors can always move evidence to another learner; an org admin can do so only
             // while viewing their own portfolio, where LoggedInUser is the same object as
             // SelectedUser.
-            if (_appStateHolder.LoggedInUser.Role == RoleType.ASSESSOR || (_appStateHolder.LoggedInUser.Role == RoleType.ORGADMIN && _appStateHolder.LoggedInUser == _appStateHolder.SelectedUser))
+            if (_appStateHolder.LoggedInUser.Role == RoleType.Assessor || (_appStateHolder.LoggedInUser.Role == RoleType.Administrator && _appStateHolder.LoggedInUser == _appStateHolder.SelectedUser))
             {
                 if (IsOnline) 
                 {

@@ -4,10 +4,7 @@ using Meldaro.Models.Database;
 using Meldaro.Services.Database.Interfaces;
 using Meldaro.Services.Util.Interfaces;
 using JalraTo.Models;
-using JalraTo.Resources;
 using JalraTo.Services.Interfaces;
-using JalraTo.State;
-using JalraTo.ViewModels.PopupViewModels;
 using System;
 using System.Collections.Generic;
 using System.ComponentModel;
@@ -146,7 +143,7 @@ namespace JalraTo.ViewModels
             // reload the plan or reset its state.
             if (_appStateHolder.PoppingViews == false)
             {
-                _appStateHolder.EvidenceViewActive = EvidenceViewActive.PlanActivityTaskAttachmentView;
+                _appStateHolder.EvidenceViewActive = EvidenceViewActive.PlanActivityTaskAttachment;
 
                 // LoadPlan is given 0 here and after links are added, while the removal path
                 // reloads by Plan.MobileID; the two are not shown to load the same plan.
@@ -213,7 +210,7 @@ namespace JalraTo.ViewModels
                     {
                         if (loopEvidence != null)
                         {
-                            if (loopEvidence.MimeCategory == MimeCategory.Image)
+                            if (loopEvidence.MimeCategory == MimeCategory.Picture)
                             {
                                 eg = new EvidenceGallery { Evidence = loopEvidence, ImageSource = null, ShowIcon = false };
 
@@ -242,7 +239,7 @@ namespace JalraTo.ViewModels
                                 {
                                     eg.SvgImageSource = FFImageLoading.Svg.Forms.SvgImageSource.FromResource("JalraTo.Resources.Svgs.thumbnail.audio.svg");
                                 }
-                                if (loopEvidence.MimeCategory == MimeCategory.Video)
+                                if (loopEvidence.MimeCategory == MimeCategory.Movie)
                                 {
                                     eg.SvgImageSource = FFImageLoading.Svg.Forms.SvgImageSource.FromResource("JalraTo.Resources.Svgs.thumbnail.video.svg");
                                 }

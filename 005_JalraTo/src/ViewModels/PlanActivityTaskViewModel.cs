@@ -164,7 +164,7 @@ namespace JalraTo.ViewModels
 
                         // This changes only the in-memory task. UpdateStorage sets the same value
                         // anyway.
-                        if (PlanTask.AssessmentType == AssessmentType.NotSet)
+                        if (PlanTask.AssessmentType == AssessmentType.NONE)
                         {
                             PlanTask.AssessmentType = AssessmentType.IsReasonableAdjustment;
                         }
@@ -194,7 +194,7 @@ namespace JalraTo.ViewModels
                         StartedBy = PlanTaskStartBy.Learner,
                         StartOn = StartDate.Date,
                         DueOn = DueOn.Date,
-                        Type = PlanTaskType.ReasonableAdjustment,
+                        Type = PlanTaskType.NewActivity,
                         AssessmentType = AssessmentType.IsReasonableAdjustment};
 
                     ActivityTask = PlanTask.Description;
@@ -230,7 +230,7 @@ namespace JalraTo.ViewModels
                 PlanTask.MobileID = _appStateHolder?.PlanTaskMobileID ?? 0;
                 // Ensure these - these cannot be null
                 PlanTask.PlanMobileID = Plan?.MobileID ?? 0;
-                PlanTask.Type = PlanTaskType.ReasonableAdjustment;
+                PlanTask.Type = PlanTaskType.NewActivity;
                 PlanTask.StartedBy = plantaskStartedBy;
                 // Dates are stored without their time part.
                 PlanTask.StartOn = StartDate.Date;

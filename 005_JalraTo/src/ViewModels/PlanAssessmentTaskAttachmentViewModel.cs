@@ -11,21 +11,13 @@ namespace JalraTo.ViewModels
     using JalraTo.Services.Interfaces;
     using Meldaro.Services.Database.Interfaces;
     using Meldaro.Services.Util.Interfaces;
-    using Meldaro.Services.Interfaces;
-    using Meldaro.Exceptions;
-    using Meldaro.Models.Api;
-    using Meldaro.Models.Cache;
-    using Meldaro.Models.Config;
     using Meldaro.Models.Database;
-    using Xamarin.CommunityToolkit.UI.Views.Options;
     using Xamarin.Forms;
     using Telerik.XamarinForms.RichTextEditor;
     using Meldaro.Constants;
     using Meldaro.Enums;
     using JalraTo.Views;
-    using JalraTo.ViewModels.Shared.ConfigurationViewModels;
     using Xamarin.Essentials;
-    using Meldaro.Models.Api.VideoCast;
 
     /// <summary>
     /// Lists the attachments linked to the current plan task and lets editing assessors link new
@@ -99,7 +91,7 @@ namespace JalraTo.ViewModels
             // keep their previous state.
             if (!_appStateHolder.PoppingViews)
             {
-                _appStateHolder.EvidenceViewActive = Meldaro.Enums.EvidenceViewActive.PlanTaskAttachment;
+                _appStateHolder.EvidenceViewActive = EvidenceViewActive.PlanAssessmentTaskAttachment;
                 Plan = _planUtilService.LoadPlan(0);
                 if (Plan != null)
                 {
@@ -162,7 +154,7 @@ namespace JalraTo.ViewModels
                         if (evd != null)
                         {
                             EvidenceGallery eg;
-                            if (evd.MimeCategory == Meldaro.Enums.MimeCategory.Photo)
+                            if (evd.MimeCategory == Meldaro.Enums.MimeCategory.Picture)
                             {
                                 eg = new EvidenceGallery
                                 {
@@ -200,13 +192,13 @@ namespace JalraTo.ViewModels
                                     "JalraTo.Resources.Svgs.thumbnail.audio.svg",
                                     null);
                                 }
-                                if (evd.MimeCategory == Meldaro.Enums.MimeCategory.Video)
+                                if (evd.MimeCategory == Meldaro.Enums.MimeCategory.Movie)
                                 {
                                     eg.SvgImageSource = SvgImageSource.FromResource(
                                     "JalraTo.Resources.Svgs.thumbnail.video.svg",
                                     null);
                                 }
-                                if (evd.MimeCategory == Meldaro.Enums.MimeCategory.Unrecognised)
+                                if (evd.MimeCategory == Meldaro.Enums.MimeCategory.File)
                                 {
                                     eg.SvgImageSource = SvgImageSource.FromResource(
                                     "JalraTo.Resources.Svgs.thumbnail.file.svg",

@@ -13,11 +13,11 @@ using Meldaro.Services.Util.Interfaces;
 
 using Meldaro.Models.Database;
 using Meldaro.Models.Models;
-using Meldaro.Models.Request;
 
 using Ninject;
-using Meldaro.Api.Interfaces;
 using Meldaro.Enums;
+using Rule = Meldaro.Models.Database.Rule;
+using MethodCategory = Meldaro.Enums.MethodCategory;
 
 namespace JalraTo.ViewModels
 {
@@ -238,7 +238,7 @@ namespace JalraTo.ViewModels
 
                 if (method != null)
                 {
-                    NonWrittenQuestion = method.MethodCategory != MethodCategory.WrittenQuestion;
+                    NonWrittenQuestion = method.MethodCategory != MethodCategory.WrittenQuestions;
                 }
             }
             else

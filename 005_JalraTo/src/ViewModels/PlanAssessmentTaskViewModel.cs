@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Windows.Input;
 using Ninject;
-using Meldaro.Helpers.Static;
 using Meldaro.Models.Database;
 using Meldaro.Enums;
 using System.Collections.ObjectModel;
@@ -10,8 +9,8 @@ using System.Linq;
 using Xamarin.Forms;
 using Meldaro.Services.Util.Interfaces;
 using Meldaro.Services.Database.Interfaces;
-using Meldaro.Helpers.DynamicLink;
 using JalraTo.Views;
+using MethodCategory = Meldaro.Enums.MethodCategory;
 
 namespace JalraTo.ViewModels
 {
@@ -252,7 +251,7 @@ namespace JalraTo.ViewModels
                 // the task so the in-memory copy matches storage. The guard needs a previous
                 // method, a new method with ID above zero and a task with a MobileID above zero;
                 // on first selection or when cleared to null nothing is deleted.
-                if(value != null && PlanTask != null && _selectedPrimaryMethod != null && value.ID > 0 && PlanTask.MobileID > 0 && _selectedPrimaryMethod.MethodCategory == MethodCategory.Q && value.MethodCategory != MethodCategory.Q)
+                if(value != null && PlanTask != null && _selectedPrimaryMethod != null && value.ID > 0 && PlanTask.MobileID > 0 && _selectedPrimaryMethod.MethodCategory == MethodCategory.WrittenQuestions && value.MethodCategory != MethodCategory.WrittenQuestions)
                 {
                     _writtenQuestionFormUtilService.DeleteWrittenQuestionCriteria(PlanTask);
                     if(PlanTask != null && PlanTask.MobileID > 0)
@@ -507,12 +506,12 @@ namespace JalraTo.ViewModels
         {
             // AssessmentType.None is shown as Holistic. Any other type not listed here leaves both
             // flags as they were.
-            if (PlanTask.AssessmentType == AssessmentType.None || PlanTask.AssessmentType == AssessmentType.Holistic)
+            if (PlanTask.AssessmentType == AssessmentType.NONE || PlanTask.AssessmentType == AssessmentType.Holistic)
             {
                 Holistic = true;
                 PerCriteria = false;
             }
-            else if (PlanTask.AssessmentType == AssessmentType.Individually)
+            else if (PlanTask.AssessmentType == AssessmentType.PerCriteria)
             {
                 Holistic = false;
                 PerCriteria = true;
@@ -533,7 +532,7 @@ namespace JalraTo.ViewModels
             // A new task starts with the assessor as starter, no method, no template and holistic
             // assessment. It is stored straight away, so the screen edits an already stored
             // record.
-            PlanTask = new PlanTask() { PlanMobileID = Plan.MobileID, ID = 0, StartedBy = PlanTaskStartBy.Assessor, StartOn = StartDate.Date, DueOn = DueOn.Date, Type = PlanTaskType.Assessment, MethodID = 0, AssessmentTemplateID = 0, AssessmentType = AssessmentType.Holistic };
+            PlanTask = new PlanTask() { PlanMobileID = Plan.MobileID, ID = 0, StartedBy = PlanTaskStartBy.Assessor, StartOn = StartDate.Date, DueOn = DueOn.Date, Type = PlanTaskType.NewAssessment, MethodID = 0, AssessmentTemplateID = 0, AssessmentType = AssessmentType.Holistic };
             PlanTask = _planTaskUtilService.CreatePlanTask(PlanTask);
         }
 
@@ -560,7 +559,7 @@ namespace JalraTo.ViewModels
                 // With a method chosen, the learner may start the task only if the method's Ppa
                 // setting is on. A stored learner starter is changed to the assessor when that
                 // setting is off.
-                bool LearnerIsVisible = method != null && _methodDataService.GetPrimaryMethodSettings(method.ID, MethodSetting.Ppa);
+                bool LearnerIsVisible = method != null && _methodDataService.GetPrimaryMethodSettings(method.ID, MethodSetting.LearnerCanStart);
                 LearnerStartedVisible = LearnerIsVisible;
 
                 if(PlanTask.StartedBy == PlanTaskStartBy.Assessor)
@@ -676,7 +675,7 @@ namespace JalraTo.ViewModels
                 _appStateHolder.PrimaryMethod = SelectedPrimaryMethod;
                 PrimaryMethodPickerTitle = SelectedPrimaryMethod?.Name;
 
-                bool LearnerIsVisible = SelectedPrimaryMethod != null && _methodDataService.GetPrimaryMethodSettings(SelectedPrimaryMethod.ID, MethodSetting.Ppa);
+                bool LearnerIsVisible = SelectedPrimaryMethod != null && _methodDataService.GetPrimaryMethodSettings(SelectedPrimaryMethod.ID, MethodSetting.LearnerCanStart);
                 LearnerStartedVisible = LearnerIsVisible;
                 // When the method no longer allows a learner starter, the starter moves to the
                 // assessor. PlanTask.StartedBy is not changed here; UpdateStorage works it out
@@ -702,7 +701,7 @@ namespace JalraTo.ViewModels
                 WrittenQuestionUI.Clear();
             }
 
-            if (SelectedPrimaryMethod != null && SelectedPrimaryMethod.MethodCategory == MethodCategory.Q)
+            if (SelectedPrimaryMethod != null && SelectedPrimaryMethod.MethodCategory == MethodCategory.WrittenQuestions)
             {
                 
                 // Organisation forms and the user's own forms are joined without removing
@@ -865,7 +864,7 @@ namespace JalraTo.ViewModels
         {
             bool withAssessorCanEdit = _planUtilService.WithAssessorCanEdit(Plan);
             bool useTemplateFlag = withAssessorCanEdit && _organisationUtilService.GetOrganisationSettingFlag("UseAssessmentPlanTemplates");
-            bool learnerVisible = SelectedPrimaryMethod != null && _methodDataService.GetPrimaryMethodSettings(SelectedPrimaryMethod.ID, MethodSetting.Ppa);
+            bool learnerVisible = SelectedPrimaryMethod != null && _methodDataService.GetPrimaryMethodSettings(SelectedPrimaryMethod.ID, MethodSetting.LearnerCanStart);
 
             List<AssessmentTemplate> centreTemplateTempArray = _assessmentTemplateDataService.GetCentreTemplatesByOrganisationId(_appStateHolder.OrganisationID).ToList();
             List<AssessmentTemplate> myTemplatesTempArray = _assessmentTemplateDataService.GetMyTemplatesByUserId(_appStateHolder.LoggedInUser.ID).ToList();
@@ -1035,7 +1034,7 @@ namespace JalraTo.ViewModels
                     }
                     else if (PerCriteria)
                     {
-                        PlanTask.AssessmentType = AssessmentType.Individually;
+                        PlanTask.AssessmentType = AssessmentType.PerCriteria;
                     }
                     else
                     {
@@ -1047,7 +1046,7 @@ namespace JalraTo.ViewModels
                     // keeps its ID.
                     PlanTask.MobileID = _appStateHolder.PlanTaskMobileID;
                     PlanTask.PlanMobileID = Plan.MobileID;
-                    PlanTask.Type = PlanTaskType.Assessment;
+                    PlanTask.Type = PlanTaskType.NewAssessment;
                     PlanTask.StartedBy = startedBy;
                     PlanTask.StartOn = StartDate.Date;
                     PlanTask.DueOn = DueOn.Date;

@@ -1,4 +1,3 @@
-using JalraTo.Helpers;
 using JalraTo.Models;
 using Meldaro.Enums;
 using Meldaro.Models;
@@ -229,7 +228,7 @@ namespace JalraTo.ViewModels
             // re-evaluated here.
             if (!_appStateHolder.PoppingViews)
             {
-                _appStateHolder.EvidenceViewActive = EvidenceViewActive.PlanAttachments;
+                _appStateHolder.EvidenceViewActive = EvidenceViewActive.PlanAttachment;
                 this.Plan = _planUtilService.LoadPlan(0);
 
                 // The steps counted before custom forms pick the circle image: two steps give
@@ -326,7 +325,7 @@ namespace JalraTo.ViewModels
                             EvidenceGallery newEvidenceUI;
                             // Only images get a photo thumbnail. An image with no path or file
                             // name falls back to an icon.
-                            if (evidence.MimeCategory == MimeCategory.image)
+                            if (evidence.MimeCategory == MimeCategory.Picture)
                             {
                                 if (evidence.Path != null && evidence.FileName != null)
                                 {
@@ -361,11 +360,11 @@ namespace JalraTo.ViewModels
 
                                 // Audio, video and generic files each get their own icon. Any
                                 // other category gets no icon source but still shows ShowIcon.
-                                if (evidence.MimeCategory == MimeCategory.audio)
+                                if (evidence.MimeCategory == MimeCategory.Audio)
                                     newEvidenceUI.SvgImageSource = SvgImageSource.FromResource("JalraTo.Resources.Svgs.thumbnail.audio.svg");
-                                if (evidence.MimeCategory == MimeCategory.video)
+                                if (evidence.MimeCategory == MimeCategory.Movie)
                                     newEvidenceUI.SvgImageSource = SvgImageSource.FromResource("JalraTo.Resources.Svgs.thumbnail.video.svg");
-                                if (evidence.MimeCategory == MimeCategory.all)
+                                if (evidence.MimeCategory == MimeCategory.File)
                                     newEvidenceUI.SvgImageSource = SvgImageSource.FromResource("JalraTo.Resources.Svgs.thumbnail.file.svg");
                             }
 

@@ -1,5 +1,4 @@
 using FFImageLoading.Svg.Forms;
-using FFImageLoading.Work;
 using Ninject;
 using Meldaro.Enums;
 using Meldaro.Models.Database;
@@ -10,7 +9,6 @@ using System;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;
 using System.Windows.Input;
-using Xamarin.CommunityToolkit.Behaviors;
 using Xamarin.CommunityToolkit.UI.Views;
 using Xamarin.Forms;
 
@@ -135,7 +133,7 @@ namespace JalraTo.ViewModels
                     if(customDataFormUI.Control != null)
                     {
                         Control control = customDataFormUI.Control;
-                        if (control.ControlTypeID == ControlType.Editor)
+                        if (control.ControlTypeID == ControlType.MultiLine)
                         {
                             _appStateHolder.CDFPoppingViews = false;
                             _appStateHolder.CDF_EditorSelectedControlMobileID = control.MobileID;
@@ -161,7 +159,7 @@ namespace JalraTo.ViewModels
                     if(customDataFormUI.Control != null)
                     {
                         Control control = customDataFormUI.Control;
-                        if (control.ControlTypeID == ControlType.Entry)
+                        if (control.ControlTypeID == ControlType.SingleLine)
                         {
                             _appStateHolder.CDFPoppingViews = false;
                             _appStateHolder.CDF_EditorSelectedControlMobileID = control.MobileID;

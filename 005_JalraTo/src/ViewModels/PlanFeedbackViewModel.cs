@@ -2,8 +2,6 @@ using FFImageLoading.Svg.Forms;
 using Ninject;
 using Meldaro.Enums;
 using Meldaro.Models.Database;
-using Meldaro.Models.DataTransport.v_08102022;
-using Meldaro.Services.Database.Concrete;
 using Meldaro.Services.Database.Interfaces;
 using System;
 using System.ComponentModel;
@@ -674,7 +672,7 @@ namespace JalraTo.ViewModels
                         {
                             // A blank assessor feedback is held only in AssessorFeedback until
                             // MapUIBackToFeedback adds it to the plan.
-                            AssessorFeedback = _planUtilService.CreateBlankFeedback(Plan.MobileID, Plan.AssessorID, Plan.LearnerID, "Plan Feedback");
+                            AssessorFeedback = _planUtilService.CreateBlankFeedback(Plan.MobileID, Plan.AssessorID, Plan.LearnerID, "Plan Feedback", "");
                         }
                         else
                         {
@@ -724,7 +722,7 @@ namespace JalraTo.ViewModels
                                 {
                                     // The IDs are passed in the opposite order from the assessor's
                                     // call, with LearnerID before AssessorID.
-                                    LearnerFeedback = _planUtilService.CreateBlankFeedback(Plan.MobileID, Plan.LearnerID, Plan.AssessorID, "Plan Feedback");
+                                    LearnerFeedback = _planUtilService.CreateBlankFeedback(Plan.MobileID, Plan.LearnerID, Plan.AssessorID, "Plan Feedback", "");
                                     // Unlike the other blank-feedback paths, the new learner
                                     // feedback joins Plan.Feedbacks at once. MapUIBackToFeedback
                                     // still replaces the whole list on save.
@@ -794,7 +792,7 @@ namespace JalraTo.ViewModels
                         feedback = _planUtilService.FindFeedbackForUser(Plan, Plan.LearnerID);
                         if (feedback == null)
                         {
-                            LearnerFeedback = _planUtilService.CreateBlankFeedback(Plan.MobileID, Plan.LearnerID, Plan.AssessorID, "Plan Feedback");
+                            LearnerFeedback = _planUtilService.CreateBlankFeedback(Plan.MobileID, Plan.LearnerID, Plan.AssessorID, "Plan Feedback", "");
                         }
                         else
                         {
@@ -893,7 +891,7 @@ namespace JalraTo.ViewModels
                 // Admin deletes are applied to the assessor feedback. A role that is neither
                 // Assessor, Admin, Learner nor Employer clears nothing but still refreshes the
                 // panels.
-                if (userDeletingRole == RoleType.Assessor || userDeletingRole == RoleType.Admin)
+                if (userDeletingRole == RoleType.Assessor || userDeletingRole == RoleType.Administrator)
                 {
                     // Both evidence links are cleared before the reference is dropped. If the same
                     // object is still held in Plan.Feedbacks, it then no longer points at the

@@ -163,7 +163,7 @@ namespace JalraTo.ViewModels
         /// </summary>
         public void OnAppearing()
         {
-            _appStateHolder.EvidenceViewActive = Enums.EvidenceViewActive.PlanFormControlAttachments;
+            _appStateHolder.EvidenceViewActive = EvidenceViewActive.PlanCDFAttachment;
 
             Control = (Control)_appStateHolder.CDF_AttachmentSelectedControl;
             // Zero appears to ask for the current plan; the remove path reloads by Plan.MobileID
@@ -269,7 +269,7 @@ namespace JalraTo.ViewModels
                             {
                                 EvidenceGallery item;
                                 
-                                if (evidence.MimeCategory == MimeCategory.Image)
+                                if (evidence.MimeCategory == MimeCategory.Picture)
                                 {
                                     // An image without a stored path or file name falls back to
                                     // the generic icon instead of a photo.
@@ -313,7 +313,7 @@ namespace JalraTo.ViewModels
                                         item.SvgImageSource = SvgImageSource.FromResource("JalraTo.Resources.Svgs.thumbnail.audio.svg");
                                     }
 
-                                    if (evidence.MimeCategory == MimeCategory.Video)
+                                    if (evidence.MimeCategory == MimeCategory.Movie)
                                     {
                                         item.SvgImageSource = SvgImageSource.FromResource("JalraTo.Resources.Svgs.thumbnail.video.svg");
                                     }
@@ -446,7 +446,7 @@ namespace JalraTo.ViewModels
                 System.Console.WriteLine("CreateEvidenceControlObject - InsertControlData");
                 // Stored at once so the row gets a MobileID that the following lookup by selected
                 // row can find.
-                _customFormDataDataService.InsertUpdateControlData(FormDataMobileId, Control.ControlData, FeatureType.Plan);
+                _customFormDataDataService.InsertUpdateControlData(FormDataMobileId, Control.ControlData, FeatureType.Plans);
 
                 // Written back so later screens and reloads use the control that now owns the data
                 // row.

@@ -4,7 +4,6 @@ using System.Collections.ObjectModel;
 using JalraTo.Models;
 using Meldaro.Enums;
 using Meldaro.Models.Database;
-using Meldaro.Models.Database.Validation;
 using Xamarin.Essentials;
 using Xamarin.Forms;
 using Predicate = System.Predicate<Meldaro.Models.Database.Control>;
@@ -69,7 +68,7 @@ namespace JalraTo.ViewModels
                     {
                         // Makes sure each control has a data row before its value is read; a
                         // control without rows is skipped below.
-                        _customFormDataDataService.CreateControlData(control, formDataMobileId, FeatureType.Plan);
+                        _customFormDataDataService.CreateControlData(control, formDataMobileId, FeatureType.Plans);
                     }
 
                     if(control != null && control.ControlData != null && control.ControlData.Count > 0)
@@ -81,8 +80,8 @@ namespace JalraTo.ViewModels
 
                         // Each Find assumes the setting exists; a control missing one throws here.
                         bool conMandatory = Convert.ToBoolean(control.ControlSettings.Find(s => s.SettingID == Settings.Mandatory).Value);
-                        int conMinimum = control.ControlSettings.Find(s => s.SettingID == Settings.Minimum).Value;
-                        int conMaximum = control.ControlSettings.Find(s => s.SettingID == Settings.Maximum).Value;
+                        int conMinimum = control.ControlSettings.Find(s => s.SettingID == Settings.MinLength).Value;
+                        int conMaximum = control.ControlSettings.Find(s => s.SettingID == Settings.MaxLength).Value;
                         int conColumns = control.ControlSettings.Find(s => s.SettingID == Settings.Columns).Value;
 
                         int conNumOfAttachments = 0;
@@ -110,7 +109,7 @@ namespace JalraTo.ViewModels
                             itemsControlValidation = $"<={conMaximum}{itemsControlValidation}";
                         }
 
-                        if (control.ControlTypeID == ControlType.StaticLabel)
+                        if (control.ControlTypeID == ControlType.Label)
                         {
                             // A static label replaces the page title and is not added as a row, so
                             // the last label wins.
@@ -122,12 +121,12 @@ namespace JalraTo.ViewModels
 							RichTextSource conRichText = null;
 							string conTitle = control.Name ?? "";
 
-							if (control.ControlTypeID == ControlType.ShortTextVariable || control.ControlTypeID == ControlType.LongTextVariable)
+							if (control.ControlTypeID == ControlType.SingleLine || control.ControlTypeID == ControlType.MultiLine)
 							{
 								conString = conData?.Data;
 							}
 
-							if (control.ControlTypeID == ControlType.CheckBox)
+							if (control.ControlTypeID == ControlType.Checkbox)
 							{
 								// Unparsable checkbox text leaves the box unchecked and Data null.
 								if (bool.TryParse(conData?.Data, out conCheck))
@@ -136,7 +135,7 @@ namespace JalraTo.ViewModels
 								}
 							}
 
-							if (control.ControlTypeID == ControlType.DateInput)
+							if (control.ControlTypeID == ControlType.Date)
 							{
 								if (DateTime.TryParse(conData?.Data, out conDate))
 								{
@@ -150,12 +149,12 @@ namespace JalraTo.ViewModels
 								}
 							}
 
-							if (control.ControlTypeID == ControlType.RichTextContent)
+							if (control.ControlTypeID == ControlType.RichText)
 							{
 								conRichText = RichTextSource.FromString(control.Name);
 							}
 
-							if (control.ControlTypeID == ControlType.Evidence && conData != null)
+							if (control.ControlTypeID == ControlType.Attachment && conData != null)
 							{
 
 								var evidences = _evidenceDataService.GetPlanCDFEvidenceByControlMobileID(conData?.MobileID??0);
@@ -170,7 +169,7 @@ namespace JalraTo.ViewModels
 								Console.WriteLine("Data Table in Plans");
 							}
 
-							if (control.ControlTypeID == ControlType.MultiChoiceList)
+							if (control.ControlTypeID == ControlType.MultiChoice)
 							{
 								List<string> convalues = new List<string>();
 								List<ControlItem> conItems = control.ControlItems;
@@ -182,7 +181,7 @@ namespace JalraTo.ViewModels
 								ObservableCollection<ControlListBox> conControlListBox = new ObservableCollection<ControlListBox>();
 
 
-								if (control.Type == MultiChoiceListType.Checkboxes)
+								if (control.Type == MultiChoiceListType.CheckBox)
 								{
 									foreach (var conItem in conItems)
 									{
@@ -205,7 +204,7 @@ namespace JalraTo.ViewModels
 									}
 								}
 
-								if (control.Type == MultiChoiceListType.Radiobuttons)
+								if (control.Type == MultiChoiceListType.RadioButton)
 								{
 									foreach (var conItem in conItems)
 									{
@@ -226,7 +225,7 @@ namespace JalraTo.ViewModels
 									}
 								}
 
-								if (control.Type == MultiChoiceListType.Listbox)
+								if (control.Type == MultiChoiceListType.ListBox)
 								{
 									foreach (var conItem in conItems)
 									{
@@ -249,7 +248,7 @@ namespace JalraTo.ViewModels
 
 								// Dropdown options reuse the radio button model, shown green when
 								// selected rather than blue.
-								if (control.Type == MultiChoiceListType.Dropwdowns)
+								if (control.Type == MultiChoiceListType.DropDown)
 								{
 									foreach (var conItem in conItems)
 									{

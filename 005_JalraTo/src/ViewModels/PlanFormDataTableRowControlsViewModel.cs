@@ -79,10 +79,10 @@ namespace JalraTo.ViewModels
                     {
                         // Each Find returns null if the setting is missing, and reading Value on
                         // it then throws, so every control must carry all five settings.
-                        var Mandatory = Convert.ToBoolean(control.ControlSettings.Find(s => s.SettingID == Settings.ControlCDFMandatory).Value);
-                        var Minimum = control.ControlSettings.Find(s => s.SettingID == Settings.ControlCDFMinimum).Value;
-                        var Maximum = control.ControlSettings.Find(s => s.SettingID == Settings.ControlCDFMaximum).Value;
-                        var Columns = control.ControlSettings.Find(s => s.SettingID == Settings.ControlCDFColumns).Value;
+                        var Mandatory = Convert.ToBoolean(control.ControlSettings.Find(s => s.SettingID == Settings.Mandatory).Value);
+                        var Minimum = control.ControlSettings.Find(s => s.SettingID == Settings.MinLength).Value;
+                        var Maximum = control.ControlSettings.Find(s => s.SettingID == Settings.MaxLength).Value;
+                        var Columns = control.ControlSettings.Find(s => s.SettingID == Settings.Columns).Value;
                         var TextValidation = control.ControlSettings.Find(s => s.SettingID == Settings.ControlCDFTextValidation).Value;
 
                         var formTitle = "";
@@ -109,7 +109,7 @@ namespace JalraTo.ViewModels
                         }
 
                         // An information control only sets the page title and adds no list entry.
-                        if (control.ControlTypeID == ControlType.InformationControl)
+                        if (control.ControlTypeID == ControlType.Label)
                         {
                             Title = control.Name;
                         }
@@ -123,7 +123,7 @@ namespace JalraTo.ViewModels
 
                             formTitle = control.Name ?? "";
 
-                            if (control.ControlTypeID == ControlType.FreeTextControl || control.ControlTypeID == ControlType.SingleLineTextControl)
+                            if (control.ControlTypeID == ControlType.MultiLine || control.ControlTypeID == ControlType.SingleLine)
                             {
                                 if (control.ControlData.Count > 0)
                                 {
@@ -134,7 +134,7 @@ namespace JalraTo.ViewModels
                                 }
                             }
 
-                            if (control.ControlTypeID == ControlType.MultiChoiceControl && control.ControlData.Count > 0)
+                            if (control.ControlTypeID == ControlType.Checkbox && control.ControlData.Count > 0)
                             {
                                 var data = control.ControlData[Row-1];
                                 // Unparsable text leaves BooleanValue false and Data null, so the
@@ -145,7 +145,7 @@ namespace JalraTo.ViewModels
                                 }
                             }
 
-                            if (control.ControlTypeID == ControlType.DateControl && control.ControlData.Count > 0)
+                            if (control.ControlTypeID == ControlType.Date && control.ControlData.Count > 0)
                             {
                                 var data = control.ControlData[Row-1];
                                 // On a failed parse, TryParse sets DateValue to its default and
@@ -165,7 +165,7 @@ namespace JalraTo.ViewModels
 
                             // For a data table column, the title shows the evidence count for this
                             // row's data entry, for example "Photos  [2]".
-                            if (control.ControlTypeID == ControlType.DataTableControl && control != null && control.ControlData != null && control.ControlData.Count > 0)
+                            if (control.ControlTypeID == ControlType.Attachment && control != null && control.ControlData != null && control.ControlData.Count > 0)
                             {
                                 var data = control.ControlData[Row-1];
                                 var evidence = _evidenceDataService.GetPlanCDFEvidenceByControlMobileID(data.MobileID);
@@ -173,7 +173,7 @@ namespace JalraTo.ViewModels
                                 formTitle = $"{control.Name}  [{evidenceCount}]";
                             }
 
-                            if (control.ControlTypeID != ControlType.EvidenceControl && control.ControlTypeID == ControlType.MultiChoiceListControl)
+                            if (control.ControlTypeID != ControlType.Attachment && control.ControlTypeID == ControlType.MultiChoice)
                             {
                                 var options = new List<string>();
                                 var controlItems = control.ControlItems;
@@ -192,7 +192,7 @@ namespace JalraTo.ViewModels
 
                                 // Only multi-select fills options, so Values stays empty for
                                 // radio, multi-line and drop-down lists.
-                                if (control.Type == MultiChoiceListType.MultiSelect)
+                                if (control.Type == MultiChoiceListType.CheckBox)
                                 {
                                     foreach (var controlItem in controlItems)
                                     {
@@ -235,7 +235,7 @@ namespace JalraTo.ViewModels
 
                                 }
 
-                                if (control.Type == MultiChoiceListType.MultiLine)
+                                if (control.Type == MultiChoiceListType.ListBox)
                                 {
                                     foreach (var controlItem in controlItems)
                                     {

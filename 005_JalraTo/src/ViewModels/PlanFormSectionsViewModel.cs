@@ -4,7 +4,6 @@ using Meldaro.Models.Database;
 using Meldaro.Services.Database.Interfaces;
 using System.Windows.Input;
 using Xamarin.Forms;
-using JalraTo.Services.Navigation;
 using System;
 using Ninject;
 

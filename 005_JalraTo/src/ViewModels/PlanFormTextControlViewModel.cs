@@ -137,7 +137,7 @@ namespace JalraTo.ViewModels
 
                 // Textbox and longtext get an editor that depends on edit rights; any other type
                 // shows its name as read-only rich text.
-                if (Control.ControlTypeID == Meldaro.Enums.ControlType.textbox || Control.ControlTypeID == Meldaro.Enums.ControlType.longtext)
+                if (Control.ControlTypeID == Meldaro.Enums.ControlType.SingleLine || Control.ControlTypeID == Meldaro.Enums.ControlType.MultiLine)
                 {
                     Title = parentControl.Name;
                     Label = Control.Name;

@@ -307,8 +307,8 @@ namespace JalraTo.ViewModels
         {
             CustomDataFormListUI = new ObservableCollection<CustomDataFormUI>();
 
-            _appStateHolder.SelectedPublishOption = PublishOption.WITHASSESSOR;
-            var cdfs = _customFormDataService.GetAllCustomFormsForPublishOption(Plan, PublishOption.WITHASSESSOR, true);
+            _appStateHolder.SelectedPublishOption = PublishOption.PlanAssessor;
+            var cdfs = _customFormDataService.GetAllCustomFormsForPublishOption(Plan, PublishOption.PlanAssessor, true);
 
             foreach (var cdf in cdfs)
             {
@@ -317,7 +317,7 @@ namespace JalraTo.ViewModels
                 var showWarning = false;
                 if (_planUtilService.WithAssessorCanEdit(Plan))
                 {
-                    showWarning = !_customFormDataUtilService.ValidateForm(Plan, cdf, PublishOption.WITHASSESSOR);
+                    showWarning = !_customFormDataUtilService.ValidateForm(Plan, cdf, PublishOption.PlanAssessor);
                 }
 
                 var cdfMobileID = _customFormDataService.GetFormDataMobileIdByCustomFormIDForPlan(Plan.MobileID, cdf.ID);

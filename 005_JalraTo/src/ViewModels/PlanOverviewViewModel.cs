@@ -11,7 +11,6 @@ using Meldaro.Enums;
 using Meldaro.Models.Database;
 using Meldaro.Models.Models;
 using Meldaro.Models.Models.Interfaces;
-using Meldaro.Services.Database.Implementation;
 using Meldaro.Services.Database.Interfaces;
 using Meldaro.Services.Util.Interfaces;
 using Xamarin.Essentials;
@@ -500,7 +499,7 @@ public class PlanOverviewViewModel : PlanBaseViewModel
             set
             {
                      SetProperty(ref _selectedNextVisitType, value);
-                     ShowNextLocationTextField = value != null && value.ID == VisitType.FaceToFace;
+                     ShowNextLocationTextField = value != null && value.ID == VisitType.FACE_TO_FACE;
                      NextVisitLocationEnabled = ShowNextLocationTextField && Enabled;
                 CheckCanEnableCreateButton();
             }
@@ -567,12 +566,12 @@ public class PlanOverviewViewModel : PlanBaseViewModel
                     CreatePlanButtonActive = false;
                 else if (!(Plan.Visit.DateTo > Plan.Visit.DateFrom))
                     CreatePlanButtonActive = false;
-                else if (Plan.Visit.VisitTypeID == VisitType.NotSpecified)  
+                else if (Plan.Visit.VisitTypeID == VisitType.NOT_SPECIFIED)  
                     CreatePlanButtonActive = false;
-                else if (Plan.Visit.VisitTypeID == VisitType.FaceToFace && !string.IsNullOrEmpty(Plan.Visit.Location))  
+                else if (Plan.Visit.VisitTypeID == VisitType.FACE_TO_FACE && !string.IsNullOrEmpty(Plan.Visit.Location))  
                     CreatePlanButtonActive = true;
                 else 
-                    CreatePlanButtonActive = Plan.Visit.VisitTypeID == VisitType.Remote;                
+                    CreatePlanButtonActive = Plan.Visit.VisitTypeID == VisitType.REMOTE;                
             }
         }
         
@@ -719,7 +718,7 @@ public class PlanOverviewViewModel : PlanBaseViewModel
 
                     // Only face-to-face visits keep a location. For other types, the stored
                     // location and the entry field are both cleared.
-                    if (Plan.Visit.VisitTypeID == VisitType.FaceToFace)
+                    if (Plan.Visit.VisitTypeID == VisitType.FACE_TO_FACE)
                     {
                         Plan.Visit.Location = NextLocationEntry;
                     }
@@ -868,13 +867,13 @@ public class PlanOverviewViewModel : PlanBaseViewModel
                 {                   
                     new VisitTypeModel
                     {
-                        ID = VisitType.NotSpecified,
+                        ID = VisitType.NOT_SPECIFIED,
                         Title = "Not Specified",
                     },
                     new VisitTypeModel
-                        { ID = VisitType.Remote, Title = "Remote" },
+                        { ID = VisitType.REMOTE, Title = "Remote" },
                     new VisitTypeModel
-                        { ID = VisitType.FaceToFace, Title = "Face to face" }
+                        { ID = VisitType.FACE_TO_FACE, Title = "Face to face" }
                 };
 
                 foreach (var visitType in VisitTypeUI.Cast<VisitTypeModel>())
@@ -898,7 +897,7 @@ public class PlanOverviewViewModel : PlanBaseViewModel
                 {
                     SelectedNextVisitType = (VisitTypeModel) VisitTypeUI[0];
                 }
-                ShowNextLocationTextField = SelectedNextVisitType != null && SelectedNextVisitType.ID == VisitType.FaceToFace;
+                ShowNextLocationTextField = SelectedNextVisitType != null && SelectedNextVisitType.ID == VisitType.FACE_TO_FACE;
 
                 
                 
@@ -1066,7 +1065,7 @@ public class PlanOverviewViewModel : PlanBaseViewModel
                     SelectedNextVisitType = (VisitTypeModel)VisitTypeUI[0];
                 }
 
-                ShowNextLocationTextField = Plan?.Visit?.VisitTypeID == VisitType.FaceToFace;
+                ShowNextLocationTextField = Plan?.Visit?.VisitTypeID == VisitType.FACE_TO_FACE;
 
                 NextVisitTypeString = nextVisitTypeString;
             }
@@ -1176,13 +1175,13 @@ public class PlanOverviewViewModel : PlanBaseViewModel
         {
             switch (type)
             { 
-                case VisitType.NotSpecified:
+                case VisitType.NOT_SPECIFIED:
                     return "Not Specified";
-                case VisitType.Remote: 
+                case VisitType.REMOTE: 
                     return "Remote";
-                case VisitType.FaceToFace: 
+                case VisitType.FACE_TO_FACE: 
                     return "Face to face";
-                case VisitType.Unset: 
+                case VisitType.UNSET: 
                     return "Unset";
                 default: 
                     return "Not Specified";

@@ -1,6 +1,5 @@
 using System;
 using System.Windows.Input;
-using Xamvvm;
 using Xamarin.Forms;
 using Ninject;
 using Meldaro.Services.Database.Interfaces;

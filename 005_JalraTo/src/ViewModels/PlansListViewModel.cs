@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;
 using System.Threading.Tasks;
+using Task = System.Threading.Tasks.Task;
 using System.Windows.Input;
 using Ninject;
 using JalraTo.Views;
@@ -650,7 +651,7 @@ namespace JalraTo.ViewModels
             PlansUI = new ObservableCollection<object>();
             SelectedPlans = new ObservableCollection<object>();
 
-            _appStateHolder.EvidenceViewActive = EvidenceViewActive.NONE;
+            _appStateHolder.EvidenceViewActive = EvidenceViewActive.Unset;
 
             if(_appStateHolder.IsAssessorLoggedIn())
             {

@@ -1,13 +1,8 @@
 using Ninject;
-using Meldaro.Models.Config;
 using Meldaro.Models.Database;
-using Meldaro.Models.Database.Types;
 using Meldaro.Models.Models;
-using Meldaro.Models.Types;
 using Meldaro.Services.Database.Interfaces;
-using Meldaro.Services.Services.Interfaces;
 using JalraTo.Models;
-using JalraTo.States;
 using JalraTo.Views;
 using System;
 using System.Collections.Generic;

@@ -4,6 +4,7 @@ using System.Collections.Specialized;
 using System.Windows.Input;
 using Meldaro.Models.Database;
 using Xamarin.Forms;
+using Element = Meldaro.Models.Database.Element;
 
 namespace JalraTo.ViewModels
 {

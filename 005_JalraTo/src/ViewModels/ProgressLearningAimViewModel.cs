@@ -1,5 +1,4 @@
 using Ninject;
-using Meldaro.Models.Config;
 using Meldaro.Models.Database;
 using Meldaro.Models.Models;
 using Meldaro.Services.Database.Interfaces;
@@ -7,9 +6,7 @@ using System;
 using System.Collections.Generic;
 using System.Windows.Input;
 using Xamarin.Forms;
-using Meldaro.Models.Database.Types;
 using Xamarin.Forms.Internals;
-using JalraTo.Helpers;
 using JalraTo.Views;
 using System.ComponentModel;
 using System.Runtime.CompilerServices;

@@ -11,15 +11,12 @@ using Ninject;
 using Meldaro.Models.Database;
 using Meldaro.Services.Database.Interfaces;
 using Meldaro.Services.Util.Interfaces;
-using Meldaro.Types;
 using JalraTo.Models;
 using JalraTo.Services;
-using JalraTo.Services.Database.Interfaces;
 using JalraTo.Services.Interfaces;
 using Plugin.Media.Abstractions;
 using Xamarin.Forms;
 using Meldaro.Enums;
-using Meldaro.Models.XML;
 
 namespace JalraTo.ViewModels
 {
@@ -283,7 +280,7 @@ namespace JalraTo.ViewModels
 
                 CircleOutOfValue = string.Format("of {0}", screenCnt);
 
-                _appStateHolder.EvidenceViewActive = EvidenceViewActive.ViewReview;
+                _appStateHolder.EvidenceViewActive = EvidenceViewActive.ReviewAttachment;
 
                 if (Review != null)
                 {
@@ -370,7 +367,7 @@ namespace JalraTo.ViewModels
                             // Images with a known path and file name show a photo thumbnail. An
                             // image missing either one falls back to the icon layout with no
                             // image.
-                            if (evidence.MimeCategory == MimeCategory.Image)
+                            if (evidence.MimeCategory == MimeCategory.Picture)
                             {
                                 if (evidence.Path != null && evidence.FileName != null)
                                 {
@@ -412,13 +409,13 @@ namespace JalraTo.ViewModels
                                         SvgImageSource.FromResource("JalraTo.Resources.Svgs.thumbnail.audio.svg");
                                 }
 
-                                if (evidence.MimeCategory == MimeCategory.Video)
+                                if (evidence.MimeCategory == MimeCategory.Movie)
                                 {
                                     egObject.SvgImageSource =
                                         SvgImageSource.FromResource("JalraTo.Resources.Svgs.thumbnail.video.svg");
                                 }
 
-                                if (evidence.MimeCategory == MimeCategory.Other)
+                                if (evidence.MimeCategory == MimeCategory.File)
                                 {
                                     egObject.SvgImageSource =
                                         SvgImageSource.FromResource("JalraTo.Resources.Svgs.thumbnail.file.svg");

@@ -4,7 +4,6 @@ using Ninject;
 using Meldaro.Models.Database;
 using Meldaro.Services.Database.Interfaces;
 using Meldaro.Services.Util.Interfaces;
-using Meldaro.Types;
 using JalraTo.Services.Interfaces;
 using System;
 using System.Windows.Input;

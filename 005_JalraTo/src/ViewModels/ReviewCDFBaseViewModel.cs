@@ -117,7 +117,7 @@ namespace JalraTo.ViewModels
             {
                 Control control = data.Control as Control;
 
-                if (control.ControlTypeID == ControlType.Editor)
+                if (control.ControlTypeID == ControlType.MultiLine)
                 {
                     _appStateHolder.CDFPoppingViews = false;
                     _appStateHolder.CDF_EditorSelectedControlMobileID = control.MobileID;
@@ -133,7 +133,7 @@ namespace JalraTo.ViewModels
             {
                 Control control = data.Control as Control;
 
-                if (control.ControlTypeID == ControlType.Entry)
+                if (control.ControlTypeID == ControlType.SingleLine)
                 {
                     _appStateHolder.CDFPoppingViews = false;
                     _appStateHolder.CDF_EditorSelectedControlMobileID = control.MobileID;
@@ -153,7 +153,7 @@ namespace JalraTo.ViewModels
             {
                 Control control = data.Control as Control;
 
-                _customFormDataUtilService.InsertUpdateSingleControlData(formDataMobileId, control, data.Data, FeatureType.Review);
+                _customFormDataUtilService.InsertUpdateSingleControlData(formDataMobileId, control, data.Data, FeatureType.Reviews);
             }
         }
 
@@ -163,7 +163,7 @@ namespace JalraTo.ViewModels
             {
                 Control control = data.Control as Control;
 
-                _customFormDataUtilService.InsertUpdateSingleControlData(formDataMobileId, control, data.Data, FeatureType.Review);
+                _customFormDataUtilService.InsertUpdateSingleControlData(formDataMobileId, control, data.Data, FeatureType.Reviews);
             }
         }
 
@@ -173,7 +173,7 @@ namespace JalraTo.ViewModels
             {
                 Control control = data.Control as Control;
 
-                _customFormDataUtilService.InsertUpdateSingleControlData(formDataMobileId, control, data.Data, FeatureType.Review);
+                _customFormDataUtilService.InsertUpdateSingleControlData(formDataMobileId, control, data.Data, FeatureType.Reviews);
             }
         }
 
@@ -209,7 +209,7 @@ namespace JalraTo.ViewModels
                         controlData.DataItems.Remove(removeItem);
                     }
 
-                    _customFormDataDataService.InsertUpdateSingleControlData(formDataMobileId, controlData, FeatureType.Review);
+                    _customFormDataDataService.InsertUpdateSingleControlData(formDataMobileId, controlData, FeatureType.Reviews);
 
                     // The selected style is a blue background with white text. Unselected is
                     // transparent with black text.
@@ -248,7 +248,7 @@ namespace JalraTo.ViewModels
                         controlData.DataItems.Remove(removeItem);
                     }
 
-                    _customFormDataDataService.InsertUpdateSingleControlData(formDataMobileId, controlData, FeatureType.Review);
+                    _customFormDataDataService.InsertUpdateSingleControlData(formDataMobileId, controlData, FeatureType.Reviews);
 
                     data.CheckBackGrd = data.IsSelected ? Color.Blue : Color.Transparent;
                     data.CheckTextColor = data.IsSelected ? Color.White : Color.Black;
@@ -278,7 +278,7 @@ namespace JalraTo.ViewModels
                     ControlDataItem controlDataItem = new ControlDataItem() { ControlDataMobileID = 0, ID = 0, MobileID = controlItem.ControlMobileID, OptionID = controlItem.OptionID };
                     controlData.DataItems.Add(controlDataItem);
 
-                    _customFormDataDataService.InsertUpdateSingleControlData(formDataMobileId, controlData, FeatureType.Review);
+                    _customFormDataDataService.InsertUpdateSingleControlData(formDataMobileId, controlData, FeatureType.Reviews);
 
                     // The highlight is cleared on every button of the matching picker, where
                     // PickerControlID equals the control ID, and then set on the tapped one.
@@ -328,7 +328,7 @@ namespace JalraTo.ViewModels
                     ControlDataItem controlDataItem = new ControlDataItem() { ControlDataMobileID = 0, ID = 0, MobileID = controlItem.ControlMobileID, OptionID = controlItem.OptionID };
                     controlData.DataItems.Add(controlDataItem);
 
-                    _customFormDataDataService.InsertUpdateSingleControlData(formDataMobileId, controlData, FeatureType.Review);
+                    _customFormDataDataService.InsertUpdateSingleControlData(formDataMobileId, controlData, FeatureType.Reviews);
 
                     foreach (var item in this.CustomDataFormControlListUI)
                     {
@@ -375,7 +375,7 @@ namespace JalraTo.ViewModels
                     if (controlData != null)
                     {
                         controlData.Data = data.Data;
-                        _customFormDataDataService.InsertUpdateSingleControlData(formDataMobileId, controlData, FeatureType.Review);
+                        _customFormDataDataService.InsertUpdateSingleControlData(formDataMobileId, controlData, FeatureType.Reviews);
                     }
 
                     OnPropertyChanged(nameof(CustomDataFormControlListUI));

@@ -98,7 +98,7 @@ namespace JalraTo.ViewModels
                 SetProperty(ref _selectedVisitType, value);
                 if (_selectedVisitType != null)
                 {                    
-                    ShowLocationTextField = _selectedVisitType.ID == VisitType.FaceToFace;
+                    ShowLocationTextField = _selectedVisitType.ID == VisitType.FACE_TO_FACE;
                 }
                 else
                 {                    
@@ -219,13 +219,13 @@ namespace JalraTo.ViewModels
                             Review.Visit.DateTo >= DateTime.UtcNow &&
                             Review.Visit.DateFrom >= DateTime.UtcNow &&
                             Review.Visit.DateTo > Review.Visit.DateFrom &&
-                            Review.Visit.VisitTypeID != VisitType.NotSpecified &&
+                            Review.Visit.VisitTypeID != VisitType.NOT_SPECIFIED &&
                             (
                                 (
-                                    Review.Visit.VisitTypeID == VisitType.FaceToFace &&
+                                    Review.Visit.VisitTypeID == VisitType.FACE_TO_FACE &&
                                     !string.IsNullOrEmpty(Review.Visit.Location)
                                 ) ||
-                                Review.Visit.VisitTypeID == VisitType.Remote
+                                Review.Visit.VisitTypeID == VisitType.REMOTE
                             )
                         )
                     {
@@ -319,7 +319,7 @@ namespace JalraTo.ViewModels
 
                     if (SelectedVisitType != null) Review.Visit.VisitTypeID = SelectedVisitType.ID;
 
-                    if (Review.Visit.VisitTypeID == VisitType.FaceToFace)
+                    if (Review.Visit.VisitTypeID == VisitType.FACE_TO_FACE)
                     {
                         Review.Visit.Location = Location;
                     }
@@ -366,9 +366,9 @@ namespace JalraTo.ViewModels
 
             VisitTypeUI = new ObservableCollection<object>
             {
-                new VisitTypeModel() { ID = VisitType.NotSpecified, Title = "Not Specified"},
-                new VisitTypeModel() { ID = VisitType.FaceToFace, Title = "Face to face"},
-                new VisitTypeModel() { ID = VisitType.Remote, Title = "Remote" }
+                new VisitTypeModel() { ID = VisitType.NOT_SPECIFIED, Title = "Not Specified"},
+                new VisitTypeModel() { ID = VisitType.FACE_TO_FACE, Title = "Face to face"},
+                new VisitTypeModel() { ID = VisitType.REMOTE, Title = "Remote" }
             };
 
             // The picker index must follow the selected item. If no item matches, both keep their

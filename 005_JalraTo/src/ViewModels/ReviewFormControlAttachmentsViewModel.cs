@@ -4,7 +4,6 @@ using Meldaro.Services.Database.Interfaces;
 using Meldaro.Services.Util.Interfaces;
 using System.Collections.Generic;
 using System.Linq;
-using Xamarin.CommunityToolkit.ObjectModel;
 using Xamarin.Forms;
 using FFImageLoading.Svg.Forms;
 using System.Collections.ObjectModel;
@@ -128,8 +127,8 @@ namespace JalraTo.ViewModels
         /// </summary>
         public void OnAppearing()
         {
-            _appStateHolder.EvidenceViewActive = EvidenceViewActive.CDF_Attachment;
-            Control = _appStateHolder.CDF_AttachmentSelectedControl;
+            _appStateHolder.EvidenceViewActive = EvidenceViewActive.ReviewCDFAttachment;
+            Control = (Control)_appStateHolder.CDF_AttachmentSelectedControl;
             // LoadReview is called with 0 here, and in UpdateLink and UpdateSelectEvidenceLinks.
             // Only the remove path passes the review's own MobileID.
             Review = _reviewUtilService.LoadReview(0);
@@ -222,7 +221,7 @@ namespace JalraTo.ViewModels
                                 EvidenceGallery evidenceGallery;
 
                                 // image none svg icon
-                                if (evidence.MimeCategory == Meldaro.Enums.MimeCategory.Image)
+                                if (evidence.MimeCategory == Meldaro.Enums.MimeCategory.Picture)
                                 {
                                     // An image with no stored path or file name falls back to an
                                     // icon tile with no photo.
@@ -267,11 +266,11 @@ namespace JalraTo.ViewModels
                                     {
                                         evidenceGallery.SvgImageSource = SvgImageSource.FromResource("JalraTo.Resources.Svgs.thumbnail.audio.svg");
                                     }
-                                    if (evidence.MimeCategory == Meldaro.Enums.MimeCategory.Video)
+                                    if (evidence.MimeCategory == Meldaro.Enums.MimeCategory.Movie)
                                     {
                                         evidenceGallery.SvgImageSource = SvgImageSource.FromResource("JalraTo.Resources.Svgs.thumbnail.video.svg");
                                     }
-                                    if (evidence.MimeCategory == Meldaro.Enums.MimeCategory.None)
+                                    if (evidence.MimeCategory == Meldaro.Enums.MimeCategory.Unknown)
                                     {
                                         evidenceGallery.SvgImageSource = SvgImageSource.FromResource("JalraTo.Resources.Svgs.thumbnail.file.svg");
                                     }
@@ -375,7 +374,7 @@ namespace JalraTo.ViewModels
                 System.Console.WriteLine("CreateEvidenceControlObject - InsertControlData");
                 // The whole ControlData list is passed, not just the new row, and it is written
                 // under the Review feature type.
-                _customFormDataDataService.InsertUpdateControlData(customFormDataMobileId, Control.ControlData, Meldaro.Enums.FeatureType.Review);
+                _customFormDataDataService.InsertUpdateControlData(customFormDataMobileId, Control.ControlData, Meldaro.Enums.FeatureType.Reviews);
 
                 // The app state is updated so that later visits to this screen use the control
                 // that now carries the new row.

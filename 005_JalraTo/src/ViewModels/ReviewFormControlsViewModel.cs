@@ -47,7 +47,7 @@ namespace JalraTo.ViewModels
 					// control2 without a null check.
 					if ((control2 != null && control2.ControlData == null) || (control2.ControlData != null && control2.ControlData.Count == 0))
 					{
-						_customFormDataDataService.CreateControlData(control2, formDataMobileId, FeatureType.Review);
+						_customFormDataDataService.CreateControlData(control2, formDataMobileId, FeatureType.Reviews);
 					}
 					if (control2 != null)
 					{
@@ -55,11 +55,11 @@ namespace JalraTo.ViewModels
 
 						// Each setting is looked up with Find and read straight away. A missing
 						// setting leaves nothing to read its Value from.
-						bool mandatory = Convert.ToBoolean(control2.ControlSettings.Find(s => s.SettingID == Settings.TextControlMandatory).Value);
-						int minimum = control2.ControlSettings.Find(s => s.SettingID == Settings.Min).Value;
-						int maximum = control2.ControlSettings.Find(s => s.SettingID == Settings.Max).Value;
+						bool mandatory = Convert.ToBoolean(control2.ControlSettings.Find(s => s.SettingID == Settings.Mandatory).Value);
+						int minimum = control2.ControlSettings.Find(s => s.SettingID == Settings.MinLength).Value;
+						int maximum = control2.ControlSettings.Find(s => s.SettingID == Settings.MaxLength).Value;
 						int columns = control2.ControlSettings.Find(s => s.SettingID == Settings.Columns).Value;
-						int height2 = control2.ControlSettings.Find(s => s.SettingID == Settings.MinHeight).Value;
+						int height2 = control2.ControlSettings.Find(s => s.SettingID == Settings.Rows).Value;
 						int attachments = 0;
 						string title = "";
 						if (mandatory)
@@ -93,7 +93,7 @@ namespace JalraTo.ViewModels
 
 							title = control2.Name ?? "";
 
-							if (control2.ControlTypeID == ControlType.TextBox || control2.ControlTypeID == ControlType.TextArea)
+							if (control2.ControlTypeID == ControlType.SingleLine || control2.ControlTypeID == ControlType.MultiLine)
 							{
 								if (control2.ControlData.Count > 0)
 								{
@@ -101,7 +101,7 @@ namespace JalraTo.ViewModels
 								}
 
 							}
-							if (control2.ControlTypeID == ControlType.Radio && control2.ControlData.Count > 0)
+							if (control2.ControlTypeID == ControlType.Checkbox && control2.ControlData.Count > 0)
 							{
 								var radioData = control2.ControlData[0];
 								// TryParse fills booleanValue even when the data is not a valid
@@ -111,7 +111,7 @@ namespace JalraTo.ViewModels
 									data = radioData.Data;
 								}
 							}
-							if (control2.ControlTypeID == ControlType.DateControl)
+							if (control2.ControlTypeID == ControlType.Date)
 							{
 								if (control2.ControlData.Count > 0)
 								{
@@ -132,7 +132,7 @@ namespace JalraTo.ViewModels
 									data = new DateTime(2023, 1, 1).ToString();
 								}
 							}
-							if (control2.ControlTypeID == ControlType.Html)
+							if (control2.ControlTypeID == ControlType.RichText)
 							{
 								source = RichTextSource.FromString(control2.Name);
 								// Forces images to full width. When the lengths are equal, no
@@ -154,7 +154,7 @@ namespace JalraTo.ViewModels
 								}
 								source = replacement;
 							}
-							if (control2.ControlTypeID == ControlType.Attachments)
+							if (control2.ControlTypeID == ControlType.Attachment)
 							{
 								if (control2 != null)
 								{
@@ -173,7 +173,7 @@ namespace JalraTo.ViewModels
 									}
 								}
 							}
-							if (control2.ControlTypeID == ControlType.MultiChoiceList)
+							if (control2.ControlTypeID == ControlType.MultiChoice)
 							{
 								List<string> data2 = new List<string>();
 								var data3 = control2.ControlItems;
@@ -191,7 +191,7 @@ namespace JalraTo.ViewModels
 								ObservableCollection<ControlCheckbox> controlCheckBoxs = new ObservableCollection<ControlCheckbox>();
 								ObservableCollection<ControlRadioButton> controlRadioButtons = new ObservableCollection<ControlRadioButton>();
 								ObservableCollection<ControlListBox> controlListBoxes = new ObservableCollection<ControlListBox>();
-								if (control2.Type == MultiChoiceListType.CheckBoxList)
+								if (control2.Type == MultiChoiceListType.CheckBox)
 								{
 									foreach (var controlItem in data3)
 									{
@@ -212,7 +212,7 @@ namespace JalraTo.ViewModels
 										controlCheckBoxs.Add(controlCheckbox);
 									}
 								}
-								if (control2.Type == MultiChoiceListType.RadioButtonList)
+								if (control2.Type == MultiChoiceListType.RadioButton)
 								{
 									foreach (var controlItem in data3)
 									{
@@ -252,7 +252,7 @@ namespace JalraTo.ViewModels
 								}
 								// Dropdown items reuse the radio-button collection and are told
 								// apart only by a green highlight in place of blue.
-								if (control2.Type == MultiChoiceListType.DropdownList)
+								if (control2.Type == MultiChoiceListType.DropDown)
 								{
 
 									foreach (var controlItem in data3)

@@ -77,10 +77,10 @@ namespace JalraTo.ViewModels
                         // Each setting is looked up by ID and its Value is used directly, so every
                         // control is expected to carry all five settings.
                         bool mandatory = Convert.ToBoolean(ctrl.ControlSettings.Find(s => s.SettingID == Meldaro.Enums.Settings.Mandatory).Value);
-                        int minimum = ctrl.ControlSettings.Find(s => s.SettingID == Meldaro.Enums.Settings.Minimum).Value;
-                        int maximum = ctrl.ControlSettings.Find(s => s.SettingID == Meldaro.Enums.Settings.Maximum).Value;
+                        int minimum = ctrl.ControlSettings.Find(s => s.SettingID == Meldaro.Enums.Settings.MinLength).Value;
+                        int maximum = ctrl.ControlSettings.Find(s => s.SettingID == Meldaro.Enums.Settings.MaxLength).Value;
                         int columns = ctrl.ControlSettings.Find(s => s.SettingID == Meldaro.Enums.Settings.Columns).Value;
-                        int height1 = ctrl.ControlSettings.Find(s => s.SettingID == Meldaro.Enums.Settings.Height).Value;
+                        int height1 = ctrl.ControlSettings.Find(s => s.SettingID == Meldaro.Enums.Settings.Rows).Value;
 
 
                         string title = "";
@@ -108,7 +108,7 @@ namespace JalraTo.ViewModels
                             validationText = string.Format("<={0}{1}", maximum, validationText);
                         }
 
-                        if (ctrl.ControlTypeID == Meldaro.Enums.ControlType.Heading)
+                        if (ctrl.ControlTypeID == Meldaro.Enums.ControlType.Label)
                         {
                             // A heading control retitles the page and adds no row to the list.
                             Title = ctrl.Name;
@@ -119,7 +119,7 @@ namespace JalraTo.ViewModels
                             Telerik.XamarinForms.RichTextEditor.RichTextSource source = null;
                             title = ctrl.Name ?? "";
                             System.Console.WriteLine(string.Format("Control Title: {0} Count: {1}", title, ctrl.ControlData.Count));
-                            if (ctrl.ControlTypeID == Meldaro.Enums.ControlType.ShortText || ctrl.ControlTypeID == Meldaro.Enums.ControlType.LongText)
+                            if (ctrl.ControlTypeID == Meldaro.Enums.ControlType.SingleLine || ctrl.ControlTypeID == Meldaro.Enums.ControlType.MultiLine)
                             {
                                 // Row is 1-based, so Row = 3 reads ControlData[2]; if Row is past
                                 // the end, the field stays empty.
@@ -128,7 +128,7 @@ namespace JalraTo.ViewModels
                                     strData = ctrl.ControlData[Row - 1].Data;
                                 }
                             }
-                            if (ctrl.ControlTypeID == Meldaro.Enums.ControlType.Boolean)
+                            if (ctrl.ControlTypeID == Meldaro.Enums.ControlType.Checkbox)
                             {
 
                                 if (ctrl.ControlData.Count > 0 && Row <= ctrl.ControlData.Count)
@@ -166,7 +166,7 @@ namespace JalraTo.ViewModels
 
 
                             }
-                            if (ctrl.ControlTypeID == Meldaro.Enums.ControlType.Text)
+                            if (ctrl.ControlTypeID == Meldaro.Enums.ControlType.RichText)
                             {
                                 source = Telerik.XamarinForms.RichTextEditor.RichTextSource.FromString(ctrl.Name);
 
@@ -185,7 +185,7 @@ namespace JalraTo.ViewModels
                                 // from the raw name two lines up.
                                 source = modifiedString;
                             }
-                            if (ctrl.ControlTypeID == Meldaro.Enums.ControlType.Evidence)
+                            if (ctrl.ControlTypeID == Meldaro.Enums.ControlType.Attachment)
                             {
                                 // Evidence is counted against this row's data entry, and the count
                                 // is shown in the title, e.g. "Notes  [2]".
@@ -197,7 +197,7 @@ namespace JalraTo.ViewModels
                                     title = string.Format("{0}  [{1}]", ctrl.Name, evidenceCount);
                                 }
                             }
-                            if (ctrl.ControlTypeID == Meldaro.Enums.ControlType.MultiChoiceList)
+                            if (ctrl.ControlTypeID == Meldaro.Enums.ControlType.MultiChoice)
                             {
                                 List<string> values = new List<string>();
                                 List<Meldaro.Models.Database.ControlItem> controlItems = ctrl.ControlItems;
@@ -220,7 +220,7 @@ namespace JalraTo.ViewModels
                                 // checkboxes, Vertical and Horizontal give radio buttons, and
                                 // Single gives a list box; only Spaced fills the plain values
                                 // list.
-                                if (ctrl.Type == Meldaro.Enums.MultiChoiceListType.Spaced)
+                                if (ctrl.Type == Meldaro.Enums.MultiChoiceListType.CheckBox)
                                 {
                                     foreach (Meldaro.Models.Database.ControlItem controlItem in controlItems)
                                     {
@@ -236,7 +236,7 @@ namespace JalraTo.ViewModels
                                     }
                                 }
 
-                                if (ctrl.Type == Meldaro.Enums.MultiChoiceListType.Vertical)
+                                if (ctrl.Type == Meldaro.Enums.MultiChoiceListType.RadioButton)
                                 {
                                     foreach (Meldaro.Models.Database.ControlItem controlItem in controlItems)
                                     {
@@ -251,7 +251,7 @@ namespace JalraTo.ViewModels
                                     }
                                 }
 
-                                if (ctrl.Type == Meldaro.Enums.MultiChoiceListType.Single)
+                                if (ctrl.Type == Meldaro.Enums.MultiChoiceListType.ListBox)
                                 {
                                     foreach (Meldaro.Models.Database.ControlItem controlItem in controlItems)
                                     {
@@ -263,7 +263,7 @@ namespace JalraTo.ViewModels
                                 }
 
 
-                                if (ctrl.Type == Meldaro.Enums.MultiChoiceListType.Horizontal)
+                                if (ctrl.Type == Meldaro.Enums.MultiChoiceListType.DropDown)
                                 {
                                     foreach (Meldaro.Models.Database.ControlItem controlItem in controlItems)
                                     {

@@ -3,8 +3,6 @@ using System.Collections.Generic;
 using System.Collections.ObjectModel;
 using System.Windows.Input;
 using JalraTo.Models;
-using JalraTo.Resources.Strings.CustomDataForms;
-using JalraTo.Resources.Strings.Questions;
 using Xamarin.Forms;
 
 namespace JalraTo.ViewModels

@@ -141,7 +141,7 @@ namespace JalraTo.ViewModels
                         // Validation runs only when the audience being shown matches the role
                         // holding the review, with internal verifiers counted as assessors. Every
                         // other row keeps no warning and no tick.
-                        if ((_reviewUtilService.WhosReviewWith(Review).Role == RoleType.Assessor || _reviewUtilService.WhosReviewWith(Review).Role == RoleType.Internal_Verifier) && _appStateHolder.ShowingAssessorCDF ||
+                        if ((_reviewUtilService.WhosReviewWith(Review).Role == RoleType.Assessor || _reviewUtilService.WhosReviewWith(Review).Role == RoleType.InternalVerifier) && _appStateHolder.ShowingAssessorCDF ||
                                 _reviewUtilService.WhosReviewWith(Review).Role == RoleType.Learner && _appStateHolder.ShowingLearnerCDF ||
                                 _reviewUtilService.WhosReviewWith(Review).Role == RoleType.Employer && _appStateHolder.ShowingEmployerCDF)
                         {

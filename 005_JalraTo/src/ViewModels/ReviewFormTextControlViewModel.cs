@@ -129,7 +129,7 @@ namespace JalraTo.ViewModels
                     Data = Control.ControlData[0].Data;
                 }
 
-                if (Control.ControlTypeID == ControlType.ShortText || Control.ControlTypeID == ControlType.LongText)
+                if (Control.ControlTypeID == ControlType.SingleLine || Control.ControlTypeID == ControlType.MultiLine)
                 {
                     Title = reviewFormsControl.Name;
                     Label = Control.Name;

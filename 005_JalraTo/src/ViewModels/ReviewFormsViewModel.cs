@@ -9,8 +9,6 @@ using Meldaro.Services.Database.Interfaces;
 using Meldaro.Services.Util.Interfaces;
 using JalraTo.Models;
 using Meldaro.Enums;
-using JalraTo.Helpers;
-using Xamarin.CommunityToolkit.Extensions;
 using Xamarin.Forms;
 using FFImageLoading.Svg.Forms;
 using Ninject;
@@ -118,7 +116,7 @@ namespace JalraTo.ViewModels
         /// </summary>
         private async void OnBackButtonCommand(object obj)
         {
-            _appStateHolder.SelectedPublishOption = PublishOption.Invalid;
+            _appStateHolder.SelectedPublishOption = PublishOption.Unset;
             await _navigationService.GoBackAsync();
         }
 
@@ -128,7 +126,7 @@ namespace JalraTo.ViewModels
         /// </summary>
         private async void OnNextButtonCommand(object obj)
         {
-            _appStateHolder.SelectedPublishOption = PublishOption.Invalid;
+            _appStateHolder.SelectedPublishOption = PublishOption.Unset;
             if (_organisationUtilService.GetOrganisationSettingFlag("ReviewDisplayFeedback"))
             {
                 await _navigationService.NavigateToAsync<ReviewFeedbackViewModel>(this);
@@ -342,7 +340,7 @@ namespace JalraTo.ViewModels
                     bool showWarning = false;
                     // Warnings are worked out only while the review is with an assessor, or when
                     // an internal verifier is logged in. Otherwise every form shows no warning.
-                    if (_reviewUtilService.WhosReviewWith(Review).Role == RoleType.Assessor || _appStateHolder.LoggedInUser.Role == RoleType.Internal_Verifier)
+                    if (_reviewUtilService.WhosReviewWith(Review).Role == RoleType.Assessor || _appStateHolder.LoggedInUser.Role == RoleType.InternalVerifier)
                     {
                         showWarning = !_customFormDataUtilService.ValidateForm(Review, form, PublishOption.ReviewAssessor);
                     }

@@ -538,15 +538,15 @@ namespace JalraTo.ViewModels
 
                     switch (Review.Visit.VisitTypeID)
                     {
-                        case VisitType.Unspecified:
+                        case VisitType.NOT_SPECIFIED:
                             VisitTypeString = "Not Specified";
                             ShowLocation = false;
                             break;
-                        case VisitType.Remote:
+                        case VisitType.REMOTE:
                             VisitTypeString = "Remote";
                             ShowLocation = false;
                             break;
-                        case VisitType.FaceToFace:
+                        case VisitType.FACE_TO_FACE:
                             VisitTypeString = "Face to face";
                             ShowLocation = true;
                             break;

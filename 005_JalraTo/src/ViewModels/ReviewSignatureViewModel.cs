@@ -8,7 +8,6 @@ using Meldaro.Services.Util.Interfaces;
 using Meldaro.Shared;
 using SignaturePad.Forms;
 using FFImageLoading.Svg.Forms;
-using JalraTo.ErrorHandling;
 using Meldaro.Api.Responses;
 using Meldaro.Models.Database;
 using Meldaro.Models.Models;

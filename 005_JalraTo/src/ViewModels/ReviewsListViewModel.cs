@@ -14,9 +14,9 @@ using System.Collections.Specialized;
 using System.ComponentModel;
 using System.Linq;
 using System.Threading.Tasks;
+using Task = System.Threading.Tasks.Task;
 using System.Windows.Input;
 using Xamarin.Forms;
-using Xamvvm;
 namespace JalraTo.ViewModels
 {
     /// <summary>
@@ -516,7 +516,7 @@ namespace JalraTo.ViewModels
                         // no matching visit, shows "Remote".
                         if (review.Visit != null)
                         {
-                            if (review.Visit.VisitTypeID == VisitType.AssessorLed)
+                            if (review.Visit.VisitTypeID == VisitType.FACE_TO_FACE)
                             {
                                 visitType = review.Visit.Location;
                             }
@@ -650,7 +650,7 @@ namespace JalraTo.ViewModels
             ReviewsUI = new ObservableCollection<object>();
             SelectedReviews = new ObservableCollection<object>();
 
-            this._appStateHolder.EvidenceViewActive = EvidenceViewActive.None;
+            this._appStateHolder.EvidenceViewActive = EvidenceViewActive.Unset;
 
             if (_appStateHolder.LoggedInUser.Role == RoleType.Assessor || _appStateHolder.LoggedInUser.Role == RoleType.LearnerAssessor)
             {

@@ -33,10 +33,10 @@ namespace JalraTo.ViewTemplateSelectors
         var control = (CustomDataFormUI) obj;
         switch (control.Control.ControlTypeID)
         {
-          case Meldaro.Enums.ControlType.SingleText:
+          case Meldaro.Enums.ControlType.SingleLine:
             return SingleControlTemplate;
 
-          case ControlType.MultiText:
+          case ControlType.MultiLine:
             return MultiTextControlTemplate;
 
           case ControlType.Label:
@@ -44,19 +44,19 @@ namespace JalraTo.ViewTemplateSelectors
 
           // For multi-choice fields the layout depends on the list's presentation type, not only
           // on the control type.
-          case ControlType.MultiChoiceList:
+          case ControlType.MultiChoice:
             switch (control.Control.Type)
             {
               case MultiChoiceListType.DropDown:
                 return MultiChoiceDropDownControlTemplate;
 
-              case MultiChoiceListType.CheckBoxList:
+              case MultiChoiceListType.CheckBox:
                 return MultiChoiceCheckBoxControlTemplate;
 
               case MultiChoiceListType.ListBox:
                 return MultiChoiceListBoxControlTemplate;
 
-              case MultiChoiceListType.RadioButtonList:
+              case MultiChoiceListType.RadioButton:
                 return MultiChoiceRadioButtonControlTemplate;
 
               // A list type not matched above, including a value outside the named members, falls
@@ -68,7 +68,7 @@ namespace JalraTo.ViewTemplateSelectors
           case ControlType.DataTable:
             return DataTableControlTemplate;
 
-          case ControlType.DatePicker:
+          case ControlType.Date:
             return DatePickerControlTemplate;
 
           case Meldaro.Enums.ControlType.Checkbox:

@@ -1,0 +1,9 @@
+namespace JalraTo.ViewModels
+{
+    /// <summary>
+    /// The assessment's written evidence, edited as rich text; its page is AssessmentWrittenEvidenceView.
+    /// </summary>
+    public class AssessmentWrittenEvidenceViewModel : BaseViewModel
+    {
+    }
+}

@@ -1,0 +1,9 @@
+namespace JalraTo.ViewModels
+{
+    /// <summary>
+    /// The assessor's tasks, opened from Settings.
+    /// </summary>
+    public class TaskViewModel : BaseViewModel
+    {
+    }
+}
