@@ -16,11 +16,16 @@ namespace Host
             // The app's documents folder is the home folder, as the files folder is on a phone.
             Environment.SetEnvironmentVariable("XDG_DOCUMENTS_DIR", Environment.GetFolderPath(Environment.SpecialFolder.UserProfile));
 
+            // On a phone the app's console output goes to the device log, not to the screen.
+            var screen = Console.Out;
+            Console.SetOut(Console.Error);
+
             var activity = new MainActivity();
             var instrumentation = new Instrumentation();
             instrumentation.CallActivityOnCreate(activity, new Bundle());
             instrumentation.CallActivityOnResume(activity);
 
+            TextScreen.Current.Output = screen;
             TextScreen.Current.Run(Console.In);
 
             instrumentation.CallActivityOnPause(activity);

@@ -274,6 +274,7 @@ namespace Xamarin.Forms.Platform.Android
 
         private void Add(StringBuilder text, int depth, string description, Item item)
         {
+            description = description.Replace("\n", "\n     " + new string(' ', depth * 2));
             if (item == null)
             {
                 text.AppendLine($"     {new string(' ', depth * 2)}{description}");
@@ -327,7 +328,7 @@ namespace Xamarin.Forms.Platform.Android
                     Add(text, depth, $"({(radioButton.IsChecked ? "o" : " ")}) {radioButton.Content}{enabled}", new Item { Tap = () => radioButton.IsChecked = true });
                     return;
                 case Picker picker:
-                    Add(text, depth, $"[{picker.Title}: {picker.SelectedItem ?? (picker.SelectedIndex >= 0 && picker.SelectedIndex < picker.Items.Count ? picker.Items[picker.SelectedIndex] : "")}] of {string.Join(", ", picker.Items)}{enabled}",
+                    Add(text, depth, $"[{picker.Title}: {(picker.SelectedIndex >= 0 && picker.SelectedIndex < picker.Items.Count ? picker.Items[picker.SelectedIndex] : "")}] of {string.Join(", ", picker.Items)}{enabled}",
                         new Item { Pick = value => Pick(picker, value) });
                     return;
                 case DatePicker datePicker:

@@ -137,7 +137,8 @@ namespace JalraTo.ViewModels
 
         private async void NavigateToLogin()
         {
-            // Storage is saved before leaving for the login view.
+            // The PIN is stored before leaving for the login view.
+            _appStateHolder.DatabasePin = PinNumber;
             _deviceSecureStorage.SetSecureStorage();
 
             await MainPage.Navigation.PushAsync(new LoginView());

@@ -8,8 +8,8 @@ namespace JalraTo.ViewTemplates
     {
         public LearnersCellView()
         {
-            // Builds the compiled XAML layout; the chevron button needs AssessorLearnerListCV in
-            // scope.
+            // Builds the compiled XAML layout; the chevron button finds the learner list's view
+            // model among its ancestors.
             InitializeComponent();
         }
     }

@@ -1,3 +1,4 @@
+using JalraTo.ViewModels;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
 
@@ -9,6 +10,18 @@ namespace JalraTo.Views
         public LoginView()
         {
             InitializeComponent();
+        }
+
+        protected override void OnAppearing()
+        {
+            base.OnAppearing();
+            ((LoginViewModel)BindingContext).OnAppearing();
+        }
+
+        protected override void OnDisappearing()
+        {
+            base.OnDisappearing();
+            ((LoginViewModel)BindingContext).OnDisappearing();
         }
     }
 }
