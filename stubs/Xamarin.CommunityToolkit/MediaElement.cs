@@ -1,10 +1,8 @@
 // Stand-in for Xamarin.CommunityToolkit (not served): the media element the app plays recordings
-// with, and its sources. There is no speaker here: a file plays, silently, for the length its WAV
-// header gives (other files for a moment), then the element stops.
+// with, and its sources. It plays through the device's media player, then stops.
 using System;
 using System.IO;
-using System.Threading;
-using System.Threading.Tasks;
+using Android.Media;
 using Xamarin.CommunityToolkit.Core;
 using Xamarin.Forms;
 
@@ -28,7 +26,7 @@ namespace Xamarin.CommunityToolkit.UI.Views
 
         public static readonly BindableProperty CurrentStateProperty = BindableProperty.Create(nameof(CurrentState), typeof(MediaElementState), typeof(MediaElement), MediaElementState.Closed);
 
-        private CancellationTokenSource _playing;
+        private MediaPlayer _player;
 
         [TypeConverter(typeof(MediaSourceConverter))]
         public MediaSource Source
@@ -57,40 +55,22 @@ namespace Xamarin.CommunityToolkit.UI.Views
                 CurrentState = MediaElementState.Closed;
                 return;
             }
-            _playing?.Cancel();
-            _playing = new CancellationTokenSource();
-            var token = _playing.Token;
-            CurrentState = MediaElementState.Playing;
-            Task.Delay(Duration(path), token).ContinueWith(t =>
+            if (_player == null)
             {
-                if (!t.IsCanceled)
-                {
-                    Device.BeginInvokeOnMainThread(() => CurrentState = MediaElementState.Stopped);
-                }
-            });
+                _player = new MediaPlayer();
+                _player.Prepared += (sender, e) => _player.Start();
+                _player.Completion += (sender, e) => Device.BeginInvokeOnMainThread(() => CurrentState = MediaElementState.Stopped);
+            }
+            _player.Reset();
+            _player.SetDataSource(path);
+            CurrentState = MediaElementState.Playing;
+            _player.PrepareAsync();
         }
 
         public void Stop()
         {
-            _playing?.Cancel();
+            _player?.Stop();
             CurrentState = MediaElementState.Stopped;
-        }
-
-        /// <summary>
-        /// A WAV file plays for the length its header gives; other files for a moment.
-        /// </summary>
-        private static TimeSpan Duration(string path)
-        {
-            using (var reader = new BinaryReader(File.OpenRead(path)))
-            {
-                if (reader.BaseStream.Length > 44 && new string(reader.ReadChars(4)) == "RIFF")
-                {
-                    reader.BaseStream.Position = 28;
-                    var byteRate = reader.ReadInt32();
-                    return TimeSpan.FromSeconds((double)(reader.BaseStream.Length - 44) / Math.Max(1, byteRate));
-                }
-            }
-            return TimeSpan.FromMilliseconds(100);
         }
     }
 }
