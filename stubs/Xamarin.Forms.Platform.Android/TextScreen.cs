@@ -4,7 +4,6 @@
 // answered on it. It owns the UI thread: work posted to the main thread and async continuations
 // run on it between commands, and pages get Appearing and Disappearing as they come and go.
 using System;
-using System.Collections;
 using System.Collections.Concurrent;
 using System.Collections.Generic;
 using System.IO;
@@ -346,11 +345,8 @@ namespace Xamarin.Forms.Platform.Android
                 case ProgressBar progressBar:
                     Add(text, depth, $"(progress {progressBar.Progress:P0})", null);
                     return;
-                case ListView listView:
-                    DescribeItems(listView, listView.ItemsSource, listView.ItemTemplate, (item, index) => listView.NotifyRowTapped(index, null), text, depth);
-                    return;
                 case ItemsView itemsView:
-                    DescribeItems(itemsView, itemsView.ItemsSource, itemsView.ItemTemplate, (item, index) => Select(itemsView as SelectableItemsView, item), text, depth);
+                    DescribeItems(itemsView, text, depth);
                     return;
             }
 
@@ -364,12 +360,12 @@ namespace Xamarin.Forms.Platform.Android
             }
         }
 
-        private void DescribeItems(VisualElement list, IEnumerable source, DataTemplate template, Action<object, int> select, StringBuilder text, int depth)
+        private void DescribeItems(ItemsView list, StringBuilder text, int depth)
         {
-            var items = source?.Cast<object>().ToList() ?? new List<object>();
+            var items = list.ItemsSource?.Cast<object>().ToList() ?? new List<object>();
             if (items.Count == 0)
             {
-                var emptyView = (list as ItemsView)?.EmptyView;
+                var emptyView = list.EmptyView;
                 if (emptyView is View view)
                 {
                     Describe(view, text, depth);
@@ -383,14 +379,13 @@ namespace Xamarin.Forms.Platform.Android
             for (var index = 0; index < items.Count; index++)
             {
                 var item = items[index];
-                var position = index;
-                Add(text, depth, $"- item {index + 1}", new Item { Tap = () => select(item, position) });
-                var view = ItemView(list, item, template);
+                Add(text, depth, $"- item {index + 1}", new Item { Tap = () => Select(list as SelectableItemsView, item) });
+                var view = ItemView(list, item, list.ItemTemplate);
                 if (view != null)
                 {
                     Describe(view, text, depth + 1);
                 }
-                else if (!(template?.CreateContent() is TextCell))
+                else
                 {
                     Add(text, depth + 1, item?.ToString(), null);
                 }
@@ -400,7 +395,7 @@ namespace Xamarin.Forms.Platform.Android
         /// <summary>
         /// The item's template filled with the item; kept while the item lives, as a recycled cell.
         /// </summary>
-        private View ItemView(VisualElement list, object item, DataTemplate template)
+        private View ItemView(ItemsView list, object item, DataTemplate template)
         {
             if (item == null || template == null)
             {
@@ -414,24 +409,7 @@ namespace Xamarin.Forms.Platform.Android
             {
                 template = selector.SelectTemplate(item, list);
             }
-            var content = template.CreateContent();
-            View view;
-            switch (content)
-            {
-                case ViewCell viewCell:
-                    view = viewCell.View;
-                    break;
-                case TextCell textCell:
-                    view = new StackLayout { Children = { new Label { BindingContext = textCell }, new Label { BindingContext = textCell } } };
-                    ((Label)((StackLayout)view).Children[0]).SetBinding(Label.TextProperty, nameof(TextCell.Text));
-                    ((Label)((StackLayout)view).Children[1]).SetBinding(Label.TextProperty, nameof(TextCell.Detail));
-                    textCell.BindingContext = item;
-                    break;
-                default:
-                    view = content as View;
-                    break;
-            }
-            if (view == null)
+            if (!(template.CreateContent() is View view))
             {
                 return null;
             }
