@@ -44,6 +44,7 @@ namespace Server
         {
             _seed = JsonNode.Parse(File.ReadAllText(seedFile)).AsObject();
             _dataDirectory = dataDirectory;
+            LoadRecords();
         }
 
         /// <summary>

@@ -1,11 +1,13 @@
-// Stand-in for the e-portfolio server the app syncs with: the assessments, reviews and plans the app
-// uploads (with their feedback, visits, form answers, tasks and evidence files), kept in the shape
-// the searches hand them back in, plus the support and disaster-recovery uploads.
+// Stand-in for the e-portfolio server the app syncs with: the assessments, reviews and plans seeded
+// and those the app uploads (with their feedback, visits, form answers, tasks and evidence files),
+// kept in the shape the searches hand them back in, plus the support and disaster-recovery uploads.
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using System.IO;
 using System.Linq;
 using System.Text.Json.Nodes;
+using System.Text.RegularExpressions;
 using System.Threading.Tasks;
 using Microsoft.AspNetCore.Builder;
 using Microsoft.AspNetCore.Http;
@@ -80,6 +82,35 @@ namespace Server
 
             api.MapPost("/support", Task<IResult> (HttpContext c) => Keep(c, "support"));
             api.MapPost("/DisasterRecovery", Task<IResult> (HttpContext c) => Keep(c, "disaster"));
+        }
+
+        /// <summary>
+        /// The seed's assessments, reviews, plans, plan tasks, visits and feedback, their dates moved
+        /// on by the days from the seed's RecordsDay to today, so that the range searches find them.
+        /// </summary>
+        private void LoadRecords()
+        {
+            var shift = DateTime.UtcNow.Date - (D(_seed["RecordsDay"]) ?? DateTime.UtcNow.Date);
+            foreach (var (records, list) in new[] { (_assessments, "Assessments"), (_reviews, "Reviews"), (_plans, "Plans"), (_planTasks, "PlanTasks"), (_visits, "Visits") })
+            {
+                records.AddRange(Seed(list).Select(r => Shifted(r.DeepClone().AsObject(), shift)));
+            }
+            foreach (var feedback in Seed("Feedback"))
+            {
+                _feedback[I(feedback["ID"])] = Shifted(feedback.DeepClone().AsObject(), shift);
+            }
+        }
+
+        private static JsonObject Shifted(JsonObject record, TimeSpan shift)
+        {
+            foreach (var name in record.Select(p => p.Key).ToList())
+            {
+                if (Regex.IsMatch(S(record[name]) ?? "", @"^\d{4}-\d\d-\d\dT"))
+                {
+                    record[name] = D(record[name]).Value.Add(shift).ToString("yyyy-MM-dd'T'HH:mm:ss'Z'", CultureInfo.InvariantCulture);
+                }
+            }
+            return record;
         }
 
         #region Searches

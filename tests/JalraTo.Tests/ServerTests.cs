@@ -88,7 +88,7 @@ namespace JalraTo.Tests
             var uploaded = new TaskCompletionSource<JsonResponseObject>();
             assessments.OnSyncAssessmentUpSuccess += (s, r) => uploaded.TrySetResult(r);
             assessments.OnSyncAssessmentUpError += (s, e) => uploaded.TrySetResult(null);
-            assessments.SyncAssessmentUp(new Assessment { MobileID = 7, LearnerID = 201, AssessorID = 100, Title = "Site visit", CreatedOn = DateTime.UtcNow, StartOn = DateTime.UtcNow });
+            assessments.SyncAssessmentUp(new Assessment { MobileID = 7, LearnerID = 203, AssessorID = 100, Title = "Site visit", CreatedOn = DateTime.UtcNow, StartOn = DateTime.UtcNow });
 
             var response = (await uploaded.Task.WaitAsync(Timeout))?.Deserialize<AssessmentResponse>();
             Assert.Equal(7, response?.MobileID);
@@ -96,7 +96,7 @@ namespace JalraTo.Tests
             var found = new TaskCompletionSource<List<Assessment>>();
             assessments.OnSyncAssessmentSuccess += (s, list) => found.TrySetResult(list);
             assessments.OnSyncAssessmentError += (s, e) => found.TrySetResult(null);
-            assessments.SyncAssessmentDown(201, 30);
+            assessments.SyncAssessmentDown(203, 30);
 
             var assessment = Assert.Single(await found.Task.WaitAsync(Timeout) ?? new List<Assessment>());
             Assert.Equal((response.ServerID, "Site visit"), (assessment.ID, assessment.Title));

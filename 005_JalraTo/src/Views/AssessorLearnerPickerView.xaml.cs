@@ -1,3 +1,4 @@
+using JalraTo.ViewModels;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
 
@@ -9,6 +10,15 @@ namespace JalraTo.Views
         public AssessorLearnerPickerView()
         {
             InitializeComponent();
+        }
+
+        /// <summary>
+        /// Back cancels the pick, so the page that asked hears of it.
+        /// </summary>
+        protected override bool OnBackButtonPressed()
+        {
+            ((AssessorLearnerPickerViewModel)BindingContext).OnCancelButtonCommand();
+            return true;
         }
     }
 }

@@ -1,3 +1,4 @@
+using JalraTo.ViewModels;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
 
@@ -13,6 +14,18 @@ namespace JalraTo.Views
         {
             // Must run first; it builds the controls declared in the XAML.
             InitializeComponent();
+        }
+
+        protected override void OnAppearing()
+        {
+            base.OnAppearing();
+            ((AssessorLearnersDashboardViewModel)BindingContext).OnAppearing();
+        }
+
+        protected override void OnDisappearing()
+        {
+            base.OnDisappearing();
+            ((AssessorLearnersDashboardViewModel)BindingContext).OnDisappearing();
         }
     }
 }

@@ -1,20 +1,32 @@
 using JalraTo;
-using JalraTo.Controls;
-using JalraTo.Util;
 using JalraTo.ViewModels;
-using JalraTo.Views.Activities;
-using JalraTo.Views.Assessor;
-using JalraTo.Views.Services;
-using MeldaroNet.Api.Core;
-using MeldaroNet.Api.Interface;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
-using Xamvvm;
 
 namespace JalraTo.Views
 {
     [XamlCompilation(XamlCompilationOptions.Compile)]
     public partial class AssessorLearnersSyncView : ContentPage
     {
+        public AssessorLearnersSyncView()
+        {
+            InitializeComponent();
+        }
+
+        /// <summary>
+        /// Select All ticks or clears every row.
+        /// </summary>
+        private void OnCheckBoxCheckedChanged(object sender, CheckedChangedEventArgs e)
+        {
+            var viewModel = (AssessorLearnersSyncViewModel)BindingContext;
+            foreach (var assessor in viewModel.SyncAssessorDisplayItemsUI)
+            {
+                assessor.IsSelected = e.Value;
+            }
+            foreach (var learner in viewModel.SyncLearnerDisplayItemsUI)
+            {
+                learner.IsSelected = e.Value;
+            }
+        }
     }
 }
