@@ -1,13 +1,24 @@
 // Stand-in for Telerik UI for Xamarin's rich text editor (not served): the editor holds the HTML
-// document its source gives and hands it back as HTML.
+// document its source gives, or that the user types, and hands it back as HTML; the caret moves
+// as the user types. While the editor is disabled an edit blocker lies over it and reports taps.
+using System;
+using System.Net;
+using System.Runtime.CompilerServices;
 using System.Threading.Tasks;
 using Xamarin.Forms;
+
+[assembly: InternalsVisibleTo("Xamarin.Forms.Platform.Android")]
 
 namespace Telerik.XamarinForms.RichTextEditor
 {
     public class RadRichTextEditor : View
     {
-        public static readonly BindableProperty SourceProperty = BindableProperty.Create(nameof(Source), typeof(RichTextSource), typeof(RadRichTextEditor));
+        public static readonly BindableProperty SourceProperty = BindableProperty.Create(nameof(Source), typeof(RichTextSource), typeof(RadRichTextEditor),
+            propertyChanged: (bindable, oldValue, newValue) => ((RadRichTextEditor)bindable).Html = ((RichTextSource)newValue)?.Html);
+
+        private static readonly BindablePropertyKey SelectionRangePropertyKey = BindableProperty.CreateReadOnly(nameof(SelectionRange), typeof(TextRange), typeof(RadRichTextEditor), null);
+
+        public static readonly BindableProperty SelectionRangeProperty = SelectionRangePropertyKey.BindableProperty;
 
         public RichTextSource Source
         {
@@ -16,11 +27,45 @@ namespace Telerik.XamarinForms.RichTextEditor
         }
 
         /// <summary>
-        /// The document as HTML; empty when there is no source.
+        /// The caret, or the selected text.
+        /// </summary>
+        public TextRange SelectionRange => (TextRange)GetValue(SelectionRangeProperty);
+
+        public EditBlocker EditBlocker { get; } = new EditBlocker();
+
+        /// <summary>
+        /// The document as the user sees it.
+        /// </summary>
+        internal string Html { get; private set; }
+
+        /// <summary>
+        /// The document as HTML; empty when there is none.
         /// </summary>
         public Task<string> GetHtmlAsync()
         {
-            return Task.FromResult(Source?.Html ?? string.Empty);
+            return Task.FromResult(Html ?? string.Empty);
+        }
+
+        /// <summary>
+        /// The user's typing: the text takes the document's place as one paragraph, and the caret
+        /// ends after it.
+        /// </summary>
+        internal void Type(string text)
+        {
+            Html = $"<p>{WebUtility.HtmlEncode(text)}</p>";
+            SetValue(SelectionRangePropertyKey, new TextRange(text.Length, text.Length));
+        }
+
+        /// <summary>
+        /// Disabling the editor opens its edit blocker.
+        /// </summary>
+        protected override void OnPropertyChanged([CallerMemberName] string propertyName = null)
+        {
+            base.OnPropertyChanged(propertyName);
+            if (propertyName == IsEnabledProperty.PropertyName)
+            {
+                EditBlocker.IsOpen = !IsEnabled;
+            }
         }
     }
 
@@ -34,5 +79,71 @@ namespace Telerik.XamarinForms.RichTextEditor
         }
 
         public static implicit operator RichTextSource(string html) => FromString(html);
+    }
+
+    public class TextRange
+    {
+        public TextRange(int start, int end)
+        {
+            Start = start;
+            End = end;
+        }
+
+        public int Start { get; }
+
+        public int End { get; }
+    }
+
+    /// <summary>
+    /// Lies over a disabled editor and tells its handlers when it is tapped, until it is closed.
+    /// </summary>
+    public class EditBlocker
+    {
+        public event EventHandler<TapEventArgs> Tapped;
+
+        internal bool IsOpen { get; set; }
+
+        /// <summary>
+        /// Closes the blocker from the point (x, y); it opens again when the editor is next
+        /// disabled.
+        /// </summary>
+        public void CloseEditBlocker(double x, double y)
+        {
+            IsOpen = false;
+        }
+
+        internal void Tap()
+        {
+            if (IsOpen)
+            {
+                Tapped?.Invoke(this, new TapEventArgs());
+            }
+        }
+    }
+
+    public class TapEventArgs : EventArgs
+    {
+    }
+
+    /// <summary>
+    /// The editor's formatting toolbar. The text screen types plain text, so it shows no items.
+    /// </summary>
+    public class RadRichTextEditorToolbar : View
+    {
+        public static readonly BindableProperty RichTextEditorProperty = BindableProperty.Create(nameof(RichTextEditor), typeof(RadRichTextEditor), typeof(RadRichTextEditorToolbar));
+
+        public static readonly BindableProperty AutoGenerateItemsProperty = BindableProperty.Create(nameof(AutoGenerateItems), typeof(bool), typeof(RadRichTextEditorToolbar), true);
+
+        public RadRichTextEditor RichTextEditor
+        {
+            get => (RadRichTextEditor)GetValue(RichTextEditorProperty);
+            set => SetValue(RichTextEditorProperty, value);
+        }
+
+        public bool AutoGenerateItems
+        {
+            get => (bool)GetValue(AutoGenerateItemsProperty);
+            set => SetValue(AutoGenerateItemsProperty, value);
+        }
     }
 }

@@ -1,7 +1,7 @@
 // Stand-in for the phone's screen (Android's renderers can't run here): a plain text screen. It
 // prints the top page (a modal first): its title, then its visible elements numbered, and reads
-// commands: tap N, type N text, pick N item, back, quit. Alerts, action sheets and prompts are
-// answered on it. It owns the UI thread: work posted to the main thread and async continuations
+// commands: tap N, hold N, type N text, pick N item, back, quit. Alerts, action sheets and prompts
+// are answered on it. It owns the UI thread: work posted to the main thread and async continuations
 // run on it between commands, and pages get Appearing and Disappearing as they come and go.
 using System;
 using System.Collections.Concurrent;
@@ -10,13 +10,23 @@ using System.IO;
 using System.Linq;
 using System.Runtime.CompilerServices;
 using System.Text;
+using System.Net;
+using System.Text.RegularExpressions;
 using System.Threading;
+using SignaturePad.Forms;
+using Telerik.XamarinForms.RichTextEditor;
 using Xamarin.Forms.Internals;
 
 namespace Xamarin.Forms.Platform.Android
 {
     public class TextScreen
     {
+        /// <summary>
+        /// How long a held element stays pressed: longer than a long press.
+        /// </summary>
+        private static readonly TimeSpan HoldTime = TimeSpan.FromSeconds(1.5);
+
+        private readonly ConcurrentQueue<string> _commands = new ConcurrentQueue<string>();
         private readonly ConcurrentQueue<Action> _work = new ConcurrentQueue<Action>();
         private readonly AutoResetEvent _signal = new AutoResetEvent(false);
         private readonly Thread _uiThread = Thread.CurrentThread;
@@ -63,7 +73,7 @@ namespace Xamarin.Forms.Platform.Android
 
         /// <summary>
         /// Runs the screen until the user quits: each line read from input is a command, or the
-        /// answer to the open dialog.
+        /// answer to the open dialog. A command starts once the work before it is done.
         /// </summary>
         public void Run(TextReader input)
         {
@@ -72,10 +82,11 @@ namespace Xamarin.Forms.Platform.Android
                 string line;
                 while ((line = input.ReadLine()) != null)
                 {
-                    var command = line;
-                    Post(() => Execute(command));
+                    _commands.Enqueue(line);
+                    _signal.Set();
                 }
-                Quit();
+                _commands.Enqueue(null);
+                _signal.Set();
             }) { IsBackground = true };
             reader.Start();
 
@@ -84,7 +95,11 @@ namespace Xamarin.Forms.Platform.Android
             {
                 RunPending();
                 Print();
-                if (!_quit)
+                if (_commands.TryDequeue(out var command))
+                {
+                    Post(command == null ? (Action)Quit : () => Execute(command));
+                }
+                else if (!_quit)
                 {
                     _signal.WaitOne();
                 }
@@ -311,11 +326,19 @@ namespace Xamarin.Forms.Platform.Android
                 case SearchBar searchBar:
                     Add(text, depth, $"[{searchBar.Placeholder}: {searchBar.Text}]{enabled}", new Item { Type = value => Type(searchBar, () => searchBar.Text = value) });
                     return;
+                case RadRichTextEditor richTextEditor:
+                    Add(text, depth, $"[rich text: {PlainText(richTextEditor.Html)}]{enabled}",
+                        new Item { Type = value => Type(richTextEditor, () => richTextEditor.Type(value)), Tap = richTextEditor.EditBlocker.Tap });
+                    return;
+                case SignaturePadView signaturePad:
+                    var signed = signaturePad.Strokes.Any(s => s.Any()) ? "signed" : signaturePad.BackgroundImageView.Source != null ? "saved signature" : "blank";
+                    Add(text, depth, $"[signature pad: {signed}]{enabled}", new Item { Type = value => Sign(signaturePad, value) });
+                    return;
                 case Button button:
-                    Add(text, depth, $"<{(string.IsNullOrEmpty(button.Text) ? "button" : button.Text)}>{enabled}", new Item { Tap = () => Press(button) });
+                    Add(text, depth, $"<{(string.IsNullOrEmpty(button.Text) ? "button" : button.Text)}>{enabled}", new Item { Tap = () => Press(button), Hold = () => Hold(button) });
                     return;
                 case ImageButton imageButton:
-                    Add(text, depth, $"<image button>{enabled}", new Item { Tap = () => Press(imageButton) });
+                    Add(text, depth, $"<image button>{enabled}", new Item { Tap = () => Press(imageButton), Hold = () => Hold(imageButton) });
                     return;
                 case Switch toggle:
                     Add(text, depth, $"[switch: {(toggle.IsToggled ? "on" : "off")}]{enabled}", new Item { Tap = () => toggle.IsToggled = !toggle.IsToggled });
@@ -451,6 +474,51 @@ namespace Xamarin.Forms.Platform.Android
         }
 
         /// <summary>
+        /// A long press: the button is pressed, held while the app runs, then released. As on the
+        /// phone, the release still clicks it.
+        /// </summary>
+        private void Hold(IButtonController button)
+        {
+            if (!((VisualElement)button).IsEnabled)
+            {
+                return;
+            }
+            button.SendPressed();
+            RunUntil(() => false, HoldTime);
+            button.SendReleased();
+            button.SendClicked();
+        }
+
+        /// <summary>
+        /// Signing: each word of the text is drawn as one stroke, its letters setting the pen's
+        /// height, after what the pad already holds.
+        /// </summary>
+        private static void Sign(SignaturePadView pad, string value)
+        {
+            if (!pad.IsEnabled)
+            {
+                return;
+            }
+            var x = 10;
+            var strokes = new List<IEnumerable<Point>>();
+            foreach (var word in value.Split(new[] { ' ' }, StringSplitOptions.RemoveEmptyEntries))
+            {
+                strokes.Add(word.Select(c => new Point(x += 6, 20 + c % 16 * 2)).ToList());
+                x += 10;
+            }
+            pad.Strokes = pad.Strokes.Concat(strokes).ToList();
+        }
+
+        /// <summary>
+        /// The text of an HTML document, a line for each paragraph.
+        /// </summary>
+        private static string PlainText(string html)
+        {
+            var text = Regex.Replace(html ?? "", @"<br\s*/?>|</p>|</div>|</li>", "\n", RegexOptions.IgnoreCase);
+            return WebUtility.HtmlDecode(Regex.Replace(text, "<[^>]*>", "")).Trim();
+        }
+
+        /// <summary>
         /// Typing focuses the field, sets its text, then leaves it.
         /// </summary>
         private static void Type(VisualElement field, Action setText)
@@ -519,7 +587,7 @@ namespace Xamarin.Forms.Platform.Android
             }
             if (parts.Length < 2 || !int.TryParse(parts[1], out var number) || number < 1 || number > _items.Count)
             {
-                Output.WriteLine("Commands: tap N, type N text, pick N item, back, quit");
+                Output.WriteLine("Commands: tap N, hold N, type N text, pick N item, back, quit");
                 return;
             }
             var item = _items[number - 1];
@@ -528,6 +596,9 @@ namespace Xamarin.Forms.Platform.Android
             {
                 case "tap" when item.Tap != null:
                     item.Tap();
+                    break;
+                case "hold" when item.Hold != null:
+                    item.Hold();
                     break;
                 case "type" when item.Type != null:
                     item.Type(argument);
@@ -544,6 +615,7 @@ namespace Xamarin.Forms.Platform.Android
         private class Item
         {
             public Action Tap;
+            public Action Hold;
             public Action<string> Type;
             public Action<string> Pick;
         }
