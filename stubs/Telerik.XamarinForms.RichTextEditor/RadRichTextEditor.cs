@@ -2,6 +2,7 @@
 // document its source gives, or that the user types, and hands it back as HTML; the caret moves
 // as the user types. While the editor is disabled an edit blocker lies over it and reports taps.
 using System;
+using System.Collections.Generic;
 using System.Net;
 using System.Runtime.CompilerServices;
 using System.Threading.Tasks;
@@ -145,5 +146,37 @@ namespace Telerik.XamarinForms.RichTextEditor
             get => (bool)GetValue(AutoGenerateItemsProperty);
             set => SetValue(AutoGenerateItemsProperty, value);
         }
+
+        public IList<RichTextEditorToolbarItem> Items { get; } = new List<RichTextEditorToolbarItem>();
     }
+
+    /// <summary>
+    /// A toolbar item, or a group of them when it holds items of its own.
+    /// </summary>
+    public class RichTextEditorToolbarItem : View
+    {
+        public bool IsOverflowItem { get; set; }
+
+        public string Description { get; set; }
+
+        public IList<RichTextEditorToolbarItem> Items { get; } = new List<RichTextEditorToolbarItem>();
+    }
+
+    public class FontFamilyToolbarItem : RichTextEditorToolbarItem { }
+    public class FontSizeToolbarItem : RichTextEditorToolbarItem { }
+    public class BoldToolbarItem : RichTextEditorToolbarItem { }
+    public class ItalicToolbarItem : RichTextEditorToolbarItem { }
+    public class UnderlineToolbarItem : RichTextEditorToolbarItem { }
+    public class SubscriptToolbarItem : RichTextEditorToolbarItem { }
+    public class SuperscriptToolbarItem : RichTextEditorToolbarItem { }
+    public class StrikethroughToolbarItem : RichTextEditorToolbarItem { }
+    public class AlignLeftToolbarItem : RichTextEditorToolbarItem { }
+    public class TextColorToolbarItem : RichTextEditorToolbarItem { }
+    public class BulletingToolbarItem : RichTextEditorToolbarItem { }
+    public class NumberingToolbarItem : RichTextEditorToolbarItem { }
+    public class IndentToolbarItem : RichTextEditorToolbarItem { }
+    public class OutdentToolbarItem : RichTextEditorToolbarItem { }
+    public class TextFormattingToolbarItem : RichTextEditorToolbarItem { }
+    public class ClearFormattingToolbarItem : RichTextEditorToolbarItem { }
+    public class AddHyperlinkToolbarItem : RichTextEditorToolbarItem { }
 }

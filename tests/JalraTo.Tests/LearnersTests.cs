@@ -1,6 +1,4 @@
 using System;
-using System.IO;
-using System.Linq;
 using Task = System.Threading.Tasks.Task;
 using JalraTo.ViewModels;
 using JalraTo.Views;
@@ -8,7 +6,6 @@ using Meldaro.Models.Database;
 using Meldaro.Models.Models.Interfaces;
 using Meldaro.Services.Database.Interfaces;
 using Meldaro.Services.Util.Interfaces;
-using Microsoft.AspNetCore.Builder;
 using Ninject;
 using Xamarin.Forms;
 using Xunit;
@@ -19,56 +16,8 @@ namespace JalraTo.Tests
     /// The assessor's learners: synced down from the server stand-in, then opened, counted and
     /// picked, from a user name login on the Development server.
     /// </summary>
-    public class LearnersTests : AppHost
+    public class LearnersTests : LoggedInHost
     {
-        private readonly WebApplication _server;
-
-        public LearnersTests()
-        {
-            _server = Server.EportfolioServer.Create("http://localhost:14688", Path.Combine(Home, "server"));
-            Task.Run(() => _server.StartAsync()).Wait();
-            WaitFor<LoginView>();
-            Do("type", "[User name or e-mail", "#DEVELOPER");
-            Do("pick", "[Server", "Development");
-            Do("type", "[User name or e-mail", "amorgan");
-            Do("type", "[Password", "Assessor1!");
-            Do("tap", "<Login>");
-            WaitFor<AssessorLearnersListView>();
-        }
-
-        /// <summary>
-        /// Sync all, then Continue back to the list. The sync button lies over its picture, with no
-        /// text of its own.
-        /// </summary>
-        private void SyncAll()
-        {
-            Do("tap", "<Sync all>");
-            WaitFor<AssessorLearnersSyncView>();
-            Do("tap", "<button>");
-            Until("Sync complete");
-            Do("tap", "<Continue>");
-            WaitFor<AssessorLearnersListView>();
-            Until("Tom Baker");
-        }
-
-        private void Until(string text)
-        {
-            Assert.True(Screen.RunUntil(() => Screen.Render().Contains(text), TimeSpan.FromSeconds(20)), Screen.Render());
-        }
-
-        /// <summary>
-        /// Taps the first element below the line that holds the text, or the last one above it.
-        /// </summary>
-        private void TapNear(string text, bool below = true)
-        {
-            var lines = Screen.Render().Split('\n').ToList();
-            var at = lines.FindIndex(l => l.Contains(text));
-            var near = below ? lines.Skip(at) : lines.Take(at).Reverse();
-            Do("tap", near.First(l => int.TryParse(l.Substring(0, Math.Min(3, l.Length)), out _)).Substring(3));
-        }
-
-        private string Shown => string.Join("|", Screen.Render().Split('\n').Select(l => l.Trim()));
-
         [Fact]
         public void SyncAllDownloadsEachLearnerAndTheDashboardCountsTheirRecords()
         {
@@ -165,11 +114,5 @@ namespace JalraTo.Tests
         private User LoggedIn => App.Container.Get<IAppStateHolder>().LoggedInUser;
 
         private static User Learner(int id) => App.Container.Get<IUserDataService>().GetUserById(id);
-
-        public override void Dispose()
-        {
-            Task.Run(() => _server.StopAsync()).Wait();
-            base.Dispose();
-        }
     }
 }

@@ -8,6 +8,7 @@ using System;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;
 using System.Collections.Specialized;
+using System.Linq;
 using System.Runtime.CompilerServices;
 using System.Windows.Input;
 using Xamarin.Forms;
@@ -191,6 +192,7 @@ namespace JalraTo.ViewModels
         {
             // Create a list for Rules Collection View
             OutcomesUI = new ObservableCollection<object>();
+            var learningAimRules = _learningAimDataService.GetLearningAimRulesByLAID(LearningAimId);
 
             // Get Rules for Unit
             foreach (var awarded in LearningAimList)
@@ -211,7 +213,7 @@ namespace JalraTo.ViewModels
                                     {
                                         // One lookup per rule. The result is added as returned, in
                                         // element and rule order.
-                                        var learningAimRule = _learningAimDataService.GetLearningAimRuleByRuleID(rule.ID);
+                                        var learningAimRule = learningAimRules.FirstOrDefault(r => r.RuleID == rule.ID);
                                         OutcomesUI.Add(learningAimRule);
                                     }
                                 }

@@ -101,10 +101,11 @@ namespace JalraTo.ViewModels
         private async void OnSelectionChangedCommand(object obj)
         {
             Console.WriteLine("OnSelectionChangedCommand");
-            // A null selection opens nothing.
+            // A null selection opens nothing. The criteria page lists the criteria of the chosen
+            // outcome's unit, the UnitLearningAim this page was opened with.
             if (obj != null)
             {
-                await _navigationService.NavigateToAsync<ProgressCriteriaViewModel>(obj, this);
+                await _navigationService.NavigateToAsync<ProgressCriteriaViewModel>(Parameter, this);
             }
         }
 
@@ -224,6 +225,7 @@ namespace JalraTo.ViewModels
             {
                 // A new collection is built on every call, so no old groups carry over.
                 OutcomesUI = new ObservableCollection<object>();
+                var learningAimRules = _learningAimDataService.GetLearningAimRulesByLAID(LearningAimId);
                 foreach (var learningAim in LearningAimList)
                 {
                     if (learningAim.Units != null)
@@ -243,7 +245,7 @@ namespace JalraTo.ViewModels
                                             // "1.2. Check tools".
                                             var ruleName = rule.Ref + ". " + rule.PlainText;
                                             //using normal rule shouldn't be required any longer as this is linked to a leaning aim. We can get the rule text from the learning aim ID relation so grabbing here using a specific function.
-                                            var learningAimRule = _learningAimDataService.GetLearningAimRuleByRuleID(rule.ID);
+                                            var learningAimRule = learningAimRules.FirstOrDefault(r => r.RuleID == rule.ID);
                                             // The figures come from the learning aim rule, not the
                                             // plain rule. For example, Covered 2 and Needed 5 show
                                             // "2/5", and Progress 40 shows "40%".

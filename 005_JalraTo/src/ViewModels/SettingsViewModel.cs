@@ -320,13 +320,14 @@ namespace JalraTo.ViewModels
         {
             Device.BeginInvokeOnMainThread(() =>
             {
+                OnShowTutorial();
             });
         }
 
 
         private async void OnShowTutorial()
         {
-            await MainPage.Navigation.PushModalAsync(new HelpScreensView(), true);
+            await MainPage.Navigation.PushModalAsync(new HelpScreensView { BindingContext = this }, true);
 
         }
 

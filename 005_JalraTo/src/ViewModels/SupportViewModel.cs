@@ -249,6 +249,8 @@ namespace JalraTo.ViewModels
             {
                 Busy = false;
                 ErrorMessage = "Successful";
+                // The ticket the server filed the request under.
+                TicketNumber = _appStateHolder.TicketNumber;
             });
 
             //Unsubscribe from events

@@ -1,9 +1,4 @@
-using Meldaro.Api.Models;
-using JalraTo.Controls;
-using JalraTo.CustomControls;
 using JalraTo.Services;
-using Xamarin.CommunityToolkit.Extensions;
-using Xamarin.CommunityToolkit.UI.Views.Options;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
 

@@ -17,6 +17,18 @@ namespace JalraTo.Views
             InitializeComponent();
         }
 
+        protected override void OnAppearing()
+        {
+            base.OnAppearing();
+            ((SettingsViewModel)BindingContext).OnAppearing();
+        }
+
+        protected override void OnDisappearing()
+        {
+            base.OnDisappearing();
+            ((SettingsViewModel)BindingContext).OnDisappearing();
+        }
+
         /// <summary>
         /// Builds the page in code rather than XAML. The view model is set first so every binding
         /// below resolves against it. Menu rows are transparent buttons laid over their label and
@@ -133,6 +145,19 @@ namespace JalraTo.Views
             var archiveLine = CreateLine();
             Place(archiveLine, 6, 0, 4);
             settingsGrid.Children.Add(archiveLine);
+
+            // Help
+            var helpLabel = CreateMenuLabel("Help");
+            Place(helpLabel, 7, 0, 2);
+            settingsGrid.Children.Add(helpLabel);
+
+            var helpChevron = CreateChevron(LayoutOptions.CenterAndExpand);
+            Place(helpChevron, 7, 2, 2);
+            settingsGrid.Children.Add(helpChevron);
+
+            var helpButton = CreateMenuButton("ShowTutorialButtonCommand");
+            Place(helpButton, 7, 0, 4);
+            settingsGrid.Children.Add(helpButton);
 
             var syncLine = CreateLine();
             Place(syncLine, 8, 0, 4);

@@ -334,6 +334,7 @@ namespace Meldaro.Services.Util
                     _appStateHolder.SetMainUserDatabase(id);
                     _appStateHolder.SetAppStateUser(user);
                     user.ProfileImageBytes = _utilService.LoadProfileDataFromStorage(user);
+                    _appStateHolder.LoggedOnOffline = true;
                     return true;
                 }
             }
