@@ -21,9 +21,17 @@ namespace JalraTo.Tests
             Environment.SetEnvironmentVariable("XDG_DOCUMENTS_DIR", Home);
         }
 
+        /// <summary>
+        /// The folder goes when the test run ends: requests a test left running may still write
+        /// the app's databases after it.
+        /// </summary>
         public virtual void Dispose()
         {
-            try { Directory.Delete(Home, true); } catch (IOException) { }
+            var home = Home;
+            AppDomain.CurrentDomain.ProcessExit += (sender, e) =>
+            {
+                try { Directory.Delete(home, true); } catch (IOException) { }
+            };
         }
     }
 }
