@@ -447,8 +447,6 @@ namespace Meldaro.Enums
         Manager = 1008,
         Annotator = 1009,
         Mentor = 1010,
-        TUTOR = 1011,
-        ADMIN_STAFF = 1012,
         Regional_Assessor = 1013,
         SecondaryAssessor = 1014,
         TeacherAssessor = 1015,

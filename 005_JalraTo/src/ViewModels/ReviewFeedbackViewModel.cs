@@ -186,6 +186,15 @@ namespace JalraTo.ViewModels
             InvertShowEmployerFeedback = !ShowEmployerFeedback;
         }
 
+        /// <summary>
+        /// A tap on a locked editor asks, as the edit or unlock button does, to make the review
+        /// editable again.
+        /// </summary>
+        public void EditUnlockButtonTapped(object obj)
+        {
+            OnUnlockButtonCommand(obj);
+        }
+
         private async void OnBackButton(object obj)
         {
             await _navigationService.GoBackAsync();

@@ -350,13 +350,13 @@ namespace JalraTo.ViewModels
         }
 
         /// <summary>
-        /// For learner and mentor users the learner may sign only after the assessor has signed.
+        /// For assessors the learner may sign only after the assessor has signed.
         /// Other roles need only a missing learner signature and an unlocked review.
         /// </summary>
         private void OnLearnerShowButtonCommand(object obj)
         {
             ShowLearnerSignature = !ShowLearnerSignature;
-            if (_appStateHolder.LoggedInUser.Role == Meldaro.Enums.RoleType.Learner || _appStateHolder.LoggedInUser.Role == Meldaro.Enums.RoleType.Mentor)
+            if (_appStateHolder.IsAssessorLoggedIn())
             {
                 ShowLearnerSignatureButtons = ShowLearnerSignature && Review.AssessorSignature != null && Review.LearnerSignature == null && Unlocked;
             }
@@ -491,9 +491,9 @@ namespace JalraTo.ViewModels
                 bool lsign = Review.LearnerSignature != null;
                 bool esign = Review.EmployerSignature != null;
                 bool showEmp = _reviewUtilService.CanShowEmployer(Review);
-                // On learner and mentor devices the three signatures are collected in turn on the
+                // On an assessor's device the three signatures are collected in turn on the
                 // same device.
-                if (_appStateHolder.LoggedInUser.Role == Meldaro.Enums.RoleType.Learner || _appStateHolder.LoggedInUser.Role == Meldaro.Enums.RoleType.Mentor)
+                if (_appStateHolder.IsAssessorLoggedIn())
                 {
                     // Wipes any pad whose signature is not saved on the review. This stops ink
                     // drawn earlier, or a leftover background image, from appearing as if it were
@@ -523,9 +523,9 @@ namespace JalraTo.ViewModels
                     LearnerAvailable = true;
                     EmployerAvailable = showEmp;
                     EnableAssessor = !asign && Unlocked;
-                    // The learner may sign only after the assessor has signed, and only while the
-                    // review is with the assessor. The assessor is the one passing the device.
-                    EnableLearner = (asign && !esign && !lsign && withWho.Role == Meldaro.Enums.RoleType.Assessor && Unlocked);
+                    // The learner may sign only after the assessor has signed, and only once the
+                    // assessor has passed the device to the learner.
+                    EnableLearner = (asign && !esign && !lsign && withWho.Role == Meldaro.Enums.RoleType.Learner && Unlocked);
                     // The employer may sign only if the organisation allows it, both other parties
                     // have signed, and the review is currently with the employer.
                     EnableEmployer = showEmp && asign && lsign && (!esign && withWho.Role == Meldaro.Enums.RoleType.Employer && Unlocked);
@@ -574,7 +574,7 @@ namespace JalraTo.ViewModels
             PassToButtonText = null;
 
 
-            if (_appStateHolder.LoggedInUser.Role == Meldaro.Enums.RoleType.Learner || _appStateHolder.LoggedInUser.Role == Meldaro.Enums.RoleType.Mentor)
+            if (_appStateHolder.IsAssessorLoggedIn())
             {
                 // With no assessor signature the review cannot go to anyone else yet, so the only
                 // options offered are syncing or finishing later.

@@ -1,3 +1,4 @@
+using JalraTo.ViewModels;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
 
@@ -10,6 +11,18 @@ namespace JalraTo.Views
 		{
 			// This also creates the ReviewCreateViewModel that the XAML sets as BindingContext.
 			InitializeComponent();
+		}
+
+		protected override void OnAppearing()
+		{
+			base.OnAppearing();
+			((ReviewCreateViewModel)BindingContext).OnAppearing();
+		}
+
+		protected override void OnDisappearing()
+		{
+			base.OnDisappearing();
+			((ReviewCreateViewModel)BindingContext).OnDisappearing();
 		}
 	}
 }

@@ -44,6 +44,49 @@ namespace JalraTo.Views
                 .EditBlocker
                 .AddEventHandlerToEditBlocker (this.DisplayBluePanel);
         }
+
+        protected override void OnAppearing()
+        {
+            base.OnAppearing();
+
+            assessorFeedbackRichTextEditor.Behaviors.Add(new Behaviors.PickImageBehavior());
+            learnerFeedbackRichTextEditor.Behaviors.Add(new Behaviors.PickImageBehavior());
+            employerFeedbackRichTextEditor.Behaviors.Add(new Behaviors.PickImageBehavior());
+
+            ((ViewModels.ReviewFeedbackViewModel)BindingContext).AssessorFeedbackRichTextEditor = assessorFeedbackRichTextEditor;
+            ((ViewModels.ReviewFeedbackViewModel)BindingContext).LearnerFeedbackRichTextEditor = learnerFeedbackRichTextEditor;
+            ((ViewModels.ReviewFeedbackViewModel)BindingContext).EmployerFeedbackRichTextEditor = employerFeedbackRichTextEditor;
+
+            ((ViewModels.ReviewFeedbackViewModel)BindingContext).OnAppearing();
+
+            // Subscribed only after the view model's OnAppearing, so selection changes made while
+            // it loads the editors are not copied back into the feedback.
+            assessorFeedbackRichTextEditor.PropertyChanged += RadRichTextEditor_TextChanged;
+            learnerFeedbackRichTextEditor.PropertyChanged += RadRichTextEditor_TextChanged;
+            employerFeedbackRichTextEditor.PropertyChanged += RadRichTextEditor_TextChanged;
+        }
+
+        protected override void OnDisappearing()
+        {
+            // Removed here to match the subscriptions in OnAppearing, so a page that appears again
+            // does not copy feedback twice per cursor move.
+            assessorFeedbackRichTextEditor.PropertyChanged -= RadRichTextEditor_TextChanged;
+            learnerFeedbackRichTextEditor.PropertyChanged -= RadRichTextEditor_TextChanged;
+            employerFeedbackRichTextEditor.PropertyChanged -= RadRichTextEditor_TextChanged;
+
+            base.OnDisappearing();
+            ((ViewModels.ReviewFeedbackViewModel)BindingContext).OnDisappearing();
+        }
+
+        private void RadRichTextEditor_TextChanged(object sender, System.ComponentModel.PropertyChangedEventArgs e)
+        {
+            // Feedback is copied back only when the cursor or selection moves; other property
+            // changes on the editor are ignored.
+            if (e.PropertyName == "SelectionRange")
+            {
+                ((ViewModels.ReviewFeedbackViewModel)BindingContext).MapUIBackToFeedback();
+            }
+        }
         /// <summary>
         /// Runs when a locked editor's edit blocker is tapped. It closes that blocker first and
         /// then asks the view model to unlock editing. The casts assume the sender is an
@@ -63,9 +106,9 @@ namespace JalraTo.Views
         /// they return null, or false for bools, before a context is set. Setters cast without a
         /// null check, so setting one before BindingContext is assigned throws.
         /// </summary>
-        public ImageSource CircleValue { get => ((BaseViewModel)this.BindingContext)?.CircleValue; set => (((BaseViewModel)this.BindingContext).CircleValue) = value; }
+        public ImageSource CircleValue { get => ((ReviewFeedbackViewModel)this.BindingContext)?.CircleValue; set => (((ReviewFeedbackViewModel)this.BindingContext).CircleValue) = (FFImageLoading.Svg.Forms.SvgImageSource)value; }
 
-        public string CircleOutOfValue { get => ((BaseViewModel)this.BindingContext)?.CircleOutOfValue; set => (((BaseViewModel)this.BindingContext).CircleOutOfValue) = value; }
+        public string CircleOutOfValue { get => ((ReviewFeedbackViewModel)this.BindingContext)?.CircleOutOfValue; set => (((ReviewFeedbackViewModel)this.BindingContext).CircleOutOfValue) = value; }
 
         public string EditUnlockText { get => ((ReviewFeedbackViewModel)this.BindingContext)?.EditUnlockText; set => (((ReviewFeedbackViewModel)this.BindingContext).EditUnlockText) = value; }
 

@@ -34,6 +34,28 @@ namespace JalraTo.Views
             LearnerStatus.SelectedIndex = -1;
         }
 
+        /// <summary>
+        /// Shell's query parameters. The app navigates on a NavigationPage, which hands the review's
+        /// mobile ID to the view model instead, so these are only kept.
+        /// </summary>
+        public string ReviewId { get; set; }
+
+        public string AssessmentId { get; set; }
+
+        public string ShowUnlockButton { get; set; }
+
+        protected override void OnAppearing()
+        {
+            base.OnAppearing();
+            ((ReviewOverviewViewModel)BindingContext).OnAppearing();
+        }
+
+        protected override void OnDisappearing()
+        {
+            base.OnDisappearing();
+            ((ReviewOverviewViewModel)BindingContext).OnDisappearing();
+        }
+
         private void InitializeComponent()
         {
             ReviewOverviewViewPage = this;

@@ -1,16 +1,24 @@
 using FFImageLoading.Svg.Forms;
 using JalraTo.ButtonEventTriggers;
 using JalraTo.Converter;
-using JalraTo.ModelViews;
 using JalraTo.ViewModels;
 using Xamarin.Forms;
-using Xamarin.Forms.Xaml;
+using Xamarin.Forms.Internals;
 
 namespace JalraTo.Views
 {
-    [XamlCompilation(XamlCompilationOptions.Compile)]
     public partial class ReviewsListView : ContentPage
     {
+        private ReviewsListView ReviewsListViewPage;
+        private Grid xShowAssessorMenu;
+        private Button AssessorScheduled;
+        private Button AssessorPending;
+        private Button AssessorSyncReady;
+        private Button LearnerPending;
+        private Button LearnerSyncReady;
+        private CollectionView ReviewsListCollectionView;
+        private SvgCachedImage SyncSpinner;
+
         /// <summary>
         /// Builds the page in code. The learner menu's visibility is bound to the assessor grid's
         /// IsVisible through InvertBool, so exactly one status menu shows in row 0.
@@ -19,6 +27,9 @@ namespace JalraTo.Views
         {
             ReviewsListViewPage = this;
             StyleId = "ReviewsListViewPage";
+            // The cards' buttons find the page by this name (ReviewItemTemplate.FindReference).
+            NameScope.SetNameScope(this, new NameScope());
+            NameScope.GetNameScope(this).RegisterName("ReviewsListViewPage", this);
 
             var invertBool = new BoolInvertorConverter();
             Resources = new ResourceDictionary { { "InvertBool", invertBool } };

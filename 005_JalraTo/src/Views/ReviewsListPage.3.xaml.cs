@@ -17,6 +17,13 @@ namespace JalraTo.Views
             private const string DateFormat = "{0:dd MMM, yyyy  hh\\:mmtt}";
             private const string PageReferenceName = "ReviewsListViewPage";
 
+            /// <summary>
+            /// The template, the list, the page's grid and the page, searched in turn for resources
+            /// and names.
+            /// </summary>
+            internal object[] parentValues;
+            internal ReviewsListView root;
+
             internal object LoadDataTemplate()
             {
                 var grid = new Grid

@@ -1,7 +1,4 @@
 using System.ComponentModel;
-using Meldaro.Api.Model;
-using JalraTo.DI_Interfaces;
-using JalraTo.Helpers;
 using JalraTo.ViewModels;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;

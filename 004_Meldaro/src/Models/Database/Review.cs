@@ -189,11 +189,6 @@ namespace Meldaro.Models.Database
   [Table("ReviewCompletedAssessment")]
   public class ReviewCompletedAssessment
   {
-    /// <summary>
-    /// ReviewMobileID is marked as an auto-increment primary key here, so SQLite assigns it on
-    /// insert and a given value is not kept.
-    /// </summary>
-    [PrimaryKey, AutoIncrement]
     [JsonProperty("ReviewMobileID")]
     public int ReviewMobileID { get; set; }
     
@@ -207,11 +202,6 @@ namespace Meldaro.Models.Database
   [Table("ReviewCompletedUnit")]
   public class ReviewCompletedUnit
   {
-    /// <summary>
-    /// As with ReviewCompletedAssessment, the auto-increment key is ReviewMobileID itself, so each
-    /// review can hold only one row by key.
-    /// </summary>
-    [PrimaryKey,AutoIncrement]
     [JsonProperty("ReviewMobileID")]
     public int ReviewMobileID { get; set; }
 
