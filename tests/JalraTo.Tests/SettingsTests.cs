@@ -43,7 +43,7 @@ namespace JalraTo.Tests
         public void SettingsShowTheCentreSettingsOpenHelpAndLogOut()
         {
             OpenSettings();
-            Assert.Contains("'ReviewSingleUnit' Setting : Disabled|'ReviewAllUnits' Setting: Enabled", Shown);
+            Assert.Contains("'ReviewSingleUnit' Setting : Enabled|'ReviewAllUnits' Setting: Enabled", Shown);
             TapNear("Help");
             WaitFor<HelpScreensView>();
             Do("tap", "[switch: on]");
