@@ -6,6 +6,8 @@ using Android.Media;
 using Xamarin.CommunityToolkit.Core;
 using Xamarin.Forms;
 
+[assembly: XmlnsDefinition("http://xamarin.com/schemas/2020/toolkit", "Xamarin.CommunityToolkit.UI.Views")]
+
 namespace Xamarin.CommunityToolkit.UI.Views
 {
     public enum MediaElementState
@@ -26,6 +28,8 @@ namespace Xamarin.CommunityToolkit.UI.Views
 
         public static readonly BindableProperty CurrentStateProperty = BindableProperty.Create(nameof(CurrentState), typeof(MediaElementState), typeof(MediaElement), MediaElementState.Closed);
 
+        public static readonly BindableProperty AspectProperty = BindableProperty.Create(nameof(Aspect), typeof(Aspect), typeof(MediaElement), Aspect.AspectFit);
+
         private MediaPlayer _player;
 
         [TypeConverter(typeof(MediaSourceConverter))]
@@ -33,6 +37,12 @@ namespace Xamarin.CommunityToolkit.UI.Views
         {
             get => (MediaSource)GetValue(SourceProperty);
             set => SetValue(SourceProperty, value);
+        }
+
+        public Aspect Aspect
+        {
+            get => (Aspect)GetValue(AspectProperty);
+            set => SetValue(AspectProperty, value);
         }
 
         public bool ShowsPlaybackControls

@@ -49,11 +49,13 @@ namespace Xamarin.Essentials
     public static class FilePicker
     {
         /// <summary>
-        /// The phone has no files to offer, so the picker closes as if cancelled.
+        /// The phone's file chooser, on the app's screen: the user names a file of this machine by
+        /// its path. Closing it, or a name that is no file, picks nothing, as a cancel does.
         /// </summary>
-        public static Task<FileResult> PickAsync()
+        public static async Task<FileResult> PickAsync()
         {
-            return Task.FromResult<FileResult>(null);
+            var path = await Xamarin.Forms.Application.Current.MainPage.DisplayPromptAsync("Choose a file", "The path of the file to pick", "Pick", "Cancel");
+            return string.IsNullOrWhiteSpace(path) || !File.Exists(path) ? null : new FileResult(Path.GetFullPath(path));
         }
     }
 

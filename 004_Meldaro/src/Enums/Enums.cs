@@ -442,8 +442,12 @@ namespace Meldaro.Enums
         External = 1003,
         Internal = 1004,
         Peer = 1005,
-        Teacher = 1006,
-        Student = 1007,
+        /// <summary>
+        /// The audio evidence page's names for the assessor and the learner, as the other evidence
+        /// pages name them.
+        /// </summary>
+        Teacher = Assessor,
+        Student = Learner,
         Manager = 1008,
         Annotator = 1009,
         Mentor = 1010,

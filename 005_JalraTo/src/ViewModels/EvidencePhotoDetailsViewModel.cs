@@ -706,14 +706,14 @@ namespace JalraTo.ViewModels
         }
 
         /// <summary>
-        /// The file shared is built from Path alone, not from FullPath.
+        /// The file shared is the evidence's own file; Path alone is its folder.
         /// </summary>
         private async void ShareFile()
         {
             var request = new ShareFileRequest()
             {
                 Title = "Share File",
-                File = new ShareFile(SelectedEvidence.Path)
+                File = new ShareFile(SelectedEvidence.FullPath)
             };
             await Share.RequestAsync(request);
         }

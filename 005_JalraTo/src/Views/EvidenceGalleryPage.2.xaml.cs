@@ -9,8 +9,11 @@ namespace JalraTo.Views
 {
     public partial class EvidenceGalleryView : ContentPage
     {
-        private sealed partial class an
+        private sealed partial class EvidenceTemplateLoader
         {
+            internal object[] parentValues;
+            internal EvidenceGalleryView root;
+
             /// <summary>
             /// Builds one tile as a single-column grid with three rows: 30 high for the status
             /// icons, then two rows sized to their content for the picture and the description.

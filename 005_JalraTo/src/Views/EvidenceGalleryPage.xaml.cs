@@ -3,13 +3,7 @@ using System;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
 using JalraTo.ViewModels;
-using Telerik.XamarinForms.Primitives;
-using Meldaro.Shared.Entities;
-using Meldaro.Shared.Services.Evidence;
 using FFImageLoading.Forms;
-using JalraTo.Generics;
-using JalraTo.Services.Database;
-using JalraTo.Services.MeldaroSync;
 using JalraTo.Services;
 using FFImageLoading.Svg.Forms;
 using Plugin.Media;
@@ -18,6 +12,21 @@ namespace JalraTo.Views
 {
     public partial class EvidenceGalleryView : ContentPage
     {
+		private EvidenceGalleryView EvidenceGallery;
+		private CollectionView EvidenceCV;
+		private Button filterPhotoButton;
+		private Button filterVideoButton;
+		private Button filterAudioButton;
+		private Button filterAllButton;
+		private SvgCachedImage SyncAllEvidenceSvg;
+		private Button SyncAllEvidenceButton;
+		private SvgCachedImage SyncEvidenceSvg;
+		private Button SyncEvidenceButton;
+		private SvgCachedImage AddEvidenceSvg;
+		private Button AddEvidenceButton;
+		private SvgCachedImage ClearEvidenceSvg;
+		private Button ClearEvidenceButton;
+
 		/// <summary>
 		/// Builds the whole page in code; the binding context is an EvidenceGalleryViewModel, so
 		/// every binding path below names a property of that view model.
@@ -25,6 +34,12 @@ namespace JalraTo.Views
 		public EvidenceGalleryView()
 		{
 			InitializeComponent();
+		}
+
+		protected override void OnAppearing()
+		{
+			base.OnAppearing();
+			((EvidenceGalleryViewModel)BindingContext).OnAppearing();
 		}
 
 		/// <summary>

@@ -48,9 +48,13 @@ namespace Meldaro.Services.Database
             return Evidence.FirstOrDefault(e => e.MobileID == mobileID && e.IsTrashed == false);
         }
 
+        /// <summary>
+        /// An upload leaves the status as it was, and a deleted recording is only marked trashed,
+        /// so evidence with a server ID or in the trash is left out here.
+        /// </summary>
         public List<Evidence> GetEvidenceToUploadForUser(int userId)
         {
-            return Evidence.Where(evidence => evidence.Status == EvidenceStatus.ReadyToUpload && evidence.UserID == userId).ToList();
+            return Evidence.Where(evidence => evidence.Status == EvidenceStatus.ReadyToUpload && evidence.UserID == userId && evidence.ID == 0 && evidence.IsTrashed == false).ToList();
         }
 
         public bool IsAllEvidenceUploaded(int userId)
