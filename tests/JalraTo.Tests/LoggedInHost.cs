@@ -67,7 +67,8 @@ namespace JalraTo.Tests
             var lines = Screen.Render().Split('\n').ToList();
             var at = lines.FindIndex(l => l.Contains(text));
             var near = below ? lines.Skip(at) : lines.Take(at).Reverse();
-            Do("tap", near.First(l => int.TryParse(l.Substring(0, Math.Min(3, l.Length)), out _)).Substring(3));
+            Screen.Execute("tap " + near.First(l => int.TryParse(l.Substring(0, Math.Min(3, l.Length)), out _)).Substring(0, 3).Trim());
+            Screen.RunPending();
         }
 
         protected string Shown => string.Join("|", Screen.Render().Split('\n').Select(l => l.Trim()));
