@@ -1,7 +1,10 @@
 // Stand-in for Telerik UI for Xamarin's rich text editor (not served): the editor holds the HTML
 // document its source gives, or that the user types, and hands it back as HTML; the caret moves
 // as the user types. While the editor is disabled an edit blocker lies over it and reports taps.
+// The picture its PickImage handler accepts goes into the document (the toolbar's picture item
+// asks for one on a phone; the text screen types plain text and shows no toolbar items).
 using System;
+using System.IO;
 using System.Net;
 using System.Runtime.CompilerServices;
 using System.Threading.Tasks;
@@ -32,6 +35,16 @@ namespace Telerik.XamarinForms.RichTextEditor
         public TextRange SelectionRange => (TextRange)GetValue(SelectionRangeProperty);
 
         public EditBlocker EditBlocker { get; } = new EditBlocker();
+
+        /// <summary>
+        /// The user asks to insert a picture; a handler answers through the arguments.
+        /// </summary>
+        public event EventHandler<PickImageEventArgs> PickImage;
+
+        internal void InsertImage(RichTextImageSource image)
+        {
+            Html += $"<img src=\"data:image/{image.Type.ToString().ToLowerInvariant()};base64,{Convert.ToBase64String(image.Data)}\" />";
+        }
 
         /// <summary>
         /// The document as the user sees it.
@@ -79,6 +92,49 @@ namespace Telerik.XamarinForms.RichTextEditor
         }
 
         public static implicit operator RichTextSource(string html) => FromString(html);
+    }
+
+    public enum RichTextImageType { Png, Jpeg }
+
+    public class RichTextImageSource
+    {
+        internal byte[] Data { get; private set; }
+
+        internal RichTextImageType Type { get; private set; }
+
+        public static RichTextImageSource FromStream(Stream stream, RichTextImageType type)
+        {
+            using (var memory = new MemoryStream())
+            {
+                stream.CopyTo(memory);
+                return new RichTextImageSource { Data = memory.ToArray(), Type = type };
+            }
+        }
+    }
+
+    public class PickImageEventArgs : EventArgs
+    {
+        private readonly RadRichTextEditor _editor;
+
+        internal PickImageEventArgs(RadRichTextEditor editor)
+        {
+            _editor = editor;
+        }
+
+        /// <summary>
+        /// The picked picture goes into the document.
+        /// </summary>
+        public void Accept(RichTextImageSource imageSource)
+        {
+            _editor.InsertImage(imageSource);
+        }
+
+        /// <summary>
+        /// No picture was picked; the document stays as it is.
+        /// </summary>
+        public void Cancel()
+        {
+        }
     }
 
     public class TextRange

@@ -536,11 +536,11 @@ namespace JalraTo.ViewModels
             }
         }
         
-        private void OnEmployerTrashFeedbackButtonCommand()
+        private async void OnEmployerTrashFeedbackButtonCommand()
         {
-            if (EmployerFeedback != null)
+            if (EmployerFeedback != null && EmployerFeedback.Evidence != null)
             {
-                _ = LearnerFeedback.Evidence;
+                await ShowTrashAlert(EmployerFeedback.Evidence, RoleType.Manager);
             }
         }
         
@@ -623,10 +623,12 @@ namespace JalraTo.ViewModels
 
         public void OnDisappearing()
         {
-            // Playback is stopped only on a real leave, not while views are being popped.
+            // Playback is stopped, and the typed feedback saved, only on a real leave, not while
+            // views are being popped.
             if (!_appStateHolder.PoppingViews)
             {
                 StopAnyPlayback();
+                MapUIBackToFeedback();
             }
         }
 

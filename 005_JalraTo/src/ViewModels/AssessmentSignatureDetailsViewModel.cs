@@ -108,7 +108,7 @@ namespace JalraTo.ViewModels
             set { SetProperty(ref _visitType, value); }
         }
 
-        public void AssessorSignatureDetailsViewModel()
+        public AssessmentSignatureDetailsViewModel()
         {
             Title = "Assessment Signature Details";
         }

@@ -205,7 +205,7 @@ namespace JalraTo.ViewModels
 
             // For assessor-side users, the learner's buttons also require the assessor signature
             // to exist first.
-            if (_appStateHolder.LoggedInUser.Role == Meldaro.Enums.RoleType.External || _appStateHolder.LoggedInUser.Role == Meldaro.Enums.RoleType.Internal)
+            if (_appStateHolder.IsAssessorLoggedIn())
             {
                 ShowLearnerSignatureButtons = ShowLearnerSignature && Assessment.AssessorSignature != null && Assessment.LearnerSignature == null;
             }
@@ -275,9 +275,9 @@ namespace JalraTo.ViewModels
                 // EmployerID of zero or less turns it off even when the setting is on.
                 var employerAvailable = _methodDataService.GetPrimaryMethodSettings(Assessment.MethodID, Meldaro.Enums.MethodSetting.EmployerMethod) && Assessment.EmployerID > 0;
 
-                // External and Internal users sign as assessor and may hand the device on. Any
-                // other role only sees the learner pad.
-                if (_appStateHolder.LoggedInUser.Role == Meldaro.Enums.RoleType.External || _appStateHolder.LoggedInUser.Role == Meldaro.Enums.RoleType.Internal)
+                // Assessors sign as assessor and may hand the device on. Any other role only sees
+                // the learner pad.
+                if (_appStateHolder.IsAssessorLoggedIn())
                 {
                     // Pads whose role has no stored signature are emptied, both the background
                     // image and the strokes. This stops a pad from showing a signature that was
@@ -298,7 +298,7 @@ namespace JalraTo.ViewModels
                         EmployerSignaturePad.Clear();
                     }
                     // The learner and employer pads are enabled only while the assessment is with
-                    // a Peer user.
+                    // the learner or the employer in turn.
                     var whosAssessmentWithUser = _assessmentUtilService.WhosAssessmentWith(Assessment);
                     AssessorAvailable = true;
                     LearnerAvailable = true;
@@ -307,10 +307,10 @@ namespace JalraTo.ViewModels
                     EnableAssessor = !hasAssessorSign;
                     // The learner may sign only after the assessor has signed and before any
                     // employer signature exists.
-                    EnableLearner = hasAssessorSign && !hasEmployerSign && !hasLearnerSign && whosAssessmentWithUser.Role == Meldaro.Enums.RoleType.Peer;
+                    EnableLearner = hasAssessorSign && !hasEmployerSign && !hasLearnerSign && whosAssessmentWithUser.Role == Meldaro.Enums.RoleType.Learner;
                     // The employer comes last and needs both earlier signatures plus employer
                     // sign-off being available.
-                    EnableEmployer = EmployerAvailable && hasAssessorSign && hasLearnerSign && !hasEmployerSign && whosAssessmentWithUser.Role == Meldaro.Enums.RoleType.Peer;
+                    EnableEmployer = EmployerAvailable && hasAssessorSign && hasLearnerSign && !hasEmployerSign && whosAssessmentWithUser.Role == Meldaro.Enums.RoleType.Employer;
 
                     // Sign buttons appear only for a pad that is expanded and still unsigned.
                     ShowAssessorSignatureButtons = ShowAssessorSignature && !hasAssessorSign;

@@ -7,6 +7,7 @@ using System.Windows.Input;
 using Xamarin.Forms;
 using Ninject;
 using System;
+using System.Linq;
 
 namespace JalraTo.ViewModels
 {
@@ -124,7 +125,7 @@ namespace JalraTo.ViewModels
                     {
                         foreach (WrittenQuestion question in writtenQuestionForm.Questions)
                         {
-                            _writtenQuestionFormDataService.GetWrittenQuestionCriteriasByQuestionId((int)question.ID);
+                            Rule rule = _writtenQuestionFormDataService.GetWrittenQuestionCriteriasByQuestionId((int)question.ID).FirstOrDefault();
                             if (question != null)
                             {
                                 WrittenQuestionsUI.Add(new WrittenQuestionUI
@@ -133,9 +134,9 @@ namespace JalraTo.ViewModels
                                     WrittenQuestionMobileID = question.MobileID,
                                     WrittenQuestionID = (int)question.ID,
                                     Question = question.Question,
-                                    Answer = "Test Answer",
-                                    RuleID = 10,
-                                    RuleName = "Test Rules"
+                                    Answer = Assessment.WrittenQuestionAnswers?.FirstOrDefault(a => a.WrittenQuestionID == question.ID)?.Answer,
+                                    RuleID = rule?.ID ?? 0,
+                                    RuleName = rule == null ? "" : rule.Ref + " " + rule.PlainText
                                 });
                             }
                         }

@@ -1,3 +1,4 @@
+using JalraTo.ViewModels;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
 
@@ -9,6 +10,15 @@ namespace JalraTo.Views
         public AssessmentTemplateListView()
         {
             InitializeComponent();
+        }
+
+        /// <summary>
+        /// Back cancels the pick, so the page that asked hears of it.
+        /// </summary>
+        protected override bool OnBackButtonPressed()
+        {
+            ((AssessmentTemplateListViewModel)BindingContext).OnCancelButtonCommand();
+            return true;
         }
     }
 }

@@ -215,7 +215,7 @@ namespace Meldaro.Services.Api
             }
             catch (Newtonsoft.Json.JsonException ex)
             {
-                OnSyncAssessmentError?.Invoke(this, new ErrorEventArgs(ex));
+                OnSyncAssessmentUpError?.Invoke(this, new ErrorEventArgs(ex));
             }
         }
         

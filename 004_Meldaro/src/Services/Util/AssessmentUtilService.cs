@@ -49,6 +49,7 @@ namespace Meldaro.Services.Util
         private int RangeEnd;
         private Assessment Assessment;
         private List<Assessment> Assessments;
+        private int AssessmentsCount;
         private List<AssessmentFeedbackEvidence> AssessmentFeedbackEvidences;
         private List<AssessmentCriteriaEvidence> AssessmentCriteriaEvidences;
         private AssessmentFeedbackEvidence AssessmentFeedbackEvidence;
@@ -603,6 +604,7 @@ namespace Meldaro.Services.Util
             {
                 _errorUtilService.ClearErrorMessages();
                 Assessments = assessments;
+                AssessmentsCount = assessments.Count;
                 UploadingMultiple = true;
                 SyncAssessmentsLoop();
             }).Start();
@@ -614,7 +616,8 @@ namespace Meldaro.Services.Util
             var thisAssessment = Assessments[0];
             if (thisAssessment != null)
             {
-                OnUtilSyncAssessmentsUpProgress?.Invoke(this, thisAssessment.MobileID);
+                // The batch's progress is the share of its assessments already done, in percent.
+                OnUtilSyncAssessmentsUpProgress?.Invoke(this, (AssessmentsCount - Assessments.Count) * 100 / AssessmentsCount);
                 OnUtilSyncAssessmentsUpProgressString?.Invoke(this, thisAssessment.MobileID.ToString());
             }
             SyncSingleAssessmentup(thisAssessment);
@@ -688,7 +691,7 @@ namespace Meldaro.Services.Util
                 _assessmentApiService.OnSyncAssessmentUpError += SyncAssessmentUpErrorFuncCallback;
 
 
-                OnUtilSyncAssessmentUpProgress?.Invoke(this, Assessment.MobileID);
+                OnUtilSyncAssessmentUpProgress?.Invoke(this, 0);
                 OnUtilSyncAssessmentUpProgressString?.Invoke(this, Assessment.Title);
                 _assessmentApiService.SyncAssessmentUp(assessment);
             }
@@ -818,15 +821,16 @@ namespace Meldaro.Services.Util
                 AssessmentCriteriaEvidences.RemoveAt(0);
             }
 
-            // A failure on the last criterion ends the chain with the single-assessment error
-            // event. The later evidence stages and FinishSync do not run.
+            // A failure on the last criterion ends the chain at FinishSync, which reports the
+            // recorded error as the single assessment's or the batch's error event. The later
+            // evidence stages do not run.
             if (AssessmentCriteriaEvidences.Count > 0)
             {
                 SyncAssessmentCriteriaEvidenceLoop();
             }
             else
             {
-                OnUtilSyncAssessmentUpError?.Invoke(this, null);
+                FinishSync();
             }
         }
         private void SyncAssessmentCriteriaEvidenceFinished()
