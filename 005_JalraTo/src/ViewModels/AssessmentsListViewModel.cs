@@ -455,7 +455,7 @@ namespace JalraTo.ViewModels
                 // reloaded, so the pending tab stays highlighted if it was the active one.
                 Device.BeginInvokeOnMainThread(() =>
                 {
-                    SelectedAssessments = new ObservableCollection<object>();
+                    SelectedAssessments = null;
                     AssessmentsSelected = false;
                     PendingSelected = _rememberPendingHighlight;
 
@@ -687,6 +687,8 @@ namespace JalraTo.ViewModels
 
             _assessmentUtilService.ClearPassAround();
 
+            // The null-conditional call is needed because deletion sets SelectedAssessments to
+            // null.
             SelectedAssessments?.Clear();
 
             RefreshListsFromDatabase();
