@@ -7,6 +7,7 @@ using JalraTo.Views;
 using System;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;
+using System.Linq;
 using System.Windows.Input;
 using Xamarin.Forms;
 
@@ -261,7 +262,8 @@ namespace JalraTo.ViewModels
                     // picked choice
                     if (_appStateHolder.PrimaryMethod != null)
                     {
-                        SelectedPrimaryMethod = _appStateHolder.PrimaryMethod;
+                        // The list's own entry for the method, so that the picker shows it.
+                        SelectedPrimaryMethod = PrimaryMethods.FirstOrDefault(m => m.ID == _appStateHolder.PrimaryMethod.ID) ?? _appStateHolder.PrimaryMethod;
                         Assessment.MethodID = _appStateHolder.PrimaryMethod.ID;
                         PrimaryMethodPickerTitle = SelectedPrimaryMethod.Name;
                     }
