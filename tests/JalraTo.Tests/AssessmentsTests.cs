@@ -206,7 +206,12 @@ namespace JalraTo.Tests
         public void TheAssessorAndTheLearnerSignAndTheUploadReachesTheServer()
         {
             OpenAssessments("Priya Shah");
-            OpenAndNext("Stakeholder call observation", 4);
+            OpenAndNext("Stakeholder call observation", 3);
+            Do("tap", "<Add evidence>");
+            Screen.Execute("Create");
+            Screen.Execute("Take Photo");
+            Until("- item 1");
+            Next(1);
             Do("type", "[rich text:", "Well paced call.");
             Next(2);
             Sign("Assessor");
@@ -227,6 +232,7 @@ namespace JalraTo.Tests
             Assert.NotNull(uploaded.AssessorSignature);
             Assert.NotNull(uploaded.LearnerSignature);
             Assert.Equal(40, uploaded.LearnerTime);
+            Assert.True(Assert.Single(uploaded.Attachments).ID > 0);
         }
 
         [Fact]
