@@ -1,7 +1,11 @@
+using Xamarin.Forms;
+
 namespace JalraTo.Models
 {
     /// <summary>
-    /// A criterion (rule) with a tick box and, on the progress screens, its coverage figures.
+    /// A criterion (rule) with a tick box and, on the progress screens, its coverage figures. A
+    /// tick or untick sends "Rule_CheckBox_Selected" or "Rule_CheckBox_DeSelected" to the criteria
+    /// screen that shows the box.
     /// </summary>
     public class RuleCheckbox : BindableModel
     {
@@ -11,7 +15,18 @@ namespace JalraTo.Models
 
         public string RuleName { get; set; }
 
-        public bool IsChecked { get => _isChecked; set => SetProperty(ref _isChecked, value); }
+        public bool IsChecked
+        {
+            get => _isChecked;
+            set
+            {
+                if (_isChecked != value)
+                {
+                    SetProperty(ref _isChecked, value);
+                    MessagingCenter.Send(this, value ? "Rule_CheckBox_Selected" : "Rule_CheckBox_DeSelected", value);
+                }
+            }
+        }
 
         public bool IsCompleted { get; set; }
 

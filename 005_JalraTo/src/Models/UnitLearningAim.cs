@@ -1,9 +1,12 @@
 using Meldaro.Models.Database;
+using Xamarin.Forms;
 
 namespace JalraTo.Models
 {
     /// <summary>
-    /// A unit of a learner's learning aim, as listed on the unit screens.
+    /// A unit of a learner's learning aim, as listed on the unit screens. A tick or untick sends
+    /// "UnitLearningAim_CheckBox_Selected" or "UnitLearningAim_CheckBox_DeSelected" to the unit
+    /// screen that shows the box.
     /// </summary>
     public class UnitLearningAim : BindableModel
     {
@@ -21,6 +24,17 @@ namespace JalraTo.Models
 
         public bool IsVisible { get; set; }
 
-        public bool IsChecked { get => _isChecked; set => SetProperty(ref _isChecked, value); }
+        public bool IsChecked
+        {
+            get => _isChecked;
+            set
+            {
+                if (_isChecked != value)
+                {
+                    SetProperty(ref _isChecked, value);
+                    MessagingCenter.Send(this, value ? "UnitLearningAim_CheckBox_Selected" : "UnitLearningAim_CheckBox_DeSelected", value);
+                }
+            }
+        }
     }
 }

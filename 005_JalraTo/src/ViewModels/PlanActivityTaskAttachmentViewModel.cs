@@ -119,7 +119,7 @@ namespace JalraTo.ViewModels
         }
 
         /// <summary>
-        /// Go back to the 'Assessment List' 
+        /// Go back to the plan list
         /// </summary>
         public override void OnNavigationCloseButton()
         {
@@ -127,7 +127,7 @@ namespace JalraTo.ViewModels
             // included in the save.
             _planUtilService.CheckSetPassAround(Plan);
             _planUtilService.SavePlan(Plan);
-            _navigationService.GoBackAsyncTo<AssessmentsListViewModel>();
+            _navigationService.GoBackAsyncTo<PlansListViewModel>();
         }
 
         private void OnShowDetailCommand(EvidenceGallery evidence)

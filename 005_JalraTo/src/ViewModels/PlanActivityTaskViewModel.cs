@@ -241,6 +241,16 @@ namespace JalraTo.ViewModels
             }
         }
 
+        /// <summary>
+        /// Close pops back with PoppingViews set, so OnDisappearing would skip the save; the task
+        /// is saved first.
+        /// </summary>
+        public override void OnNavigationCloseButton()
+        {
+            UpdateStorage();
+            base.OnNavigationCloseButton();
+        }
+
         private async void OnAddAttachmentsButtonCommand(object obj)
         {
             await _navigationService.NavigateToAsync<PlanActivityTaskAttachmentViewModel>(this);

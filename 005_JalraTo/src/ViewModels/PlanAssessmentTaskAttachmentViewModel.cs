@@ -79,8 +79,8 @@ namespace JalraTo.ViewModels
             _planUtilService.CheckSetPassAround(Plan);
             // save the plan to the mobile database
             _planUtilService.SavePlan(Plan);
-            // take us back to the plan
-            _navigationService.GoBackAsyncTo<AssessmentsListViewModel>();
+            // take us back to the plan list
+            _navigationService.GoBackAsyncTo<PlansListViewModel>();
         }
         private void OnShowDetailCommand(EvidenceGallery evidence)
         {

@@ -152,6 +152,8 @@ namespace JalraTo.ViewModels
 
         public void OnDisappearing()
         {
+            MessagingCenter.Unsubscribe<RuleCheckbox, bool>(this, "Rule_CheckBox_Selected");
+            MessagingCenter.Unsubscribe<RuleCheckbox, bool>(this, "Rule_CheckBox_DeSelected");
             SelectedLearningAimUnit = null;
         }
 

@@ -247,7 +247,7 @@ namespace JalraTo.ViewModels
         private void CheckBoxDeSelection(int planTaskMobileId, OutcomeCheckbox outcomeCheckbox, bool flag)
         {
             outcomeCheckbox.IsChecked = false;
-            _planTaskDataService.DeletePlanTaskElement(planTaskMobileId, outcomeCheckbox.ElementID);
+            _planTaskDataService.DeletePlanTaskElement(planTaskMobileId, outcomeCheckbox.ElementMobileID);
             CountSelectedOutcomes();
         }
 
@@ -330,6 +330,7 @@ namespace JalraTo.ViewModels
                                     OutcomesUI.Add(new OutcomeCheckbox
                                     {
                                         ElementID = element.ID, 
+                                        ElementMobileID = element.MobileID,
                                         UnitMobileID = element.UnitMobileID, 
                                         OutcomeName = outcomeName, 
                                         IsChecked = isChecked, 

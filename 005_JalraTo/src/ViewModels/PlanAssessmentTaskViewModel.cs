@@ -28,7 +28,15 @@ namespace JalraTo.ViewModels
         private bool SetupComplete;
         private PlanTask PlanTask;
 
-        public ICommand CentreTemplatesButtonCommand => new Command(OnCentreTemplatesPressedCommand);
+        private ICommand _centreTemplatesButtonCommand;
+        /// <summary>
+        /// Shows the centre's templates, unless the page hands in another command.
+        /// </summary>
+        public ICommand CentreTemplatesButtonCommand
+        {
+            get => _centreTemplatesButtonCommand ?? new Command(OnCentreTemplatesPressedCommand);
+            set => SetProperty(ref _centreTemplatesButtonCommand, value);
+        }
         public ICommand MyTemplatesButtonCommand => new Command(OnMyTemplatesPressedCommand);
         public ICommand AddAttachmentsButtonCommand => new Command(OnAddAttachmentsButtonCommand);
         public ICommand OutcomesButtonCommand => new Command(OnOutcomesButtonCommandAsync);
@@ -414,8 +422,31 @@ namespace JalraTo.ViewModels
             set => SetProperty(ref _writtenQuestionVisible, value);
         }
 
+        // Set by the page as the method it shows changes.
+        public string ButtonInstructionsText { get; set; }
+        public bool HolisticFeedbackVisible { get; set; }
+        public bool PerCriteriaVisible { get; set; }
+        public bool WrittenQuestionBankPickerEnabled { get; set; }
+        public bool MethodNotSelected { get; set; }
+        public bool AssessmentTemplatePopupVisible { get; set; }
+        public ObservableCollection<Method> PrimaryMethodForDBDisplay { get; set; }
+
         public PlanAssessmentTaskViewModel()
         {
+            Title = "Assessment Task";
+        }
+
+        /// <summary>
+        /// The methods the picker offers: the list UpdateMethodList built, built again if it has
+        /// been emptied.
+        /// </summary>
+        public ObservableCollection<Method> GetPrimaryMethodsForPicker()
+        {
+            if (PrimaryMethodsUI == null)
+            {
+                UpdateMethodList();
+            }
+            return PrimaryMethodsUI;
         }
 
         public void OnAppearing()
@@ -795,7 +826,8 @@ namespace JalraTo.ViewModels
             if (method > 0)
             {
                 PlanTask.MethodID = method;
-                SelectedPrimaryMethod = _methodDataService.GetPrimaryMethodByID(method);
+                // The picker's own item, so that it shows as chosen.
+                SelectedPrimaryMethod = PrimaryMethodsUI?.FirstOrDefault(m => m.ID == method) ?? _methodDataService.GetPrimaryMethodByID(method);
             }
             else
             {
@@ -976,6 +1008,16 @@ namespace JalraTo.ViewModels
 
                 OnPropertyChanged("TemplateUI");
             }
+        }
+
+        /// <summary>
+        /// Close pops back with PoppingViews set, so OnDisappearing would skip the save; the task
+        /// is saved first.
+        /// </summary>
+        public override void OnNavigationCloseButton()
+        {
+            UpdateStorage();
+            base.OnNavigationCloseButton();
         }
 
         private async void OnAddAttachmentsButtonCommand(object obj)

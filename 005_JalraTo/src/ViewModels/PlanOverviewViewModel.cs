@@ -749,8 +749,6 @@ public class PlanOverviewViewModel : PlanBaseViewModel
                 Plan.PlanOn = AssessmentPlanDate;
                 Plan.Title = PlanTitle;
 
-                Plan.PlanOn = CreatedDate;
-
                 Plan.Status = Status;
 
 

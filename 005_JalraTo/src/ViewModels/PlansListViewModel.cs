@@ -214,8 +214,21 @@ namespace JalraTo.ViewModels
             }
         }
 
+        /// <summary>
+        /// A long press on a plan selects it, or drops it from the selection, as a tap on its row
+        /// does.
+        /// </summary>
         public void OnLongPressButtonCommand(object obj)
         {
+            if (obj is Plan plan)
+            {
+                SelectedPlans = SelectedPlans ?? new ObservableCollection<object>();
+                if (!SelectedPlans.Remove(plan))
+                {
+                    SelectedPlans.Add(plan);
+                }
+                OnSelectionChangedCommand(SelectedPlans);
+            }
         }
 
         public void OnSyncButtonCommand(object obj)

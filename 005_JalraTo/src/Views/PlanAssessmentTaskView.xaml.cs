@@ -16,7 +16,7 @@ namespace JalraTo.Views
             InitializeComponent();
 
             #region Label
-            PlanAssessmentTaskPage.SetBinding(ContentPage.TitleProperty, new Binding(path: "SelectedTaskInPlan.Title"));
+            PlanAssessmentTaskPage.SetBinding(ContentPage.TitleProperty, new Binding(path: "Title"));
             PrimaryMethodPicker.SetBinding(Controls.CustomPickerRenderer.TitleProperty, new Binding(path: "PrimaryMethodPickerTitle"));
             WrittenQuestionBankPicker.SetBinding(Controls.CustomPickerRenderer.TitleProperty, new Binding(path: "SelectedWrittenQuestionTitle"));
             #endregion
@@ -63,20 +63,22 @@ namespace JalraTo.Views
         #region Values to set on appearing
         protected override void OnAppearing()
         {
+            base.OnAppearing();
             // Nothing here runs unless the page is bound to a PlanAssessmentTaskViewModel.
             if (BindingContext is PlanAssessmentTaskViewModel viewModel)
             {
+                viewModel.OnAppearing();
                 //  Need to do this else the breadcrumb trail persists
                 PlanAssessmentTaskPage.Title = "";
                 // Setting an empty title first makes the real title a change even when it is the
                 // same text; without it the breadcrumb trail persists.
-                PlanAssessmentTaskPage.Title = viewModel.SelectedTaskInPlan.Title;
+                PlanAssessmentTaskPage.Title = viewModel.Title;
 
                 #region Use Template
                 // When a template is used, the direct method list is emptied and all start and
                 // feedback switches are turned off and disabled, matching what switching templates
                 // on does in OnToggle.
-                if (viewModel.UseTemplate)
+                if (viewModel.UseTemplateSwitch)
                 {
                     viewModel.PrimaryMethodPickerTitle = Translate.GetString("PrimaryMethodNothingSelected");
                     viewModel.PrimaryMethodsUI = null;
@@ -104,9 +106,38 @@ namespace JalraTo.Views
                     // UseTemplate is false on this path, so the written question bank is always
                     // hidden.
                     viewModel.PrimaryMethodsUI = viewModel.GetPrimaryMethodsForPicker();
-                    viewModel.WrittenQuestionVisible = viewModel.UseTemplate;
+                    viewModel.WrittenQuestionVisible = viewModel.UseTemplateSwitch;
                 }
                 #endregion
+            }
+        }
+
+        protected override void OnDisappearing()
+        {
+            base.OnDisappearing();
+            ((PlanAssessmentTaskViewModel)BindingContext).OnDisappearing();
+        }
+        #endregion
+
+        #region Switch Button Colours
+        /// <summary>
+        /// The view model colours the buttons that switch between the centre's and my templates,
+        /// so it is handed both.
+        /// </summary>
+        private void SetSwitchButtonColours()
+        {
+            ((PlanAssessmentTaskViewModel)BindingContext).CentreButton = CentreButton;
+            ((PlanAssessmentTaskViewModel)BindingContext).AssessorButton = MyTemplatesButton;
+        }
+
+        /// <summary>
+        /// With the method list emptied, the picker's title still names the task's method.
+        /// </summary>
+        private void UpdateMethodSelected(Method method)
+        {
+            if (method != null)
+            {
+                ((PlanAssessmentTaskViewModel)BindingContext).PrimaryMethodPickerTitle = method.Name;
             }
         }
         #endregion
@@ -124,7 +155,7 @@ namespace JalraTo.Views
                 plan.ButtonInstructionsText = Translate.GetString("View");
                 // The picker title shows name and version, for example "Observation (2)", and the
                 // picker is then locked so the template cannot be swapped from here.
-                plan.PrimaryMethodPickerTitle = plan.SelectedPrimaryMethod.MethodName + " (" + plan.SelectedPrimaryMethod.Version + ")";
+                plan.PrimaryMethodPickerTitle = plan.SelectedPrimaryMethod.Name + " (" + plan.SelectedPrimaryMethod.Version + ")";
                 plan.PrimaryMethodPickerEnabled = false;
 
                 // Only type 1 templates that use written form assessment get a question bank.
@@ -195,7 +226,7 @@ namespace JalraTo.Views
                     // method" placeholder and a picker title that is not the "nothing selected"
                     // text. When the title is the "nothing selected" text, the branch further down
                     // clears everything instead.
-                    if (viewModel.SelectedPrimaryMethod.MethodName != Translate.GetString("NoPrimaryMethodForTaskMessage") && viewModel.PrimaryMethodPickerTitle != Translate.GetString("PrimaryMethodNothingSelected"))
+                    if (viewModel.SelectedPrimaryMethod.Name != Translate.GetString("NoPrimaryMethodForTaskMessage") && viewModel.PrimaryMethodPickerTitle != Translate.GetString("PrimaryMethodNothingSelected"))
                     {
                         viewModel.PrimaryMethodForDBDisplay = new System.Collections.ObjectModel.ObservableCollection<Method> { method };
                         viewModel.WrittenQuestionBankPickerEnabled = method.WrittenQuestionFormsSettings.UseWrittenFormAssessment;
@@ -231,7 +262,7 @@ namespace JalraTo.Views
                                         // form, so it needs at least one form here; an empty list
                                         // throws on index 0.
                                         viewModel.SelectedWrittenQuestion = info.WrittenQuestionFormsSettings.WrittenQuestionForms[0];
-                                        viewModel.SelectedWrittenQuestionTitle = info.WrittenQuestionFormsSettings.WrittenQuestionForms[0].QuestionName;
+                                        viewModel.SelectedWrittenQuestionTitle = info.WrittenQuestionFormsSettings.WrittenQuestionForms[0].Name;
                                     }
                                     else
                                     {
@@ -257,7 +288,7 @@ namespace JalraTo.Views
                                     viewModel.WrittenQuestionUI = info.WrittenQuestionFormsSettings.WrittenQuestionForms;
                                     viewModel.WrittenQuestionVisible = true;
                                     viewModel.SelectedWrittenQuestion = info.WrittenQuestionFormsSettings.WrittenQuestionForms[0];
-                                    viewModel.SelectedWrittenQuestionTitle = info.WrittenQuestionFormsSettings.WrittenQuestionForms[0].QuestionName;
+                                    viewModel.SelectedWrittenQuestionTitle = info.WrittenQuestionFormsSettings.WrittenQuestionForms[0].Name;
                                     viewModel.AssessorStartedVisible = false;
                                     viewModel.AssessorStartedBy = false;
                                     viewModel.LearnerStartedVisible = false;
@@ -301,7 +332,7 @@ namespace JalraTo.Views
                                 viewModel.WrittenQuestionUI = info.WrittenQuestionFormsSettings.WrittenQuestionForms;
                                 viewModel.WrittenQuestionVisible = true;
                                 viewModel.SelectedWrittenQuestion = info.WrittenQuestionFormsSettings.WrittenQuestionForms[0];
-                                viewModel.SelectedWrittenQuestionTitle = info.WrittenQuestionFormsSettings.WrittenQuestionForms[0].QuestionName;
+                                viewModel.SelectedWrittenQuestionTitle = info.WrittenQuestionFormsSettings.WrittenQuestionForms[0].Name;
                             }
                             else
                             {
@@ -327,7 +358,7 @@ namespace JalraTo.Views
                         // check needs the old SelectedPrimaryMethod.
                         viewModel.SelectedPrimaryMethod = method;
                     }
-                    else if (viewModel.SelectedPrimaryMethod.MethodName != Translate.GetString("NoPrimaryMethodForTaskMessage") && 
+                    else if (viewModel.SelectedPrimaryMethod.Name != Translate.GetString("NoPrimaryMethodForTaskMessage") && 
                         viewModel.PrimaryMethodPickerTitle == Translate.GetString("PrimaryMethodNothingSelected"))
                     {
                         if (viewModel.PrimaryMethodForDBDisplay == null || viewModel.PrimaryMethodForDBDisplay?.Count == 0)
@@ -364,7 +395,7 @@ namespace JalraTo.Views
                         viewModel.SelectedPrimaryMethod = Meldaro.Models.Database.Method.NoMethodAssigned();
                         viewModel.PrimaryMethodForDBDisplay = new System.Collections.ObjectModel.ObservableCollection<Method> { Meldaro.Models.Database.Method.NoMethodAssigned() };
 
-                        string encodedTile = viewModel.SelectedPrimaryMethod.MethodName + " (" + viewModel.SelectedPrimaryMethod.Version + ")";
+                        string encodedTile = viewModel.SelectedPrimaryMethod.Name + " (" + viewModel.SelectedPrimaryMethod.Version + ")";
                         viewModel.PrimaryMethodPickerTitle = encodedTile;
 
                         // This records for the view model that the task was left without a primary
@@ -434,9 +465,9 @@ namespace JalraTo.Views
                 viewModel.LearnerStartedVisible = false;
                 viewModel.AssessorStartedVisible = false;
                 // SelectedWrittenQuestion must be set before this event runs, because its
-                // QuestionName becomes the picker title. Choosing a question also turns off the
+                // Name becomes the picker title. Choosing a question also turns off the
                 // start and feedback switches, since a written question task uses none of them.
-                viewModel.SelectedWrittenQuestionTitle = viewModel.SelectedWrittenQuestion.QuestionName;
+                viewModel.SelectedWrittenQuestionTitle = viewModel.SelectedWrittenQuestion.Name;
                 viewModel.AssessorStartedBy = false;
                 viewModel.LearnerStartedBy = false;
                 viewModel.Holistic = false;

@@ -9,7 +9,6 @@ using Xamarin.Forms.Xaml;
 
 namespace JalraTo.Views
 {
-    [XamlCompilation(XamlCompilationOptions.Compile)]
     public partial class PlanFeedbackView : ContentPage
     {
         private PlanFeedbackView PlanFeedbackViewPage;

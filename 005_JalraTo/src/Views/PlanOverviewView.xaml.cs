@@ -1,10 +1,4 @@
-using Meldaro.Models.Models.Filter;
-using Meldaro.Shared.MessageHandlers;
-using JalraTo.Helpers;
 using JalraTo.ViewModels;
-using Xamarin.CommunityToolkit.Extensions;
-using Xamarin.CommunityToolkit.UI.Views;
-using Xamarin.Essentials;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
 
@@ -14,16 +8,24 @@ namespace JalraTo.Views
     public partial class PlanOverviewView : ContentPage
     {
         /// <summary>
-        /// The page has no view model of its own; it binds to the screen data context shared
-        /// through the application settings.
+        /// The page has no view model of its own; the navigation service hands it the plan's
+        /// overview view model.
         /// </summary>
         public PlanOverviewView()
         {
             InitializeComponent();
-            // Read once at construction, so a later change to ScreenDataContext does not reach
-            // this page.
-            BindingContext = ApplicationContext.Instance.Settings.ScreenDataContext;
-           
+        }
+
+        protected override void OnAppearing()
+        {
+            base.OnAppearing();
+            ((PlanOverviewViewModel)BindingContext).OnAppearing();
+        }
+
+        protected override void OnDisappearing()
+        {
+            base.OnDisappearing();
+            ((PlanOverviewViewModel)BindingContext).OnDisappearing();
         }
     }
 }

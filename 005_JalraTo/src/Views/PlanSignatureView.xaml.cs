@@ -3,7 +3,6 @@ using JalraTo.Services;
 using JalraTo.ViewModels;
 using Xamarin.Forms.Xaml;
 using System;
-using Xamarin.CommunityToolkit.Markup;
 using Xamarin.CommunityToolkit.UI.Views;
 using Xamarin.Forms;
 using SignaturePad.Forms;

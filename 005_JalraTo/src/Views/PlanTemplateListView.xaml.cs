@@ -1,3 +1,4 @@
+using JalraTo.ViewModels;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
 
@@ -9,6 +10,15 @@ namespace JalraTo.Views
         public PlanTemplateListView()
         {
             InitializeComponent();
+        }
+
+        /// <summary>
+        /// Back cancels the pick, so the plan list hears of it and drops its subscriptions.
+        /// </summary>
+        protected override bool OnBackButtonPressed()
+        {
+            ((PlanTemplateListViewModel)BindingContext).OnCancelButtonCommand();
+            return true;
         }
     }
 }

@@ -1,5 +1,6 @@
 using Newtonsoft.Json;
 using Meldaro.Enums;
+using Meldaro.Models.Models;
 
 using SQLite;
 using System;
@@ -57,6 +58,37 @@ namespace Meldaro.Models.Database
         public bool MethodSettingValue { get; set; }
 
         public Method() { }
+
+        /// <summary>
+        /// The method as the assessment task page reads it back: this method in JSON.
+        /// </summary>
+        [Ignore]
+        [JsonIgnore]
+        public string LoadedFormJson => JsonConvert.SerializeObject(this);
+
+        /// <summary>
+        /// How the assessment task page lays out the method: its type, its definition's version,
+        /// its written question forms and who may start it.
+        /// </summary>
+        [Ignore]
+        public int MethodTypeId { get; set; }
+
+        [Ignore]
+        public string VersionForMethod { get; set; }
+
+        [Ignore]
+        public WrittenQuestionFormsSettings WrittenQuestionFormsSettings { get; set; }
+
+        [Ignore]
+        public MethodStartSettings AssormerInitiateReviewSettings { get; set; }
+
+        /// <summary>
+        /// Stands for "no primary method" where a method is expected; its ID is -1.
+        /// </summary>
+        public static Method NoMethodAssigned()
+        {
+            return new Method { ID = -1, Name = Translate.GetString("NoPrimaryMethodForTaskMessage") };
+        }
 
         [Ignore]
         [JsonProperty("Settings")]
