@@ -437,16 +437,11 @@ namespace JalraTo.ViewModels
         }
 
         /// <summary>
-        /// The methods the picker offers: the list UpdateMethodList built, built again if it has
-        /// been emptied.
+        /// The methods the picker offers, as UpdateMethodList lists them.
         /// </summary>
         public ObservableCollection<Method> GetPrimaryMethodsForPicker()
         {
-            if (PrimaryMethodsUI == null)
-            {
-                UpdateMethodList();
-            }
-            return PrimaryMethodsUI;
+            return new ObservableCollection<Method>(_methodDataService.GetPrimaryMethodsForAssessmentTask(_appStateHolder.OrganisationID));
         }
 
         public void OnAppearing()

@@ -67,7 +67,6 @@ namespace JalraTo.Views
             // Nothing here runs unless the page is bound to a PlanAssessmentTaskViewModel.
             if (BindingContext is PlanAssessmentTaskViewModel viewModel)
             {
-                viewModel.OnAppearing();
                 //  Need to do this else the breadcrumb trail persists
                 PlanAssessmentTaskPage.Title = "";
                 // Setting an empty title first makes the real title a change even when it is the
@@ -109,6 +108,9 @@ namespace JalraTo.Views
                     viewModel.WrittenQuestionVisible = viewModel.UseTemplateSwitch;
                 }
                 #endregion
+
+                // Last, so the task as stored decides what the page shows.
+                viewModel.OnAppearing();
             }
         }
 
