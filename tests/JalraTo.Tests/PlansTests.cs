@@ -175,7 +175,12 @@ namespace JalraTo.Tests
         public void AFilledInPlanIsSignedByBothAndSyncedUpToTheServer()
         {
             OpenPlans();
-            OpenSeededPlanAt<PlanFormsView>();
+            OpenSeededPlanAt<PlanAttachmentsView>();
+            Do("tap", "<Add attachment>");
+            Screen.Execute("Create");
+            Screen.Execute("Take Photo");
+            Until(".jpg");
+            NextTo<PlanFormsView>();
             Do("tap", "<Open>");
             WaitFor<PlanFormSectionsView>();
             Do("tap", "<Open>");
@@ -206,6 +211,7 @@ namespace JalraTo.Tests
             Assert.Equal("None so far", uploaded.Issues);
             Assert.NotNull(uploaded.LearnerSignature);
             Assert.Contains("Reception", JsonConvert.SerializeObject(uploaded.CustomFormData));
+            Assert.Single(uploaded.Attachments);
         }
 
         [Fact]
