@@ -108,7 +108,7 @@ namespace JalraTo.Tests
         }
 
         [Fact]
-        public void APlanIsCreatedBlankOrFromATemplateAndAClosedPickerCreatesNone()
+        public void APlanIsCreatedBlankOrFromATemplateAndAClosedPickerCancels()
         {
             OpenPlans();
             TapLast();
@@ -118,11 +118,15 @@ namespace JalraTo.Tests
             WaitFor<PlansListView>();
             Assert.Contains(Pending, p => p.Title.StartsWith("Assessment Plan - "));
 
+            var cancelled = false;
+            Xamarin.Forms.MessagingCenter.Subscribe<JalraTo.ViewModels.PlanTemplateListViewModel>(this, "PlanTemplatePicker_Cancelled", sender => cancelled = true);
             TapLast();
             Screen.Execute("Create plan from template");
             WaitFor<PlanTemplateListView>();
             Screen.Execute("back");
             WaitFor<PlansListView>();
+            Assert.True(Screen.RunUntil(() => cancelled, TimeSpan.FromSeconds(5)));
+            Xamarin.Forms.MessagingCenter.Unsubscribe<JalraTo.ViewModels.PlanTemplateListViewModel>(this, "PlanTemplatePicker_Cancelled");
             TapLast();
             Screen.Execute("Create plan from template");
             WaitFor<PlanTemplateListView>();
