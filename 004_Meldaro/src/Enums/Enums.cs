@@ -451,6 +451,12 @@ namespace Meldaro.Enums
         Manager = 1008,
         Annotator = 1009,
         Mentor = 1010,
+        /// <summary>
+        /// The review units and actions pages' names for the trainee assessor and the assessor who
+        /// hold a review.
+        /// </summary>
+        TUTOR = TraineeAssessor,
+        ADMIN_STAFF = Assessor,
         Regional_Assessor = 1013,
         SecondaryAssessor = 1014,
         TeacherAssessor = 1015,

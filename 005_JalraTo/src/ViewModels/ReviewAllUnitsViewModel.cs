@@ -120,10 +120,10 @@ namespace JalraTo.ViewModels
 
                 var otherparty = _reviewUtilService.WhosReviewWith(Review);
                 // Editing is allowed only when both the logged-in user and the other party are
-                // assessors or trainee assessors, and the review is not yet sync ready.
-                if (_appStateHolder.LoggedInUser.Role == Meldaro.Enums.RoleType.Assessor || _appStateHolder.LoggedInUser.Role == Meldaro.Enums.RoleType.TraineeAssessor)
+                // admin staff or tutors, and the review is not yet sync ready.
+                if (_appStateHolder.LoggedInUser.Role == Meldaro.Enums.RoleType.ADMIN_STAFF || _appStateHolder.LoggedInUser.Role == Meldaro.Enums.RoleType.TUTOR)
                 {
-                    Enabled = (otherparty.Role == Meldaro.Enums.RoleType.Assessor || otherparty.Role == Meldaro.Enums.RoleType.TraineeAssessor) && !Review.SyncReady;
+                    Enabled = (otherparty.Role == Meldaro.Enums.RoleType.ADMIN_STAFF || otherparty.Role == Meldaro.Enums.RoleType.TUTOR) && !Review.SyncReady;
                 }
                 else
                 {
