@@ -207,7 +207,7 @@ namespace JalraTo.Tests
         {
             OpenAssessments("Priya Shah");
             OpenAndNext("Stakeholder call observation", 3);
-            Do("tap", "<Add evidence>");
+            Do("tap", "<Add attachment>");
             Screen.Execute("Create");
             Screen.Execute("Take Photo");
             Until("- item 1");

@@ -1,5 +1,3 @@
-using System;
-using System.Linq;
 using JalraTo.ViewModels;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
@@ -24,25 +22,6 @@ namespace JalraTo.Views
         {
             base.OnDisappearing();
             ((AssessmentAttachmentsViewModel)BindingContext).OnDisappearing();
-        }
-
-        /// <summary>
-        /// The view model hears of the tiles the user selects through its setter, which updates the
-        /// remove button.
-        /// </summary>
-        private void OnSelectionChanged(object sender, SelectionChangedEventArgs e)
-        {
-            ((AssessmentAttachmentsViewModel)BindingContext).SelectedEvidences = e.CurrentSelection.ToList();
-        }
-
-        private void OnAddEvidenceClicked(object sender, EventArgs e)
-        {
-            ((AssessmentAttachmentsViewModel)BindingContext).OnAddEvidenceButtonCommand();
-        }
-
-        private void OnRemoveEvidenceClicked(object sender, EventArgs e)
-        {
-            ((AssessmentAttachmentsViewModel)BindingContext).OnRemoveEvidenceButtonCommand();
         }
     }
 }
