@@ -1,11 +1,25 @@
+using System.Linq;
+using Meldaro.Models.Models.Interfaces;
+
 namespace JalraTo.Models
 {
     /// <summary>
     /// The assessor's row on the learner sync page: whether the organisation's data is synced, and
-    /// the ranges, in days (the visit period in minutes), as typed.
+    /// the ranges, in days (the visit period in minutes), as typed. The sync settings page edits
+    /// the same ranges.
     /// </summary>
     public class SyncAssessorDisplayItem : BindableModel
     {
+        public SyncAssessorDisplayItem(IAppStateHolder appStateHolder)
+        {
+            AssessmentRange = appStateHolder.AssessmentRange.ToString();
+            ReviewFromRange = appStateHolder.ReviewFromRange.ToString();
+            ReviewToRange = appStateHolder.ReviewToRange.ToString();
+            ReviewVisitDefaultPeriod = appStateHolder.ReviewVisitDefaultPeriod.ToString();
+            PlanFromRange = appStateHolder.PlanFromRange.ToString();
+            PlanToRange = appStateHolder.PlanToRange.ToString();
+        }
+
         public string ElementName { get; set; }
 
         private bool _isSelected = true;
@@ -55,6 +69,27 @@ namespace JalraTo.Models
         {
             get => _planToRange;
             set => SetProperty(ref _planToRange, value);
+        }
+
+        /// <summary>
+        /// Stores the ranges as typed into app state, all of them or, when one isn't a whole
+        /// number, none.
+        /// </summary>
+        public bool SetRanges(IAppStateHolder appStateHolder)
+        {
+            var ranges = new[] { AssessmentRange, ReviewFromRange, ReviewToRange, ReviewVisitDefaultPeriod, PlanFromRange, PlanToRange }
+                .Select(text => int.TryParse(text, out var value) && value >= 0 ? value : -1).ToArray();
+            if (ranges.Any(value => value < 0))
+            {
+                return false;
+            }
+            appStateHolder.AssessmentRange = ranges[0];
+            appStateHolder.ReviewFromRange = ranges[1];
+            appStateHolder.ReviewToRange = ranges[2];
+            appStateHolder.ReviewVisitDefaultPeriod = ranges[3];
+            appStateHolder.PlanFromRange = ranges[4];
+            appStateHolder.PlanToRange = ranges[5];
+            return true;
         }
     }
 }

@@ -113,15 +113,9 @@ namespace JalraTo.ViewModels
 
         public AssessorLearnersSyncViewModel()
         {
-            _assessor = new SyncAssessorDisplayItem
+            _assessor = new SyncAssessorDisplayItem(_appStateHolder)
             {
-                ElementName = _appStateHolder.LoggedInUser?.FullName,
-                AssessmentRange = _appStateHolder.AssessmentRange.ToString(),
-                ReviewFromRange = _appStateHolder.ReviewFromRange.ToString(),
-                ReviewToRange = _appStateHolder.ReviewToRange.ToString(),
-                ReviewVisitDefaultPeriod = _appStateHolder.ReviewVisitDefaultPeriod.ToString(),
-                PlanFromRange = _appStateHolder.PlanFromRange.ToString(),
-                PlanToRange = _appStateHolder.PlanToRange.ToString()
+                ElementName = _appStateHolder.LoggedInUser?.FullName
             };
             _assessor.PropertyChanged += (sender, e) => OnPropertyChanged(e.PropertyName);
             SyncAssessorDisplayItemsUI = new ObservableCollection<SyncAssessorDisplayItem> { _assessor };
@@ -196,7 +190,7 @@ namespace JalraTo.ViewModels
                 await MainPage.DisplayAlert("Sync Learners", "Please select what to sync.", "OK");
                 return;
             }
-            if (!SyncViewModel.SetRanges(_appStateHolder, AssessmentRange, ReviewFromRange, ReviewToRange, ReviewVisitDefaultPeriod, PlanFromRange, PlanToRange)
+            if (!_assessor.SetRanges(_appStateHolder)
                 || SyncLearnerDisplayItemsUI.Any(l => !int.TryParse(l.WorkAssessmentRange, out var days) || days < 0))
             {
                 await MainPage.DisplayAlert("Sync Learners", "Please enter each range as a whole number of days (the visit period in minutes).", "OK");
