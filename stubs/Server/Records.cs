@@ -180,7 +180,8 @@ namespace Server
                 return Error(400, -216, "Invalid assessment id");
             }
             var id = old == null ? NextId() : I(old["ID"]);
-            var messages = SaveFeedback(Items(body["Feedbacks"]).Concat(Items(body["Messages"])), out var feedbackIds);
+            // Messages and Feedbacks carry the same list; a new assessment may fill only Feedbacks.
+            var messages = SaveFeedback(Items(body["Messages"]).Any() ? Items(body["Messages"]) : Items(body["Feedbacks"]), out var feedbackIds);
 
             var assessment = Stored(body, id, old);
             assessment["Messages"] = feedbackIds;

@@ -153,7 +153,8 @@ namespace JalraTo.Tests
 
         /// <summary>
         /// The attachments screen is driven as its page drives it. Two photos from the gallery
-        /// are selected and linked, then a recording made from the screen is linked too.
+        /// are selected and linked, then a recording made from the screen is linked too; another
+        /// assessment's attachments page opened earlier links neither.
         /// </summary>
         [Fact]
         public void SelectEvidenceLinksTwoItemsToAnAssessmentsAttachments()
@@ -163,6 +164,13 @@ namespace JalraTo.Tests
             Create("Take Photo");
             var appState = App.Container.Get<IAppStateHolder>();
             var assessment = App.Container.Get<IAssessmentUtilService>().GetAllPendingAssessments(appState.LoggedInUser, appState.SelectedUser).First();
+            var links = App.Container.Get<IAssessmentDataService>();
+            // Another assessment's attachments page, opened earlier, is still alive and subscribed.
+            var other = App.Container.Get<IAssessmentUtilService>().GetAllSyncReadyAssessments(appState.LoggedInUser, appState.SelectedUser).First();
+            appState.AssessmentDraft = new AssessmentDraft { Assessment = other };
+            var earlier = new AssessmentAttachmentsViewModel();
+            earlier.OnAppearing();
+            var otherLinks = links.GetAssessmentEvidence(other.MobileID)?.Count;
             appState.AssessmentDraft = new AssessmentDraft { Assessment = assessment };
             var attachments = new AssessmentAttachmentsViewModel();
             attachments.OnAppearing();
@@ -177,7 +185,7 @@ namespace JalraTo.Tests
             WaitFor<EvidenceGalleryView>();
             attachments.OnAppearing();
             Assert.Equal(2, attachments.EvidencesUI.Count);
-            Assert.Equal(2, App.Container.Get<IAssessmentDataService>().GetAssessmentEvidence(assessment.MobileID).Count);
+            Assert.Equal(2, links.GetAssessmentEvidence(assessment.MobileID).Count);
 
             attachments.OnAddEvidenceButtonCommand();
             Screen.RunPending();
@@ -186,6 +194,8 @@ namespace JalraTo.Tests
             Record("Feedback from the site visit");
             Assert.Equal(3, attachments.EvidencesUI.Count);
             Assert.Contains(attachments.EvidencesUI, tile => tile.Evidence.Description == "Feedback from the site visit");
+            Assert.Equal(otherLinks, links.GetAssessmentEvidence(other.MobileID)?.Count);
+            GC.KeepAlive(earlier);
         }
 
         [Fact]

@@ -219,12 +219,23 @@ namespace JalraTo.Tests
         }
 
         [Fact]
-        public void ASelectedSyncReadyPlanUploadsFromTheList()
+        public void ASelectedSyncReadyPlanUploadsFromTheListThenTheRestGoes()
         {
             OpenPlans();
+            TapLast();
+            Screen.Execute("Create blank plan");
+            WaitFor<PlanOverviewView>();
+            Screen.Execute("back");
+            WaitFor<PlansListView>();
+            Util.MakeSyncReadySavePlan(Util.LoadPlan(Pending.Single(p => p.Title.StartsWith("Assessment Plan - ")).MobileID));
             MakeSeededPlanSyncReady();
             Do("tap", "<Sync Ready>");
             Do("tap", "- item 1");
+            TapLast();
+            Until("successfully uploaded");
+            Screen.Execute("Okay");
+            Assert.Single(Util.GetAllSyncReadyPlans(State.LoggedInUser, State.SelectedUser));
+
             TapLast();
             Until("successfully uploaded");
             Screen.Execute("Okay");

@@ -212,6 +212,7 @@ namespace JalraTo.Tests
             WaitFor<ReviewsListView>();
 
             Assert.DoesNotContain("Remote", Shown);
+            Assert.Empty(Util.GetAllSyncReadyReviews(AppState.LoggedInUser, AppState.SelectedUser));
             var uploaded = OnServer(201).Single(r => r.ID == 652);
             Assert.NotNull(uploaded.AssessorSignature);
             Assert.NotNull(uploaded.LearnerSignature);

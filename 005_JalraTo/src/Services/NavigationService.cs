@@ -3,7 +3,6 @@ using System.Linq;
 using System.Threading.Tasks;
 using JalraTo.Services.Interfaces;
 using JalraTo.ViewModels;
-using Meldaro.Models.Models.Interfaces;
 using Xamarin.Forms;
 
 namespace JalraTo.Services
@@ -14,13 +13,6 @@ namespace JalraTo.Services
     /// </summary>
     public class NavigationService : INavigationService
     {
-        private readonly IAppStateHolder _appStateHolder;
-
-        public NavigationService(IAppStateHolder appStateHolder)
-        {
-            _appStateHolder = appStateHolder;
-        }
-
         private static INavigation Navigation => Application.Current.MainPage.Navigation;
 
         public Task NavigateToAsync<TViewModel>(object sender) where TViewModel : BaseViewModel
@@ -50,7 +42,8 @@ namespace JalraTo.Services
 
         /// <summary>
         /// Pops back to the nearest page of the view model's type. The pages in between are
-        /// removed while PoppingViews is set, so they do no work as they go.
+        /// removed without disappearing; PoppingViews is the caller's to set, and the list that
+        /// appears at the end clears it.
         /// </summary>
         public async Task GoBackAsyncTo<TViewModel>() where TViewModel : BaseViewModel
         {
@@ -62,7 +55,6 @@ namespace JalraTo.Services
                 return;
             }
 
-            _appStateHolder.PoppingViews = true;
             foreach (var page in stack.Skip(stack.IndexOf(target) + 1).Take(stack.Count - stack.IndexOf(target) - 2))
             {
                 Navigation.RemovePage(page);
@@ -71,7 +63,6 @@ namespace JalraTo.Services
             {
                 await Navigation.PopAsync();
             }
-            _appStateHolder.PoppingViews = false;
         }
 
         /// <summary>

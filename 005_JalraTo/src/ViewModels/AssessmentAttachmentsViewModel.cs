@@ -108,7 +108,8 @@ namespace JalraTo.ViewModels
 
         /// <summary>
         /// The subscriptions are dropped in the finalizer, so until collection this instance can
-        /// still receive link messages from later screens.
+        /// still receive link messages from later screens; EvidenceMenu links them only on the
+        /// screen that opened the picker or the recorder.
         /// </summary>
         ~AssessmentAttachmentsViewModel()
         {

@@ -848,6 +848,10 @@ namespace JalraTo.ViewModels
                     ShowUploadSuccessfulAlert();
                 }
 
+                // The uploaded assessments leave the list, so the selection goes too and the
+                // upload button offers all that remain.
+                SelectedAssessments = new ObservableCollection<object>();
+                AssessmentsSelected = false;
                 RefreshListsFromDatabase();
             });
         }

@@ -24,6 +24,12 @@ namespace JalraTo.ViewModels
         protected readonly IEvidenceDataService _evidenceDataService = App.Container.Get<IEvidenceDataService>();
         protected readonly IFileUtilService _fileUtilService = App.Container.Get<IFileUtilService>();
 
+        /// <summary>
+        /// The screen that last opened the select page or the recorder. Earlier screens of the same
+        /// kind are still subscribed until they are collected, so only this one links what comes back.
+        /// </summary>
+        private static EvidenceMenu _addingScreen;
+
         public List<Evidence> Evidences { get; set; }
 
         private ObservableCollection<EvidenceGallery> _evidencesUI;
@@ -97,6 +103,7 @@ namespace JalraTo.ViewModels
                         break;
                 }
                 _appStateHolder.FromEvidencePicker = true;
+                _addingScreen = this;
                 await MainPage.Navigation.PushAsync(new SelectEvidenceView { BindingContext = selectViewModel });
             }
         }
@@ -112,6 +119,7 @@ namespace JalraTo.ViewModels
             {
                 var audioRecordView = new AudioRecorderView();
                 ((AudioRecorderViewModel)audioRecordView.BindingContext).FromEvidenceViewActive = _appStateHolder.EvidenceViewActive;
+                _addingScreen = this;
                 await MainPage.Navigation.PushModalAsync(audioRecordView);
                 return;
             }
@@ -157,7 +165,10 @@ namespace JalraTo.ViewModels
         /// </summary>
         protected void OnUpdateEvidenceLink(object sender, Evidence evidence)
         {
-            UpdateLink(evidence);
+            if (_addingScreen == this)
+            {
+                UpdateLink(evidence);
+            }
         }
 
         /// <summary>
@@ -165,7 +176,10 @@ namespace JalraTo.ViewModels
         /// </summary>
         protected void OnUpdateSelectEvidenceLinks(object sender, List<Evidence> evidences)
         {
-            UpdateSelectEvidenceLinks(evidences);
+            if (_addingScreen == this)
+            {
+                UpdateSelectEvidenceLinks(evidences);
+            }
         }
 
         public virtual void OnAddEvidenceButtonCommand() { }

@@ -139,11 +139,11 @@ namespace JalraTo.ViewModels
         }
 
         /// <summary>
-        /// A null parameter does nothing. A listed criterion is passed on as its rule.
+        /// A null parameter does nothing. Any other type than CriteriaRule throws on the cast.
         /// </summary>
         public async void OnSelectRulePerCriteria(object obj)
         {
-            CriteriaRule item = obj is PlanTaskOutcomeUnitCriteria criteria ? new CriteriaRule { RuleID = criteria.RuleID, RuleName = criteria.Title } : (CriteriaRule)obj;
+            CriteriaRule item = (CriteriaRule)obj;
             if (item != null)
                 await _navigationService.NavigateToAsync<AssessmentPerCriteriaViewModel>(item, this);
         }

@@ -36,8 +36,8 @@ namespace JalraTo.ViewModels
         }
 
         /// <summary>
-        /// Reloads even while views are being popped: a task page closes back to this list with
-        /// GoBackAsyncTo, which pops with PoppingViews set.
+        /// Reloads on every appearing: a task page's Create pops back to this list with
+        /// GoBackAsyncTo after saving the task.
         /// </summary>
         public void OnAppearing()
         {

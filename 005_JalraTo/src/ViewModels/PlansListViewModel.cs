@@ -804,6 +804,10 @@ namespace JalraTo.ViewModels
                     ShowUploadSuccessfulAlert();
                 }
 
+                // The uploaded plans leave the list, so the selection goes too and the upload
+                // button offers all that remain.
+                SelectedPlans = new ObservableCollection<object>();
+                PlansSelected = false;
                 RefreshListsFromDatabase();
             });
         }

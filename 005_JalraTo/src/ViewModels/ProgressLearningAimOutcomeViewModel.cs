@@ -60,6 +60,9 @@ namespace JalraTo.ViewModels
                 {
                     LearningAimId = learningAim.LearningAimUnit.LearningAimID;
                     LearningAimUnitId = learningAim.LearningAimUnit.UnitID;
+                    // The outcomes listed and the criteria page follow the picked unit.
+                    Parameter = new UnitLearningAim { LearningAimID = LearningAimId, Unit = learningAim.LearningAimUnit.Unit };
+                    UpdateList();
                 }
             }
         }
@@ -102,7 +105,7 @@ namespace JalraTo.ViewModels
         {
             Console.WriteLine("OnSelectionChangedCommand");
             // A null selection opens nothing. The criteria page lists the criteria of the chosen
-            // outcome's unit, the UnitLearningAim this page was opened with.
+            // outcome's unit, the UnitLearningAim of the unit picked on this page.
             if (obj != null)
             {
                 await _navigationService.NavigateToAsync<ProgressCriteriaViewModel>(Parameter, this);

@@ -34,7 +34,15 @@ namespace JalraTo.ViewModels
         public object SelectedLearningAim
         {
             get => _selectedLearningAim;
-            set => SetProperty(ref _selectedLearningAim, value);
+            set
+            {
+                // Picking another aim lists its units; SetUpUI selects that aim again.
+                if (SetProperty(ref _selectedLearningAim, value) && value is LearningAimStandard picked && picked.LearningAim.ID != LearningAimID)
+                {
+                    Parameter = picked;
+                    SetUpUI();
+                }
+            }
         }
 
         public object SelectedLearningAimPickerTitle

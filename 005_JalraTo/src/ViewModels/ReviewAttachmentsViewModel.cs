@@ -135,7 +135,8 @@ namespace JalraTo.ViewModels
 
         /// <summary>
         /// The finalizer drops the two message subscriptions. It only runs once the collector
-        /// reclaims the view model, so both messages can still arrive after the page has gone.
+        /// reclaims the view model, so both messages can still arrive after the page has gone;
+        /// EvidenceMenu links them only on the screen that opened the picker or the recorder.
         /// </summary>
         ~ReviewAttachmentsViewModel() {
             MessagingCenter.Unsubscribe<AudioRecorderViewModel, Evidence>(this, "UpdateReviewAttachmentLinkMessage");

@@ -787,6 +787,10 @@ namespace JalraTo.ViewModels
                     this.ShowUploadSuccessfulAlert();
                 }
 
+                // The uploaded reviews leave the list, so the selection goes too and the upload
+                // button offers all that remain.
+                SelectedReviews.Clear();
+                this.ReviewsSelected = false;
                 this.RefreshListsFromDatabase();
             });
         }

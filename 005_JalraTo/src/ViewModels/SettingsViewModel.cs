@@ -94,6 +94,9 @@ namespace JalraTo.ViewModels
                 {
                     _showTutorial = value;
                     _appStateHolder.ShowTutorial = _showTutorial;
+                    // Stored at once, since OnAppearing reloads the stored settings when the help
+                    // page closes.
+                    _deviceSecureStorage.SetSecureStorage();
 
                     OnPropertyChanged("ShowTutorial");
 

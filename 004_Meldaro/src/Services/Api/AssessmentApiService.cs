@@ -174,6 +174,7 @@ namespace Meldaro.Services.Api
                             DocumentVersions = item.DocumentVersions,
                             FeedbackIDs = item.Messages,
                             SecondaryMethods = item.SecondaryMethods,
+                            SupportMethods = item.SupportMethods,
                             IsOffTheJob = item.IsOffTheJob
                         };
                         _assessment.Add(a);
