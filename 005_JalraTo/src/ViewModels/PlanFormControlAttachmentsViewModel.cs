@@ -130,7 +130,8 @@ namespace JalraTo.ViewModels
 
         /// <summary>
         /// Unsubscribing runs only when the finalizer runs, so until collection this instance keeps
-        /// handling link messages.
+        /// receiving link messages; EvidenceMenu links them only on the screen that opened the
+        /// picker or the recorder.
         /// </summary>
         ~PlanFormControlAttachmentsViewModel()
         {

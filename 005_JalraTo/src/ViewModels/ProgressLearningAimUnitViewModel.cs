@@ -36,11 +36,12 @@ namespace JalraTo.ViewModels
             get => _selectedLearningAim;
             set
             {
-                // Picking another aim lists its units; SetUpUI selects that aim again.
+                // Picking another aim lists its units under its standard's title.
                 if (SetProperty(ref _selectedLearningAim, value) && value is LearningAimStandard picked && picked.LearningAim.ID != LearningAimID)
                 {
-                    Parameter = picked;
-                    SetUpUI();
+                    LearningAimID = picked.LearningAim.ID;
+                    PickerTitle = picked.Standard.Title;
+                    UpdateUnits();
                 }
             }
         }
@@ -181,6 +182,17 @@ namespace JalraTo.ViewModels
             OnPropertyChanged("LearningAimStandardPickerList");
 
             //2.
+            UpdateUnits();
+
+            //link the combobox.
+            SelectedLearningAim = selectedLearningAimStandard;
+        }
+
+        /// <summary>
+        /// The units of the aim LearningAimID names, with their progress.
+        /// </summary>
+        private void UpdateUnits()
+        {
             //Get the units and rules for the selcted learning aim.
             Units = new ObservableCollection<object>();
 
@@ -240,9 +252,6 @@ namespace JalraTo.ViewModels
                 // only when the lookup returned a list.
                 OnPropertyChanged("Units");
             }
-
-            //link the combobox.
-            SelectedLearningAim = selectedLearningAimStandard;
         }
     }
 }
