@@ -58,11 +58,16 @@ namespace JalraTo.ViewModels
                 var learningAim = (OutcomePicker)value;
                 if (learningAim != null)
                 {
+                    var otherUnit = learningAim.LearningAimUnit.UnitID != LearningAimUnitId;
                     LearningAimId = learningAim.LearningAimUnit.LearningAimID;
                     LearningAimUnitId = learningAim.LearningAimUnit.UnitID;
-                    // The outcomes listed and the criteria page follow the picked unit.
-                    Parameter = new UnitLearningAim { LearningAimID = LearningAimId, Unit = learningAim.LearningAimUnit.Unit };
-                    UpdateList();
+                    // Another unit picked: the outcomes listed and the criteria page follow it.
+                    // OnAppearing selects the listed unit and builds its list itself.
+                    if (otherUnit)
+                    {
+                        Parameter = new UnitLearningAim { LearningAimID = LearningAimId, Unit = learningAim.LearningAimUnit.Unit };
+                        UpdateList();
+                    }
                 }
             }
         }
