@@ -59,7 +59,7 @@ namespace Android.Media
         {
             using (var reader = new BinaryReader(File.OpenRead(path)))
             {
-                if (reader.BaseStream.Length > 44 && new string(reader.ReadChars(4)) == "RIFF")
+                if (reader.BaseStream.Length > 44 && System.Text.Encoding.ASCII.GetString(reader.ReadBytes(4)) == "RIFF")
                 {
                     reader.BaseStream.Position = 28;
                     var byteRate = reader.ReadInt32();

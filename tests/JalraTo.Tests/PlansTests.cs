@@ -225,9 +225,10 @@ namespace JalraTo.Tests
             TapLast();
             Screen.Execute("Create blank plan");
             WaitFor<PlanOverviewView>();
-            Screen.Execute("back");
+            Do("type", "[Title", "Closed at once");
+            Do("tap", "<Close>");
             WaitFor<PlansListView>();
-            Util.MakeSyncReadySavePlan(Util.LoadPlan(Pending.Single(p => p.Title.StartsWith("Assessment Plan - ")).MobileID));
+            Util.MakeSyncReadySavePlan(Util.LoadPlan(Pending.Single(p => p.Title == "Closed at once").MobileID));
             MakeSeededPlanSyncReady();
             Do("tap", "<Sync Ready>");
             Do("tap", "- item 1");

@@ -621,6 +621,16 @@ namespace JalraTo.ViewModels
             }
         }
 
+        /// <summary>
+        /// Close pops back with PoppingViews set, so OnDisappearing would skip the save; what was
+        /// typed is saved first.
+        /// </summary>
+        public override void OnNavigationCloseButton()
+        {
+            OnDisappearing();
+            base.OnNavigationCloseButton();
+        }
+
         public void OnDisappearing()
         {
             // Playback is stopped, and the typed feedback saved, only on a real leave, not while

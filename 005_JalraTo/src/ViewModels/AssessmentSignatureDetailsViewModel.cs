@@ -283,6 +283,16 @@ namespace JalraTo.ViewModels
             }
         }
 
+        /// <summary>
+        /// Close pops back with PoppingViews set, so OnDisappearing would skip the save; what was
+        /// typed is saved first.
+        /// </summary>
+        public override void OnNavigationCloseButton()
+        {
+            OnDisappearing();
+            base.OnNavigationCloseButton();
+        }
+
         public void OnDisappearing()
         {
             // Skipped while views are popping, which matches OnAppearing skipping its reload.

@@ -73,6 +73,16 @@ namespace JalraTo.ViewModels
             }
         }
 
+        /// <summary>
+        /// Close pops back with PoppingViews set, so OnDisappearing would skip the save; what was
+        /// typed is saved first.
+        /// </summary>
+        public override void OnNavigationCloseButton()
+        {
+            OnDisappearing();
+            base.OnNavigationCloseButton();
+        }
+
         public async void OnDisappearing()
         {
             if (!_appStateHolder.PoppingViews && Assessment != null && Enabled)

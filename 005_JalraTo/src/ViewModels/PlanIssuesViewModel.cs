@@ -95,6 +95,16 @@ namespace JalraTo.ViewModels
             }
         }
 
+        /// <summary>
+        /// Close pops back with PoppingViews set, so OnDisappearing would skip the save; what was
+        /// typed is saved first.
+        /// </summary>
+        public override void OnNavigationCloseButton()
+        {
+            OnDisappearing();
+            base.OnNavigationCloseButton();
+        }
+
         public void OnDisappearing()
         {
             // The save is skipped while popping, matching the skipped load on appearing. Plan must

@@ -594,6 +594,9 @@ public class PlanOverviewViewModel : PlanBaseViewModel
 
         public override void OnNavigationCloseButton()
         {
+            // Close pops back with PoppingViews set, so OnDisappearing would skip copying the
+            // screen values; they are copied first.
+            UpdateStorage();
             _planUtilService.SavePlan(Plan);
             NavigateBackToPlansList();
         }

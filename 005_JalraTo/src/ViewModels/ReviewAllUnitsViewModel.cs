@@ -138,6 +138,16 @@ namespace JalraTo.ViewModels
             }
         }
 
+        /// <summary>
+        /// Close pops back with PoppingViews set, so OnDisappearing would skip the save; what was
+        /// typed is saved first.
+        /// </summary>
+        public override void OnNavigationCloseButton()
+        {
+            OnDisappearing();
+            base.OnNavigationCloseButton();
+        }
+
         public void OnDisappearing()
         {
             // Same guard as on appearing, so a review that was not loaded is not saved.

@@ -97,6 +97,17 @@ namespace JalraTo.ViewModels
             }
         }
 
+        /// <summary>
+        /// Close pops back with PoppingViews set, so OnDisappearing would skip the save; the units
+        /// are saved first. The review is not saved over them: its own units are the ones loaded
+        /// before the edits.
+        /// </summary>
+        public override void OnNavigationCloseButton()
+        {
+            OnDisappearing();
+            NavigateBackToReviewsList();
+        }
+
         public void OnDisappearing()
         {
             // Same guard as on appearing, so units that were not loaded are not saved.
