@@ -36,7 +36,7 @@ namespace Meldaro.Constants
 		public const string KEY = "YOUR_LOGIN_DATABASE_KEY";
 		public const string LOGIN_DATABASE_NAME_ENCRYPTED = "logindb.sqlite"; // database filename
 		public const int LOGIN_DB_VERSION = 1; // database version used to upgrade database
-		public const string LOGIN_USER_EXISTS = "SELECT MobileID FROM LoginUser WHERE Username = '?' AND ServerID = ?";
+		public const string LOGIN_USER_EXISTS = "SELECT MobileID FROM LoginUser WHERE Username = ? AND ServerID = ?";
 		#endregion
 
 		#region Main
