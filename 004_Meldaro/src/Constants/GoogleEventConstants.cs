@@ -236,7 +236,7 @@ namespace Meldaro.Constants
         public const string Assessment_Confirm_Learner_Signature_Button_Pressed = "AssessmentConfirmLearnerSignatureButtonPressed";
         public const string Assessment_Confirm_Employer_Signature_Button_Pressed = "AssessmentConfirmEmployerSignatureButtonPressed";
 
-        public const string Assessment_Sync_And_Send_Button_Pressed = "AssessmentConfirmEmployerSignatureButtonPressed";
+        public const string Assessment_Sync_And_Send_Button_Pressed = "AssessmentSyncAndSendButtonPressed";
          /// <summary>
          /// Finish choices: continue later, finish now on the device, or finish online.
          /// </summary>
@@ -337,7 +337,7 @@ namespace Meldaro.Constants
         public const string Review_Confirm_Learner_Signature_Button_Pressed = "ReviewConfirmLearnerSignatureButtonPressed";
         public const string Review_Confirm_Employer_Signature_Button_Pressed = "ReviewConfirmEmployerSignatureButtonPressed";
 
-        public const string Review_Sync_And_Send_Button_Pressed = "ReviewConfirmEmployerSignatureButtonPressed";
+        public const string Review_Sync_And_Send_Button_Pressed = "ReviewSyncAndSendButtonPressed";
          public const string Review_Finish_Continue_Later_Button_Pressed = "ReviewFinishContinueLaterButtonPressed";
         public const string Review_Finish_Now_Button_Pressed = "ReviewFinishNowButtonPressed";
         public const string Review_Finish_Online_Button_Pressed = "ReviewFinishOnlineButtonPressed";
