@@ -18,9 +18,9 @@ namespace Meldaro.Databases
         public ConfigDatabase(string key, EventHandler newDatabaseCreated, EventHandler databaseExists)
             : base(EncryptedPath, key)
         {
+            var exists = File.Exists(EncryptedPath);
             try
             {
-                var exists = File.Exists(EncryptedPath);
                 // Opens, creating the file if absent.
                 CreateIfNotExistAndConnect();
 
@@ -37,7 +37,20 @@ namespace Meldaro.Databases
                     databaseExists?.Invoke(this, EventArgs.Empty);
                 }
             }
-            catch (Exception) { }
+            catch (Exception)
+            {
+                // A file created by this attempt is removed so the next run sets it up again.
+                if (!exists)
+                {
+                    try
+                    {
+                        Connection?.Close();
+                        File.Delete(EncryptedPath);
+                    }
+                    catch (Exception) { }
+                }
+                throw;
+            }
         }
 
         /// <summary>
