@@ -11,18 +11,15 @@ namespace Meldaro.Databases
 
         public static string EncryptedPath => System.IO.Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.MyDocuments), "errordb.sqlite");
 
-        /// <summary>
-        /// Any exception during setup is swallowed, so a constructed instance may be left
-        /// unconnected or without tables.
-        /// </summary>
         public ErrorDatabase(string key, EventHandler newDatabaseCreated) : base(EncryptedPath, key)
         {
+            bool DatabaseExist = true;
             try
             {
                 Console.WriteLine(EncryptedPath);
                 // The existence check must run before CreateIfNotExistAndConnect, since connecting
                 // creates the file and the check would then always be true.
-                bool DatabaseExist = System.IO.File.Exists(EncryptedPath);
+                DatabaseExist = System.IO.File.Exists(EncryptedPath);
 
                 CreateIfNotExistAndConnect();
 
@@ -37,6 +34,12 @@ namespace Meldaro.Databases
             }
             catch (Exception)
             {
+                if (!DatabaseExist)
+                {
+                    Connection?.Close();
+                    System.IO.File.Delete(EncryptedPath);
+                }
+                throw;
             }
         }
 
@@ -57,12 +60,13 @@ namespace Meldaro.Databases
 
         public LoginDatabase(string key, EventHandler newDatabaseCreated) : base(EncryptedPath, key)
         {
+            bool DatabaseExist = true;
             try
             {
                 Console.WriteLine(EncryptedPath);
                 // Checked before connecting, because connecting creates the file and would hide a
                 // first run.
-                bool DatabaseExist = System.IO.File.Exists(EncryptedPath);
+                DatabaseExist = System.IO.File.Exists(EncryptedPath);
 
                 CreateIfNotExistAndConnect();
 
@@ -75,6 +79,12 @@ namespace Meldaro.Databases
             }
             catch (Exception)
             {
+                if (!DatabaseExist)
+                {
+                    Connection?.Close();
+                    System.IO.File.Delete(EncryptedPath);
+                }
+                throw;
             }
         }
 
