@@ -143,8 +143,8 @@ namespace Meldaro.Databases
             // cannot affect the answer.
             var newDB = File.Exists(MainDatabase.GetPath(type, userId, "maindb.sqlite"));
 
-            // Any exception from connecting, creating or upgrading ends here, and the constructor
-            // still returns an object.
+            // Any exception from connecting, creating or upgrading is passed on to the caller, so
+            // no object is returned.
             try
             {
                 this.CreateIfNotExistAndConnect();
@@ -197,7 +197,7 @@ namespace Meldaro.Databases
             }
             catch (Exception e)
             {
-
+                throw;
             }
         }
 
