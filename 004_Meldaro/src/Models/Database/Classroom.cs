@@ -45,12 +45,12 @@ namespace Meldaro.Models.Database
         public List<int> Methods { get; set; }
 
         /// <summary>
-        /// Json.NET calls this to decide whether Methods is written. A null list gives null and an
-        /// empty list gives false, so both leave out the field; any item makes it true.
+        /// Json.NET calls this to decide whether Methods is written. A null or an empty list gives
+        /// false, so both leave out the field; any item makes it true.
         /// </summary>
-        public bool? ShouldSerializeMethods()
+        public bool ShouldSerializeMethods()
         {
-            return Methods?.Any();
+            return Methods?.Any() == true;
         }
     }
 
