@@ -45,9 +45,9 @@ namespace Meldaro.Services.Api
                 {
                     List<CustomForm> list = response.Deserialize<List<CustomForm>>();
                     List<CustomForm> forms = new List<CustomForm>();
-                    // A null list from Deserialize would throw here before the null check inside
-                    // the loop is reached.
-                    foreach(var form in list) {
+                    // A null list from Deserialize is treated as an empty list, so no forms are
+                    // added.
+                    foreach(var form in list ?? new List<CustomForm>()) {
                         if (list != null)
                         {
                             // Only these fields are copied onto new instances, so any other
