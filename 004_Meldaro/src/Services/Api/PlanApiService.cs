@@ -88,12 +88,11 @@ namespace Meldaro.Services.Api
         {
             try
             {
-                // This branch does not return, so a 500 raises the error event and then still
-                // falls through to deserialisation below, which can raise a success or a second
-                // error.
+                // A 500 raises the error event and returns without deserialising the body.
                 if (response.StatusCode == HttpStatusCode.InternalServerError)
                 {
                     OnSyncPlanError?.Invoke(this, new ErrorEventArgs(response));
+                    return;
                 }
 
                 // 204 No Content means there is nothing to sync; subscribers then get null rather
@@ -104,9 +103,9 @@ namespace Meldaro.Services.Api
                     _utilService.OutputObjectToConsole(plans);
                     var syncPlans = new List<Plan>();
 
-                    // If the body deserialises to null this loop throws a NullReferenceException,
-                    // which the JsonException handler below does not catch.
-                    foreach (var plan in plans)
+                    // A null list from Deserialize is treated as an empty list, so no plans are
+                    // added.
+                    foreach (var plan in plans ?? new List<Plan>())
                     {
                         if (plan != null)
                         {
