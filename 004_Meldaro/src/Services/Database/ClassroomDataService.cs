@@ -26,9 +26,9 @@ namespace Meldaro.Services.Database
         {
             int OrganisationID = _appStateHolder.LoggedInUser.OrganisationID;
 
-            // Includes classrooms whose organisation ID is greater than or equal to the user's,
+            // Includes classrooms whose organisation ID equals the user's,
             // sorted by name.
-            return Classroom.Where(c => c.OrganisationID >= OrganisationID).OrderBy(o => o.Name).ToList();
+            return Classroom.Where(c => c.OrganisationID == OrganisationID).OrderBy(o => o.Name).ToList();
         }
         public void Insert(Classroom classroom)
         {
