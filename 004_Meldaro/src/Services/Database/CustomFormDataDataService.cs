@@ -844,8 +844,8 @@ namespace Meldaro.Services.Database
                         // loads must return the same controls in the same order, or answers attach
                         // to the wrong control.
                         int controlIndex = 0;
-                        // defaultData is declared outside the loop, so once a Date control sets
-                        // it, it keeps that value for later controls.
+                        // defaultData is declared outside the loop and reset for each control, so
+                        // only Date controls get today's date.
                         string defaultData = "";
                         foreach (var controlTemplate in cdfTemplate.Controls)
                         {
@@ -856,6 +856,7 @@ namespace Meldaro.Services.Database
                                 // The parent is looked up under the new plan's form data, not the
                                 // template's.
                                 var parentControl = _customFormDataService.GetCDFControlByParentMobileID(controlTemplate.ParentMobileID, formDataMobileId);
+                                defaultData = "";
                                 if (controlTemplate.ControlTypeID == ControlType.Date)
                                 {
                                     defaultData = DateTime.Now.ToShortDateString();
