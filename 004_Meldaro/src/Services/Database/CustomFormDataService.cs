@@ -494,12 +494,19 @@ namespace Meldaro.Services.Database
                     cd.DataItems = GetControlDataItemsByMobileID(cd.MobileID);
 
                     var attachments = ControlDataEvidence.Where(e => e.ControlDataMobileID == cd.MobileID).ToList();
+                    if (attachments.Count > 0)
+                    {
+                        cd.Attachments = new List<Evidence>();
+                    }
                     foreach (var controlDataEvidence in attachments)
                     {
-                        // Each pass replaces cd.Attachments with the evidence rows matching the
-                        // current link, so the list is set from evidence rows, not appended to the
-                        // list built earlier by GetControlDataByControlMobileID.
-                        cd.Attachments = Evidence.Where(e => e.MobileID == controlDataEvidence.EvidenceMobileID).ToList();
+                        // The list is rebuilt from the links, one untrashed evidence item per link,
+                        // rather than appended to the list built earlier by GetControlDataByControlMobileID.
+                        var evidence = _evidenceDataService.GetEvidenceByMobileIDExcludeTrashed(controlDataEvidence.EvidenceMobileID);
+                        if (evidence != null)
+                        {
+                            cd.Attachments.Add(evidence);
+                        }
                     }
                 }
             }
