@@ -59,9 +59,9 @@ namespace Meldaro.Services.Database
 
         public bool IsAllEvidenceUploaded(int userId)
         {
-            // Returns true only when no row at all has this CreatorID, whatever its status or
-            // trash flag, so any stored evidence by the user makes this false.
-            return Evidence.FirstOrDefault(e => e.CreatorID == userId) == null;
+            // Returns true only when no row with this CreatorID is still waiting to upload; an
+            // upload sets ID but leaves the status, so uploaded or trashed evidence does not count.
+            return Evidence.FirstOrDefault(e => e.CreatorID == userId && e.Status == EvidenceStatus.ReadyToUpload && e.ID == 0 && e.IsTrashed == false) == null;
         }
 
         /// <summary>
