@@ -184,6 +184,10 @@ namespace Meldaro.Services.Database
             foreach (var feedback in feedbacks)
             {
                 var uFeedback = GetFeedbackByMobileID(feedback.MobileID);
+                if (uFeedback == null)
+                {
+                    continue;
+                }
                 uFeedback.ID = feedback.ServerID;
                 Update(uFeedback);
             }
