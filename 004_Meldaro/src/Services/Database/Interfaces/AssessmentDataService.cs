@@ -222,10 +222,11 @@ namespace Meldaro.Services.Database.Interfaces
                 if (assessment.SecondaryMethodObjects != null)
                 {
                     assessment.SecondaryMethods = new List<int>();
+                    assessment.SecondaryMethodsString = string.Empty;
                     foreach (var method in assessment.SecondaryMethodObjects)
                     {
                         assessment.SecondaryMethods.Add(method.ID);
-                        assessment.SecondaryMethodsString = method.Name + ", ";
+                        assessment.SecondaryMethodsString += method.Name + ", ";
                     }
                 }
                 var supportMethods = _methodDataService.GetSupportMethodsByAssessmentMobileId(assessment.MobileID);
@@ -234,10 +235,11 @@ namespace Meldaro.Services.Database.Interfaces
                 if (assessment.SupportMethodObjects != null)
                 {
                     assessment.SupportMethods = new List<int>();
+                    assessment.SupportMethodsString = string.Empty;
                     foreach (var method in assessment.SupportMethodObjects)
                     {
                         assessment.SupportMethods.Add(method.ID);
-                        assessment.SupportMethodsString = method.Name + ", ";
+                        assessment.SupportMethodsString += method.Name + ", ";
                     }
                 }
                 assessment.Criteria = GetAssessmentCriteriaByAssessmentMobileID(assessment.MobileID);
@@ -525,6 +527,10 @@ namespace Meldaro.Services.Database.Interfaces
         {
             foreach (var documentVersion in documentVersions)
             {
+                if (documentVersion == null)
+                {
+                    continue;
+                }
                 // Each copy is stamped and marked dirty so that it is picked up as changed data.
                 // Insert gives it a new MobileID, which the link row below uses.
                 var date = DateTime.UtcNow;
