@@ -66,6 +66,8 @@ namespace Meldaro.Services.Database
 
         void UpdateLearnerStatus(LearnerStatus learnerStatus)
         {
+            var existingLearnerStatus = LearnerStatus.FirstOrDefault(l => l.ID == learnerStatus.ID && l.OrganisationID == learnerStatus.OrganisationID);
+            learnerStatus.MobileID = existingLearnerStatus.MobileID;
             _connection.DbMain.Update(learnerStatus);
         }
 
