@@ -341,11 +341,15 @@ namespace Meldaro.Services.Database
         }
 
         /// <summary>
-        /// FirstOrDefault can return null here, and the next line reads from the result.
+        /// Returns null when no learning aim has that ID.
         /// </summary>
         public LearningAim GetLearningAimByLAID(int learningAimID)
         {
             var learningAims = _connection.DbMain.LearningAim.FirstOrDefault(l => l.ID == learningAimID);
+            if (learningAims == null)
+            {
+                return null;
+            }
             learningAims.Standard = _standardDataService.GetStandardById(learningAims.StandardID);
             learningAims.Units = GetLearningAimUnitsByLAID(learningAims.ID);
 
