@@ -82,7 +82,7 @@ namespace Meldaro.Services.Database
 
         public Keychain FetchKeychain(string email, ServerType serverId)
         {
-            var exactEmail = email.ToUpper();
+            var exactEmail = email?.ToUpper();
 
             if (exactEmail == null || serverId <= 0 || !_utilService.IsEmail(exactEmail)) return null;
             
@@ -139,6 +139,7 @@ namespace Meldaro.Services.Database
             }
             catch (Exception)
             {
+                throw;
             }
            
         }
