@@ -143,11 +143,9 @@ namespace Meldaro.Services.Database
     /// <summary>Internal only. Gets a primary method by primary ID, not mobile ID</summary>
     private Method GetMethodByMethodID(int methodID)
         {
-            // Picks the first row whose ID is greater than or equal to methodID, not an exact
-            // match, so a missing ID can resolve to a different method; null only when no row has
-            // an ID that high.
+            // Picks the row whose ID equals methodID; null when no such row exists.
             var result = from m in _connection.DbMain.Method
-                                where m.ID >= methodID
+                                where m.ID == methodID
                                 select m;
             return result.FirstOrDefault();
         }        
@@ -175,9 +173,9 @@ namespace Meldaro.Services.Database
             {
                 foreach (var values in incomingList)
                 {
-                    // A null method here throws on the next line when no stored method has an ID
-                    // at or above the requested one.
+                    // A method ID with no stored row is skipped.
                     var method = GetMethodByMethodID(values.MethodID);
+                    if (method == null) continue;
                     method.MethodSettings =  _connection.DbMain.MethodSettings.Where(m => m.MethodID == method.ID).OrderBy(o => o.SettingID).ToList();
 
                     // Looked up once per assessment method; a null result throws when its ID is
@@ -215,6 +213,7 @@ namespace Meldaro.Services.Database
                 foreach (var values in incomingList)
                 {
                     var method = GetMethodByMethodID(values.MethodID);
+                    if (method == null) continue;
                     method.MethodSettings = _connection.DbMain.MethodSettings.Where(m => m.MethodID == method.ID).OrderBy(o => o.SettingID).ToList();
 
                     Setting supportSetting = _settingDataService.GetSetting("SupportMethod");
