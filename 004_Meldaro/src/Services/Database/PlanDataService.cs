@@ -52,7 +52,7 @@ namespace Meldaro.Services.Database
         public int GetPlanVersionFor(int id)
         {
             // This takes the highest Version stored for the server ID.
-            return Plan.Where(e => e.ID == id).OrderByDescending(o => o.Version).FirstOrDefault().Version;
+            return Plan.Where(e => e.ID == id).OrderByDescending(o => o.Version).Select(o => o.Version).FirstOrDefault();
         }
 
         /// <summary>
@@ -465,8 +465,12 @@ namespace Meldaro.Services.Database
 
         public void UpdatePlanID(int mobileId, int id)
         {
-            // GetPlanByMobileID excludes trashed plans.
-            var plan = GetPlanByMobileID(mobileId);
+            // GetPlanByMobileID excludes trashed plans, so trashed plans are looked up directly here.
+            var plan = Plan.FirstOrDefault(e => e.MobileID == mobileId);
+            if (plan == null)
+            {
+                return;
+            }
             plan.ID = id;
             _connection.DbMain.Update(plan);
         }
