@@ -61,10 +61,10 @@ namespace Meldaro.Models.Models
         public PlanTaskStartBy StartedBy { get; set; }
 
         [JsonProperty("StartOn")]
-        public DateTime StartOn { get; set; }
+        public DateTime? StartOn { get; set; }
 
         [JsonProperty("DueOn")]
-        public DateTime DueOn { get; set; }
+        public DateTime? DueOn { get; set; }
 
         /// <summary>
         /// Units are string ids, while Elements are int ids.

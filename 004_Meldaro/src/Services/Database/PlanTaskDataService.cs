@@ -219,11 +219,10 @@ namespace Meldaro.Services.Database
             foreach (var planTaskId in planTasks)
             {
                 var newPlanTask = GetPlanTaskByMobileID(planTaskId);
-                // Casts StartOn and DueOn to DateTime, so a task with either value unset throws
-                // here. Only the date part is sent; for example 14:30 on a day becomes midnight of
-                // that day.
-                var startOn = ((DateTime) newPlanTask.StartOn).Date;
-                var dueOn = ((DateTime) newPlanTask.DueOn).Date;
+                // An unset StartOn or DueOn is sent as null. Only the date part is sent; for example
+                // 14:30 on a day becomes midnight of that day.
+                var startOn = newPlanTask.StartOn?.Date;
+                var dueOn = newPlanTask.DueOn?.Date;
                 var newPlanTaskUpload = new PlanTaskUpload()
                 {
                     ID = newPlanTask.ID,

@@ -22,8 +22,8 @@ namespace Meldaro.Models.Models.Interfaces
         int? TemplateLearningAimID { get; set; }
         string Description { get; set; }
         PlanTaskStartBy StartedBy { get; set; }
-        DateTime StartOn { get; set; }
-        DateTime DueOn { get; set; }
+        DateTime? StartOn { get; set; }
+        DateTime? DueOn { get; set; }
         /// <summary>
         /// Units, Elements and ElementObjects are separate lists. Nothing here keeps them in step,
         /// so each one has to be filled on its own.
