@@ -64,8 +64,14 @@ namespace Meldaro.Services.Database
                 var pTT = GetPlanTemplateTaskByID(pTTask);
                 if (pTT != null)
                 {
+                    var evidenceLinks = PlanTemplateTaskEvidence.Where(e => e.PlanTemplateTaskID == pTT.ID).ToList();
                     pTT.PlanTemplateID = planTemplateId;
                     InsertUpdatePlanTemplateTask(pTT);
+                    foreach (var link in evidenceLinks)
+                    {
+                        if (!pTT.TaskAttachments.Any(a => a.MobileID == link.EvidenceMobileID))
+                            InsertPlanTemplateTaskEvidence(pTT.ID, link.EvidenceMobileID);
+                    }
                 }
             }
         }
