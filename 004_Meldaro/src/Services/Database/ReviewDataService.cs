@@ -588,12 +588,12 @@ namespace Meldaro.Services.Database
         {
             if (reviewType.MobileID > 0)
             {
-                var t = Review.FirstOrDefault(e => e.MobileID == reviewType.MobileID);
+                var t = ReviewType.FirstOrDefault(e => e.MobileID == reviewType.MobileID);
                 return t != null && t.MobileID > 0;
             }
             else
             {
-                var t = Review.FirstOrDefault(e => e.ID == reviewType.ID && !e.IsTrashed);
+                var t = ReviewType.FirstOrDefault(e => e.ID == reviewType.ID);
                 if (t != null && t.ID > 0)
                 {
                     reviewType.MobileID = t.MobileID;
