@@ -95,10 +95,10 @@ namespace Meldaro.Services.Database
             // otherwise the data will be duplicated.
             try
             {
-                // A review without a positive MobileID has no stored units to clear.
-                if (review.MobileID > 0)
+                // Without a positive reviewMobileID there are no stored units to clear.
+                if (reviewMobileID > 0)
                 {
-                    ReviewUnit.Delete(ru => ru.ReviewMobileID == review.MobileID);
+                    ReviewUnit.Delete(ru => ru.ReviewMobileID == reviewMobileID);
                 }
 
             } catch(Exception ex)
@@ -111,8 +111,7 @@ namespace Meldaro.Services.Database
             {
                 foreach (var ru in review.ReviewUnits)
                 {
-                    // Units are attached to reviewMobileID, which need not equal review.MobileID
-                    // used for the delete.
+                    // Units are attached to reviewMobileID, the same key used for the delete.
                     ru.ReviewMobileID = reviewMobileID;
                     _connection.DbMain.Insert(ru);
                 }
