@@ -47,11 +47,22 @@ namespace Meldaro.Services.Database
             {
                 foreach (var unit in units)
                 {
+                    // keep the MobileID of a previous record so links from other standards stay valid
+                    var previousUnit = Unit.FirstOrDefault(u => u.ID == unit.ID);
+
                     // first try deleting previous record
                     Unit.Delete(u => u.ID == unit.ID);
 
                     // insert new record
-                    _connection.DbMain.Insert(unit);
+                    if (previousUnit != null)
+                    {
+                        unit.MobileID = previousUnit.MobileID;
+                        _connection.DbMain.GetConnection().InsertOrReplace(unit);
+                    }
+                    else
+                    {
+                        _connection.DbMain.Insert(unit);
+                    }
                     // Uses the MobileID filled in by the insert above, so this order must stay.
                     InsertUnitLinks(standardMobileID, unit.MobileID);
 
