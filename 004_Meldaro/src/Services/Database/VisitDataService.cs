@@ -35,14 +35,15 @@ namespace Meldaro.Services.Database
         }
 
         /// <summary>
-        /// Counts visit links across all plans, reviews and assessments, regardless of which visit
-        /// they point to; the argument is not used.
+        /// Counts plan, review and assessment links that point to the given visit. Plans and
+        /// reviews link by visit MobileID, assessments by visit server ID.
         /// </summary>
         public bool IsVisitUnique(int visitMobileId)
         {
-            var planVisits = _connection.DbMain.Plan.Where(v => v.VisitMobileID > 0).ToList();
-            var reviewVisits = _connection.DbMain.Review.Where(v => v.VisitMobileID > 0).ToList();
-            var assessmentVisits = _connection.DbMain.Assessment.Where(v => v.VisitID > 0).ToList();
+            int visitId = GetVisitByMobileID(visitMobileId)?.ID ?? 0;
+            var planVisits = _connection.DbMain.Plan.Where(v => v.VisitMobileID > 0 && v.VisitMobileID == visitMobileId).ToList();
+            var reviewVisits = _connection.DbMain.Review.Where(v => v.VisitMobileID > 0 && v.VisitMobileID == visitMobileId).ToList();
+            var assessmentVisits = _connection.DbMain.Assessment.Where(v => v.VisitID > 0 && v.VisitID == visitId).ToList();
 
             return (planVisits.Count + reviewVisits.Count + assessmentVisits.Count <= 1);
         }
