@@ -181,7 +181,7 @@ namespace Meldaro.Services.Database
         {
             // Both the form and the question id must match, so a question id from another form
             // finds nothing.
-            return _connection.DbMain.WrittenQuestion.FirstOrDefault(wq => (wq.WrittenQuestionFormID == formId) && (wq.ID == questionId)).Question;
+            return _connection.DbMain.WrittenQuestion.FirstOrDefault(wq => (wq.WrittenQuestionFormID == formId) && (wq.ID == questionId))?.Question;
         }
 
         /// <summary>
@@ -269,7 +269,10 @@ namespace Meldaro.Services.Database
                 _connection.DbMain.Insert(writtenQuestionForm);
             }
 
-            WrittenQuestionCriteria.Delete(wqf => (wqf.WrittenQuestionID == writtenQuestionForm.ID));
+            foreach (var wq in GetWrittenQuestionsByFormID(writtenQuestionForm.ID))
+            {
+                WrittenQuestionCriteria.Delete(wqf => (wqf.WrittenQuestionID == wq.ID));
+            }
 
             if (writtenQuestionForm.Questions != null && writtenQuestionForm.Questions.Count > 0)
             {
