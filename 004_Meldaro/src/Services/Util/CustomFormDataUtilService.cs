@@ -183,9 +183,8 @@ namespace Meldaro.Services.Util
                             if (control.ControlData != null && control.ControlData.Count > 0)
                             {
                                 ControlData controlData = control.ControlData[0];
-                                // Reads the parent's data count directly, so a table parent is
-                                // expected to have a non-null data list.
-                                bool isDataTableWithData = isDataTable && readOnlyControl.ControlData.Count > 0;
+                                // A table parent with a null data list counts as having no data.
+                                bool isDataTableWithData = isDataTable && readOnlyControl.ControlData != null && readOnlyControl.ControlData.Count > 0;
 
                                 if (mandatory)
                                 {
@@ -225,25 +224,25 @@ namespace Meldaro.Services.Util
                                         }
 
                                         // The length checks run even after an empty error, so a
-                                        // mandatory field with null data reaches Data.Length here.
+                                        // mandatory field with null data is checked as empty text.
                                         // A limit of 0 turns a check off. With minLength 5, "abc"
                                         // fails.
-                                        if (minLength > 0 && controlData.Data.Length < minLength && (!isDataTable || isDataTableWithData))
+                                        if (minLength > 0 && (controlData.Data?.Length ?? 0) < minLength && (!isDataTable || isDataTableWithData))
                                         {
                                             string msg = $"{controlName}, min. length not met!";
                                             ErrorEventArgs errorEventArgs = new ErrorEventArgs(0, msg, msg);
                                             _errorUtilService.AddCDFErrorMessage(this, errorEventArgs, msg);
                                         }
 
-                                        if (maxLength > 0 && controlData.Data.Length > maxLength && (!isDataTable || isDataTableWithData))
+                                        if (maxLength > 0 && controlData.Data != null && controlData.Data.Length > maxLength && (!isDataTable || isDataTableWithData))
                                         {
                                             string msg = $"{controlName}, max. length not met!";
                                             ErrorEventArgs errorEventArgs = new ErrorEventArgs(0, msg, msg);
                                             _errorUtilService.AddCDFErrorMessage(this, errorEventArgs, msg);
                                         }
 
-                                        // This date check runs only after Data.Length has been
-                                        // read above, so it is reached only when Data is not null.
+                                        // This date check runs after the length checks above,
+                                        // and null data also reaches it.
                                         if (control.ControlTypeID == ControlType.Date)
                                         {
                                             if (controlData.Data == null && (!isDataTable || isDataTableWithData))
@@ -258,15 +257,15 @@ namespace Meldaro.Services.Util
                                 else
                                 {
                                     // Optional fields are still checked for length when they have
-                                    // data, and Data must not be null here.
-                                    if (minLength > 0 && controlData.Data.Length < minLength && (!isDataTable || isDataTableWithData))
+                                    // data; null data means nothing was entered and is not checked.
+                                    if (minLength > 0 && controlData.Data != null && controlData.Data.Length < minLength && (!isDataTable || isDataTableWithData))
                                     {
                                         string msg = $"{controlName}, min. length not met!";
                                         ErrorEventArgs errorEventArgs = new ErrorEventArgs(0, msg, msg);
                                         _errorUtilService.AddCDFErrorMessage(this, errorEventArgs, msg);
                                     }
 
-                                    if (maxLength > 0 && controlData.Data.Length > maxLength && (!isDataTable || isDataTableWithData))
+                                    if (maxLength > 0 && controlData.Data != null && controlData.Data.Length > maxLength && (!isDataTable || isDataTableWithData))
                                     {
                                         string msg = $"{controlName}, max. length not met!";
                                         ErrorEventArgs errorEventArgs = new ErrorEventArgs(0, msg, msg);
