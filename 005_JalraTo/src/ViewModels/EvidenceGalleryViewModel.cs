@@ -235,7 +235,7 @@ namespace JalraTo.ViewModels
         }
 
         /// <summary>
-        /// Raised for each evidence that fails; the queue goes on with the rest until it is empty.
+        /// Raised when the queue ends on a failed evidence; earlier failures do not raise it.
         /// </summary>
         private void OnUploadFailed(object sender, ErrorEventArgs e)
         {

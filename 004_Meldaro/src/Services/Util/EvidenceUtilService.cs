@@ -199,7 +199,7 @@ namespace Meldaro.Services.Util
 
         /// <summary>
         /// A failed item is logged and dropped, not retried, and the queue moves on to the next
-        /// item. The error event is raised for each failed item, not only once at the end.
+        /// item. The error event is raised only when the queue ends on a failed item.
         /// </summary>
         private void OnUploadUserFailed(object sender, ErrorEventArgs e)
         {
@@ -213,6 +213,7 @@ namespace Meldaro.Services.Util
             if (UserEvidences.Count > 0)
             {
                 SyncUserEvidence();
+                return;
             }
             OnUtilUserSyncError?.Invoke(this, null);
         }
