@@ -84,6 +84,13 @@ namespace Meldaro.Services.Util
    
             if (file != null)
             {
+                // A name already used in the learner's directory gets a GUID suffix, so the earlier
+                // evidence file is kept and this pick is still added.
+                string fileName = file.FileName;
+                if (File.Exists(Path.Combine(OrganisationUserEvidenceFullDirectory, fileName)))
+                {
+                    fileName = Path.GetFileNameWithoutExtension(fileName) + "_" + Guid.NewGuid() + Path.GetExtension(fileName);
+                }
                 // ID 0 marks a record not yet known to the server. CreatorID is the logged-in user
                 // and UserID the learner the evidence belongs to.
                 var localPicture = new Evidence
@@ -91,21 +98,20 @@ namespace Meldaro.Services.Util
                     ID = 0,
                     CreatorID = _appStateHolder.LoggedInUser.ID,
                     UserID = _appStateHolder.SelectedUser.ID,
-                    FullPath = Path.Combine(OrganisationUserEvidenceFullDirectory, file.FileName),
+                    FullPath = Path.Combine(OrganisationUserEvidenceFullDirectory, fileName),
                     Path = OrganisationUserEvidenceShortDirectory,
-                    FileName = file.FileName,
-                    Extension = Path.GetExtension(file.FileName),
-                    MimeType = _mimeHelperUtilService.GetMimeType(file.FileName),
-                    MimeCategory = _mimeHelperUtilService.GetMimeCategoryFromFilename(file.FileName),
+                    FileName = fileName,
+                    Extension = Path.GetExtension(fileName),
+                    MimeType = _mimeHelperUtilService.GetMimeType(fileName),
+                    MimeCategory = _mimeHelperUtilService.GetMimeCategoryFromFilename(fileName),
                     CreatedOn = DateTime.UtcNow
                 };
                 try
                 {
                     // The picked file is copied rather than moved, because the source belongs to
-                    // the picker. File.Create overwrites a file of the same name already in the
-                    // learner's directory, and fails if that directory has not been created.
+                    // the picker. Creation fails if the learner's directory has not been created.
                     using var stream = await file.OpenReadAsync();
-                    using var newStream = File.Create(localPicture.FullPath);
+                    using var newStream = File.Open(localPicture.FullPath, FileMode.CreateNew);
                     await stream.CopyToAsync(newStream);
                 }
                 catch (Exception e)
