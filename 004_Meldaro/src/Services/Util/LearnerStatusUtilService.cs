@@ -148,7 +148,7 @@ namespace Meldaro.Services.Util
         /// </summary>
         void ClearLearnerStatusSuccessCallback(object sender, EventArgs eventArgs)
         {
-            OnUpdateLearnerStatusSuccess?.Invoke(this, null);
+            OnClearLearnerStatusSuccess?.Invoke(this, null);
             _learnerStatusApiService.OnUpdateLearnerStatusSuccess -= ClearLearnerStatusSuccessCallback;
             _learnerStatusApiService.OnUpdateLearnerStatusError -= ClearLearnerStatusErrorCallback;
         }
@@ -159,7 +159,7 @@ namespace Meldaro.Services.Util
         void ClearLearnerStatusErrorCallback(object sender, ErrorEventArgs e)
         {
             _errorUtilService.AddErrorMessage(sender, e, "ErrorSyncClearLearnerStatusUpFailed");
-            OnUpdateLearnerStatusError?.Invoke(this, e);
+            OnClearLearnerStatusError?.Invoke(this, e);
             _learnerStatusApiService.OnUpdateLearnerStatusSuccess -= ClearLearnerStatusSuccessCallback;
             _learnerStatusApiService.OnUpdateLearnerStatusError -= ClearLearnerStatusErrorCallback;
         }
@@ -168,7 +168,7 @@ namespace Meldaro.Services.Util
         {
             // The list is held in a field, so only one batch can run at a time; a second call
             // replaces the first one's list.
-            Users = users;
+            Users = new List<User>(users);
             UpdateAllLearnerStatusLoop();
         }
 
@@ -195,11 +195,11 @@ namespace Meldaro.Services.Util
         /// </summary>
         void UpdateAllLearnerStatusSuccessCallback(object sender, EventArgs eventArgs)
         {
-            // Success is raised after the first user's reply. The list is never advanced and the
-            // loop is not called again, so only Users[0] is sent.
-            OnSyncAllLearnerStatusesSuccess?.Invoke(this, null);
+            // The sent user is removed and the loop runs again; success is raised once the list is empty.
             _learnerStatusApiService.OnUpdateLearnerStatusSuccess -= UpdateAllLearnerStatusSuccessCallback;
             _learnerStatusApiService.OnUpdateLearnerStatusError -= UpdateAllLearnerStatusErrorCallback;
+            Users.RemoveAt(0);
+            UpdateAllLearnerStatusLoop();
         }
 
         /// <summary>
