@@ -22,8 +22,8 @@ namespace Meldaro.Services.Util
         public event ErrorHandler<ErrorEventArgs> OnUtilSyncError;
 
         /// <summary>
-        /// Kept so the success callback can stamp each aim with the user it was requested for. A
-        /// second Sync before the reply overwrites it.
+        /// Kept so the success callback can stamp aims that the server sent without a user. A second
+        /// Sync before the reply overwrites it, so aims that carry their own UserID keep it.
         /// </summary>
         private int currentUserID;
 
@@ -58,9 +58,12 @@ namespace Meldaro.Services.Util
             {
                 foreach (var learningAim in learningAims)
                 {
-                    // The UserID is set before storing so the saved aims belong to the requested
-                    // user.
-                    learningAim.UserID = currentUserID;
+                    // An aim without a UserID is stamped before storing so the saved aims belong to
+                    // the requested user.
+                    if (learningAim.UserID == 0)
+                    {
+                        learningAim.UserID = currentUserID;
+                    }
                 }
                 _learningAimDataService.InsertUpdateLearningAim(learningAims);
             }
