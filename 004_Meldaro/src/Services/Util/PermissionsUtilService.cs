@@ -46,23 +46,29 @@ namespace Meldaro.Services.Util
 
         /// <summary>
         /// Runs the checks in the order storage, photos, camera, microphone without awaiting any of
-        /// them. Each ContinueWith only starts the next check and does not wait for the task it
-        /// returns. The method therefore returns, and ranOnce is set, before any permission result
-        /// is known.
+        /// them. Each check starts only after the previous one has finished. The method therefore
+        /// returns, and ranOnce is set, before any permission result is known.
         /// </summary>
         public void CheckAndRequestPermissionsAsync(Page mainPage)
         {
             CheckStoragePermissions().ContinueWith(t1 =>
             {
+                if (t1.IsFaulted) Console.WriteLine(t1.Exception);
                 return CheckPhotosPermissions();
-            })
+            }).Unwrap()
             .ContinueWith(t2 =>
             {
+                if (t2.IsFaulted) Console.WriteLine(t2.Exception);
                 return CheckCameraPermissions();
-            })
+            }).Unwrap()
             .ContinueWith(t2 =>
             {
+                if (t2.IsFaulted) Console.WriteLine(t2.Exception);
                 return CheckMicrophonePermissions();
+            }).Unwrap()
+            .ContinueWith(t3 =>
+            {
+                if (t3.IsFaulted) Console.WriteLine(t3.Exception);
             });
 
             ranOnce = true;
