@@ -183,7 +183,7 @@ namespace Meldaro.Services.Util
                 planTemplate.PlanTasks = this._planTemplateTaskDataService.GetAllPlanTemplateTasksByPlanTemplateID(planTemplate.ID);
                 planTemplate.Tasks = null;
 
-                planTemplate.Attachments = this._evidenceDataService.GetEvidenceForPlan(planTemplate.ID);
+                planTemplate.Attachments = this._planTemplateDataService.GetPlanTemplateEvidenceByTemplateID(planTemplate.ID);
 
                 List<PlanFeedback> feedbackLinks = this._planDataService.GetFeedbackLinksForPlan(planTemplate.ID);
                 // For a template that is found, both lists are always non-null, even with no
