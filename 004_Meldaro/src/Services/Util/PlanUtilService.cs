@@ -496,8 +496,8 @@ namespace Meldaro.Services.Util
             Console.WriteLine("PlanUtilService : SyncPlanTaskEvidenceFinished");
             // The guard matters because this method is also reached from UploadPlanTaskEvidence
             // when the plan has no tasks at all, and then there is nothing to remove.
-            if (PlanTasksUpload.Count > 0) PlanTasksUpload.RemoveAt(0);
-            if (PlanTasksUpload.Count > 0)
+            if (PlanTasksUpload != null && PlanTasksUpload.Count > 0) PlanTasksUpload.RemoveAt(0);
+            if (PlanTasksUpload != null && PlanTasksUpload.Count > 0)
             {
                 UploadPlanTaskEvidenceLoop();
             }
@@ -969,9 +969,9 @@ namespace Meldaro.Services.Util
             User learner = _userDataService.GetUserById(plan.LearnerID);
             if (learner != null)
             {
-                // This cast throws when the learner has no status ID, while CreatePlan falls back
-                // to 0 in the same case.
-                plan.LearnerStatusID = (int)learner.LearnerStatusID;
+                // When the learner has no status ID this falls back to 0, as CreatePlan does in
+                // the same case.
+                plan.LearnerStatusID = learner.LearnerStatusID ?? 0;
             }
 
             plan.PlanTaskUnits = new List<PlanTaskUnits>();
