@@ -192,6 +192,7 @@ namespace Meldaro.Services.Util
 
         private void SyncReviewDownSuccessFuncCallback(object sender, List<Review> reviews)
         {
+            bool syncFailed = false;
             if (reviews != null)
             {
 
@@ -319,18 +320,26 @@ namespace Meldaro.Services.Util
                                     _reviewDataService.InsertReviewCompletedUnit(review.MobileID, review.ReviewCompletedUnits);
                                 }
                             }
-                            catch (Exception)
+                            catch (Exception ex)
                             {
-
+                                syncFailed = true;
+                                _errorUtilService.AddErrorMessage("ErrorSyncReviewsDown", "Review MobileID: " + review.MobileID + " - " + ex.Message);
                             }
                         }
                     }
                 }
             }
 
-            // This is raised even when the server returned a null list. Subscribers cannot tell
-            // "nothing new" from "some reviews skipped".
-            OnUtilSyncSuccess?.Invoke(this, null);
+            // This is raised even when the server returned a null list. A review that fails to
+            // store raises the error event instead.
+            if (syncFailed)
+            {
+                OnUtilSyncError?.Invoke(this, null);
+            }
+            else
+            {
+                OnUtilSyncSuccess?.Invoke(this, null);
+            }
             _reviewApiService.OnSyncReviewSuccess -= SyncReviewDownSuccessFuncCallback;
             _reviewApiService.OnSyncReviewError -= SyncReviewDownErrorFuncCallback;
         }
@@ -856,7 +865,7 @@ namespace Meldaro.Services.Util
 
             // The learner is reread from the database so that the status, employer and names come
             // from stored data rather than from the session object.
-            learner = _userDataService.GetUserById(learner.ID);
+            learner = learner != null ? (_userDataService.GetUserById(learner.ID) ?? learner) : null;
 
             DateTime createdOn = DateTime.UtcNow;
 
@@ -865,14 +874,14 @@ namespace Meldaro.Services.Util
             var review = new Review()
             {
                 CreatedOn = createdOn,
-                LearnerID = learner.ID,
+                LearnerID = learner?.ID ?? 0,
                 AssessorID= assessor.ID,
                 Status = ReviewStatus.Created,
                 Started = false,
                 StartedOn = null,
                 LearnerSignature = null,
                 LearnerSignedOn = null,
-                LearnerStatusID = learner.LearnerStatusID ?? 0,
+                LearnerStatusID = learner?.LearnerStatusID ?? 0,
                 AssessorSignature = null,
                 AssessorSignedOn = null,
                 EmployerSignature = null,
