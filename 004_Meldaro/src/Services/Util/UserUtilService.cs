@@ -10,6 +10,7 @@ using Meldaro.Services.Api.Interfaces;
 using Meldaro.Services.Database.Interfaces;
 using Meldaro.Services.Util.Interfaces;
 using ErrorEventArgs = Meldaro.Api.Responses.ErrorEventArgs;
+using Task = System.Threading.Tasks.Task;
 
 namespace Meldaro.Services.Util
 {
@@ -192,7 +193,7 @@ namespace Meldaro.Services.Util
         }
 
         /// <summary>
-        /// Takes one user from the front of the queue and removes it after starting the request.
+        /// Takes one user from the front of the queue and removes it before starting the request.
         /// The next request starts only from the success callback.
         /// </summary>
         private void SyncEachUserDetailsLoop()
@@ -200,8 +201,8 @@ namespace Meldaro.Services.Util
             if (Users.Count > 0)
             {
                 var user = Users[0];
-                _userApiService.SyncUserDetails(user.ID);
                 Users.RemoveAt(0);
+                _userApiService.SyncUserDetails(user.ID);
             }
             else
             {
@@ -225,13 +226,13 @@ namespace Meldaro.Services.Util
         }
 
         /// <summary>
-        /// The queue is continued only after UpdateUser is called. UpdateUser is async void, so its
-        /// awaited work may still be running when the next request starts.
+        /// The queue is continued only after the user's update, including its awaited work, has
+        /// finished.
         /// </summary>
-        private void SyncUserDetailsSuccessCallback(object sender, User user)
+        private async void SyncUserDetailsSuccessCallback(object sender, User user)
         {
             /* UpdateUser - with Profile Image */
-            UpdateUser(user);
+            await UpdateUser(user);
 
             if (Users.Count > 0)
             {
@@ -425,16 +426,16 @@ namespace Meldaro.Services.Util
             _userApiService.OnSyncUserDetailsError -= SyncSingleUserDetailsErrorCallback;
         }
 
-        private void SyncSingleUserDetailsSuccessCallback(object sender, User user)
+        private async void SyncSingleUserDetailsSuccessCallback(object sender, User user)
         {
-            UpdateUser(user);
+            await UpdateUser(user);
             
             OnUtilSyncSuccess?.Invoke(this, null);
             _userApiService.OnSyncUserDetailsSuccess -= SyncSingleUserDetailsSuccessCallback;
             _userApiService.OnSyncUserDetailsError -= SyncSingleUserDetailsErrorCallback;
         }
 
-        private async void UpdateUser(User user)
+        private async Task UpdateUser(User user)
         {
             if (user != null)
             {
