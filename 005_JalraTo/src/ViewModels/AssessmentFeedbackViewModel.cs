@@ -550,7 +550,7 @@ namespace JalraTo.ViewModels
         {
             // The editor HTML is copied into the feedback objects first, so that text typed so far
             // is part of the save that comes before the modal opens.
-            MapUIBackToFeedback();
+            await MapUIBackToFeedbackAsync();
 
             // The assessment is saved before the recorder opens. The recorder's reply is handled
             // by OnUpdateFeedbackLink, which calls LoadAssessment, so anything unsaved here would
@@ -643,6 +643,11 @@ namespace JalraTo.ViewModels
         }
 
         public async void MapUIBackToFeedback()
+        {
+            await MapUIBackToFeedbackAsync();
+        }
+
+        private async Task MapUIBackToFeedbackAsync()
         {
             if (Assessment != null)
             {
