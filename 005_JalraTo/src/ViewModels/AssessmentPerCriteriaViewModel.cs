@@ -359,6 +359,8 @@ namespace JalraTo.ViewModels
         public override void SelectFilter()
         {
             System.Console.WriteLine("AssessmentPerCriteriaVM - SelectFilter");
+            UpdateAssessment();
+            _assessmentUtilService.SaveAssessment(Assessment);
             SetupShowEvidence();
         }
 
@@ -436,6 +438,9 @@ namespace JalraTo.ViewModels
                         }
 
                         _assessmentDataService.RemoveAssessmentCriteriaEvidenceLinksByCriteriaMobileID(this.AttachedToCriteriaMobileID, remove);
+
+                        UpdateAssessment();
+                        _assessmentUtilService.SaveAssessment(Assessment);
 
                         Assessment = _assessmentUtilService.LoadAssessment(CriteriaRule.AssessmentCriteria.AssessmentMobileID);
 
