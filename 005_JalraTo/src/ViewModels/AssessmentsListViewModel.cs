@@ -201,7 +201,7 @@ namespace JalraTo.ViewModels
                     ShowSyncAllButton = !AssessmentsSelected;
                 }
 
-                if (PendingSelected || UpcomingSelected)
+                if (PendingSelected || _rememberPendingHighlight || UpcomingSelected)
                 {
                     ShowDeleteButton = AssessmentsSelected;
                 }
