@@ -259,9 +259,12 @@ namespace JalraTo.ViewModels
                 PlanSyncReadyCount = 0;
                 AssessmentSyncReadyCount = 0;
             }
-            // RefreshLearner dereferences SelectedLearner directly, so it runs even when the guard
-            // above failed.
-            RefreshLearner();
+            // RefreshLearner dereferences SelectedLearner directly, so it runs only when a learner
+            // is selected.
+            if (_appStateHolder.SelectedLearner != null)
+            {
+                RefreshLearner();
+            }
 
             // The next visit uses SelectedUser, not SelectedLearner as everywhere else in this
             // method.
