@@ -30,6 +30,7 @@ namespace JalraTo.ViewModels
         private double _levelValue;
         private Color _progressColour;
         private Color _levelColour;
+        private bool _closingScreen;
 
         public EvidenceViewActive FromEvidenceViewActive { get; set; }
 
@@ -154,6 +155,8 @@ namespace JalraTo.ViewModels
 
         private async void NameAudioRecording(Evidence evidence)
         {
+            bool screenAlreadyClosing = _closingScreen;
+            _closingScreen = false;
             string audioRecordingTitle;
             // Feedback recordings get a fixed title with no prompt, so on this path the clip can
             // never be discarded.
@@ -194,7 +197,10 @@ namespace JalraTo.ViewModels
             // prompt.
             Device.BeginInvokeOnMainThread(() =>
             {
-                MainPage.Navigation.PopModalAsync();
+                if (!screenAlreadyClosing)
+                {
+                    MainPage.Navigation.PopModalAsync();
+                }
             });
 
             // Each calling screen listens for its own message name, so FromEvidenceViewActive must
@@ -323,6 +329,7 @@ namespace JalraTo.ViewModels
             // and save step.
             if (_audioRecorderService.IsRecording())
             {
+                _closingScreen = true;
                 StopRecording();
             }
 
@@ -354,6 +361,7 @@ namespace JalraTo.ViewModels
             // recorder is never left running in the background.
             if (_audioRecorderService.IsRecording())
             {
+                _closingScreen = true;
                 StopRecording();
             }
         }
