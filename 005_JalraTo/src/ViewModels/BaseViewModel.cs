@@ -254,6 +254,10 @@ namespace JalraTo.ViewModels
 			{
 				ValidateUserPin();
 			}
+			else
+			{
+				PerformSync();
+			}
 		}
 
 		private void OnUpdateMFAStatusFailed(object sender, ErrorEventArgs args)
