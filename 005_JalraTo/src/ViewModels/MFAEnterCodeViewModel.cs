@@ -57,7 +57,7 @@ namespace JalraTo.ViewModels
                     var jj = Int32.Parse(value);
                     ContinueEnabled = value.Length >= 6;
                 }
-                catch (FormatException e)
+                catch (Exception e) when (e is FormatException || e is OverflowException)
                 {
                 }
 
@@ -119,18 +119,8 @@ namespace JalraTo.ViewModels
 
             // This message shows while the check runs; the success or failure handler replaces it.
             ErrorMessage = "Validating code, please wait!";
-            // save the date for the 30 day MFA code skip window
 
-            if (DontAskAgain)
-                _appStateHolder.MFADate = DateTime.UtcNow.AddDays(30);
-            else
-                _appStateHolder.MFADate = DateTime.UtcNow;
-
-            // Save the changes to device
-            _deviceSecureStorage.SetSecureStorage();
-
-            // Storage was already saved above, so the chosen MFADate persists even if the code is
-            // then rejected.
+            // The skip date and keychain are saved only once the code has been accepted.
             try
             {
                 var jj = Int32.Parse(VerifyCodeMFA);
@@ -142,23 +132,9 @@ namespace JalraTo.ViewModels
                     // The outcome comes back through MFAUserPinSuccessReceived or
                     // MFAUserPinFailedReceived, wired in OnAppearing.
                     _loginApiService.ValidateUserPin();
-
-                    //Update keychain
-                    var keychain = _loginDataService.FetchKeychain(_appStateHolder.Username, _appStateHolder.SelectedServer);
-                    if (keychain != null)
-                    {
-                        // Only a keychain with a positive MobileID gets the MFA flag and date
-                        // copied onto it.
-                        if (keychain.MobileID > 0)
-                        {
-                            keychain.MFAEnabled = _appStateHolder.MFAEnabled;
-                            keychain.MFADate = _appStateHolder.MFADate;
-                            _loginDataService.InsertUpdateKeychain(keychain);
-                        }
-                    }
                 }
             }
-            catch (FormatException e)
+            catch (Exception e) when (e is FormatException || e is OverflowException)
             {
                 ErrorMessage = e.Message;
             }
@@ -240,6 +216,28 @@ namespace JalraTo.ViewModels
         private void LoginService_MFAUserPinSuccessReceived(object sender, EventArgs e)
         {
             ErrorMessage = "Authentication successful!";
+            // save the date for the 30 day MFA code skip window
+            if (DontAskAgain)
+                _appStateHolder.MFADate = DateTime.UtcNow.AddDays(30);
+            else
+                _appStateHolder.MFADate = DateTime.UtcNow;
+
+            // Save the changes to device
+            _deviceSecureStorage.SetSecureStorage();
+
+            //Update keychain
+            var keychain = _loginDataService.FetchKeychain(_appStateHolder.Username, _appStateHolder.SelectedServer);
+            if (keychain != null)
+            {
+                // Only a keychain with a positive MobileID gets the MFA flag and date
+                // copied onto it.
+                if (keychain.MobileID > 0)
+                {
+                    keychain.MFAEnabled = _appStateHolder.MFAEnabled;
+                    keychain.MFADate = _appStateHolder.MFADate;
+                    _loginDataService.InsertUpdateKeychain(keychain);
+                }
+            }
             // Navigation is queued on the main thread because it touches the UI from an event
             // handler.
             Device.BeginInvokeOnMainThread(NavigateToKeychain);
