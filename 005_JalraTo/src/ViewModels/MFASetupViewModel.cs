@@ -14,7 +14,7 @@ using Xamarin.Forms;
 namespace JalraTo.ViewModels
 {
     /// <summary>
-    /// Generates a fresh authenticator key each time the page appears and shows it both as a QR
+    /// Generates a fresh authenticator key the first time the page appears and shows it both as a QR
     /// image and as a manual entry code.
     /// </summary>
     public class MFASetupViewModel : BaseViewModel
@@ -184,15 +184,18 @@ namespace JalraTo.ViewModels
         }
 
         /// <summary>
-        /// SetupMFA runs on every appearance, so a key added to an authenticator on an earlier
-        /// visit no longer matches.
+        /// SetupMFA runs on the first appearance only, so a key added to an authenticator on an
+        /// earlier visit still matches.
         /// </summary>
         public void OnAppearing()
         {
             Busy = false;
             Online = Connectivity.NetworkAccess == NetworkAccess.Internet;
             _deviceSecureStorage.GetSecureStorage();
-            SetupMFA();
+            if (KeyMFA == null)
+            {
+                SetupMFA();
+            }
         }
 
         public void OnDisappearing()
