@@ -215,7 +215,7 @@ namespace JalraTo.ViewModels
 
         private void UpdateStorage()
         {
-            if (Plan != null)
+            if (Plan != null && PlanTask != null)
             {
                 // Learner takes precedence over Assessor, and Assessor over Employer. If none is
                 // set, Assessor is used.
@@ -226,8 +226,9 @@ namespace JalraTo.ViewModels
                 else if (EmployerStartedBy) plantaskStartedBy = PlanTaskStartBy.Employer;
 
                 PlanTask.AssessmentType = AssessmentType.IsReasonableAdjustment;
-                // MobileID is taken from app state, not from the task returned by CreatePlanTask.
-                PlanTask.MobileID = _appStateHolder?.PlanTaskMobileID ?? 0;
+                // MobileID is taken from app state when set, otherwise from the task returned by CreatePlanTask.
+                if ((_appStateHolder?.PlanTaskMobileID ?? 0) > 0)
+                    PlanTask.MobileID = _appStateHolder.PlanTaskMobileID;
                 // Ensure these - these cannot be null
                 PlanTask.PlanMobileID = Plan?.MobileID ?? 0;
                 PlanTask.Type = PlanTaskType.NewActivity;
