@@ -220,7 +220,7 @@ namespace JalraTo.ViewModels
 
             // An AssessmentTemplateID of 0 and one of null both count as no template. Add buttons
             // show only for an editable, non-written-question task with no template.
-            ShowAddButtons = Enabled && NonWrittenQuestion && (PlanTask.AssessmentTemplateID == 0 || PlanTask.AssessmentTemplateID == null);
+            ShowAddButtons = Enabled && NonWrittenQuestion && PlanTask != null && (PlanTask.AssessmentTemplateID == 0 || PlanTask.AssessmentTemplateID == null);
 
         }
 
