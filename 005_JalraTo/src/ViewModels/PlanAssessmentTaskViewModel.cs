@@ -1027,7 +1027,10 @@ namespace JalraTo.ViewModels
 
         private void OnCentreTemplatesPressedCommand()
         {
-            ClearTemplate();
+            if (SelectedTemplate != null)
+            {
+                ClearTemplate();
+            }
             CentreTemplatesSelected = true;
             MyTemplatesSelected = false;
             UpdateTemplateButtonColour();
@@ -1036,7 +1039,10 @@ namespace JalraTo.ViewModels
 
         private void OnMyTemplatesPressedCommand()
         {
-            ClearTemplate();
+            if (SelectedTemplate != null)
+            {
+                ClearTemplate();
+            }
             CentreTemplatesSelected = false;
             MyTemplatesSelected = true;
             UpdateTemplateButtonColour();
