@@ -218,6 +218,13 @@ namespace JalraTo.ViewModels
                 // The plan returned by the service replaces the current one, so the button state
                 // below is worked out from the unlocked plan.
                 Plan = _planUtilService.UnlockAndSavePlan(Plan);
+                if (Plan != null)
+                {
+                    Enabled = _planUtilService.WithAssessorCanEdit(Plan);
+                    if (_appStateHolder.IsAssessorLoggedIn())
+                        AddAttachmentVisible = Plan.AssessorSignature == null && !Plan.SyncReady;
+                    UpdateButtons();
+                }
                 UpdatePanelAndButtons();
             }
         }
