@@ -600,9 +600,20 @@ namespace JalraTo.ViewModels
                     LearnerFeedback.Text = await LearnerFeedbackRichTextEditor.GetHtmlAsync();
                 }
 
-                // The list is rebuilt from the assessor and learner feedback only. Any other entry
-                // in Plan.Feedbacks, employer feedback included, is dropped on save.
+                // The list is rebuilt from the other existing entries, employer feedback
+                // included, followed by the assessor and learner feedback.
+                var existingFeedbacks = Plan.Feedbacks;
                 Plan.Feedbacks = new System.Collections.Generic.List<Feedback>();
+                if (existingFeedbacks != null)
+                {
+                    foreach (Feedback existing in existingFeedbacks)
+                    {
+                        if (!ReferenceEquals(existing, AssessorFeedback) && !ReferenceEquals(existing, LearnerFeedback))
+                        {
+                            Plan.Feedbacks.Add(existing);
+                        }
+                    }
+                }
                 if (AssessorFeedback != null)
                 {
                     // Feedback whose text is exactly "<p></p>" is treated as empty and left out.
