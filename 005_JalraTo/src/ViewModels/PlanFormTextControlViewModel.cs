@@ -124,8 +124,8 @@ namespace JalraTo.ViewModels
             // selection above.
             Control = _customFormDataService.GetPlanControlByMobileID(selectedPlanMobileID, selectedControlMobileIDToGetI, formDataMobileID);
 
-            // Nothing is shown when the control or its data is missing. parentControl is used
-            // below without a null check.
+            // Nothing is shown when the control or its data is missing. When parentControl is
+            // missing, its name is left empty.
             if (Control != null && Control.ControlData != null)
             {
                 if (Control.ControlData.Count > 0)
@@ -139,7 +139,7 @@ namespace JalraTo.ViewModels
                 // shows its name as read-only rich text.
                 if (Control.ControlTypeID == Meldaro.Enums.ControlType.SingleLine || Control.ControlTypeID == Meldaro.Enums.ControlType.MultiLine)
                 {
-                    Title = parentControl.Name;
+                    Title = parentControl?.Name;
                     Label = Control.Name;
                     PlaceHolder = canEdit ? "enter text here." : "readonly.";
                     Enabled = canEdit;
@@ -148,8 +148,8 @@ namespace JalraTo.ViewModels
                 }
                 else
                 {
-                    Title = parentControl.Name;
-                    Label = parentControl.Name;
+                    Title = parentControl?.Name;
+                    Label = parentControl?.Name;
                     PlaceHolder = "";
                     Enabled = false;
                     EditorVisible = false;
