@@ -160,7 +160,7 @@ namespace JalraTo.ViewModels
             // Reset UI Elements
             SelectedLearningAimUnit = null;
 
-            UnitLearningAim incoming = (UnitLearningAim)Parameter;
+            UnitLearningAim incoming = Parameter as UnitLearningAim;
 
             // The aim and unit ids are taken only from a UnitLearningAim parameter. For any other
             // parameter the lists from the last visit stay as they were.
