@@ -244,6 +244,8 @@ namespace JalraTo.ViewModels
                             {
                                 foreach (var element in item.Unit.Elements)
                                 {
+                                    if (element == null)
+                                        continue;
                                     //Create checkbox list for rules.
                                     var checkboxList = new List<RuleCheckbox>();
                                     if (element != null)
