@@ -15,7 +15,7 @@ namespace JalraTo.ViewModels
     {
         #region Propeties
         public List<ReviewCompletedAssessment> ReviewCompletedAssessmentList { get { return _reviewCompletedAssessmentList; } set { SetProperty(ref _reviewCompletedAssessmentList, value); } }
-        public ObservableCollection<ReviewCompletedAssessment> ReviewCompletedAssessmentListUI { get => _reviewCompletedAssessmentListUI; set => _reviewCompletedAssessmentListUI = value; }
+        public ObservableCollection<ReviewCompletedAssessment> ReviewCompletedAssessmentListUI { get => _reviewCompletedAssessmentListUI; set => SetProperty(ref _reviewCompletedAssessmentListUI, value); }
 
 
         #endregion
@@ -47,9 +47,8 @@ namespace JalraTo.ViewModels
                     this.Review = this._reviewUtilService.LoadReview(0);
                 }
 
-                // A new empty collection is always assigned, but a change is raised only when
-                // items are added. With no assessments, the binding is not told about the new
-                // empty collection.
+                // A new empty collection is always assigned, and the setter raises a change for it,
+                // so the binding is told about the new collection even when it stays empty.
                 ReviewCompletedAssessmentListUI = new ObservableCollection<ReviewCompletedAssessment>();
 
                 if (Review != null && Review.CompletedAssessments != null && Review.CompletedAssessments.Count > 0)
