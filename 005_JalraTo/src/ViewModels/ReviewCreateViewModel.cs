@@ -400,7 +400,7 @@ namespace JalraTo.ViewModels
             {
                 Review.ReviewTypeID = defaultReviewType.ID;
             }
-            else
+            else if (Review.ReviewTypeID == 0)
             {
                 Review.ReviewTypeID = 0;
             }
