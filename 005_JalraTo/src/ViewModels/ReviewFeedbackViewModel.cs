@@ -300,9 +300,13 @@ namespace JalraTo.ViewModels
             {
                 Console.WriteLine("ReviewFeedbackViewModel - MapUIBackToFeedback");
 
-                // The list is rebuilt from scratch, so any feedback that fails the empty check
-                // below is dropped from the review when it is saved.
-                Review.Feedbacks = new List<Feedback>();
+                // Feedback loaded on this page is taken out of the list and added back only if it
+                // passes the empty check below; feedback that was not loaded here is kept.
+                List<Feedback> keptFeedbacks = new List<Feedback>(Review.Feedbacks ?? new List<Feedback>());
+                keptFeedbacks.Remove(AssessorFeedback);
+                keptFeedbacks.Remove(LearnerFeedback);
+                keptFeedbacks.Remove(EmployerFeedback);
+                Review.Feedbacks = keptFeedbacks;
 
                 Console.WriteLine("ReviewFeedbackViewModel - MapUIBackToFeedback - Assessor");
 
