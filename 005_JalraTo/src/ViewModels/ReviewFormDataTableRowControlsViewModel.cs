@@ -205,9 +205,9 @@ namespace JalraTo.ViewModels
                                 List<Meldaro.Models.Database.ControlDataItem> controlDataDataItems = new List<Meldaro.Models.Database.ControlDataItem>();
 
 
-                                // Unlike the other types, there is no Row <= Count check here
-                                // before the Row - 1 lookup.
-                                if (ctrl != null && ctrl.ControlData != null && ctrl.ControlData.Count > 0)
+                                // As with the other types, Row is checked against Count before
+                                // the Row - 1 lookup.
+                                if (ctrl != null && ctrl.ControlData != null && ctrl.ControlData.Count > 0 && Row <= ctrl.ControlData.Count)
                                 {
                                     controlDataDataItems = ctrl.ControlData[Row - 1].DataItems;
                                 }
