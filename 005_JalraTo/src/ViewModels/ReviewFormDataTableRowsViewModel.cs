@@ -72,9 +72,9 @@ namespace JalraTo.ViewModels
             DataTableRowListUI = new ObservableCollection<DataTableRowUI>();
             // The row count comes from the first column's data entries, so three entries list Rows
             // 1 to 3; a table with no columns has no ctrls[0] to read.
-            int count = ctrls[0].ControlData.Count + 1;
+            int count = ctrls.Count > 0 ? ctrls[0].ControlData.Count + 1 : 1;
 
-            int parentMobileId = ctrls[0].ParentMobileID;
+            int parentMobileId = ctrls.Count > 0 ? ctrls[0].ParentMobileID : 0;
             // Row numbers start at 1, matching the Row - 1 indexing on the controls screen.
             for (int i = 1; i < count; i++)
             {
