@@ -155,6 +155,7 @@ namespace JalraTo.ViewModels
                 if (_startTime != value)
                 {
                     SetProperty(ref _startTime, value);
+                    Review.ScheduledFor = _startDate.Add(_startTime.TimeOfDay);
                 }
             }
         }
@@ -169,10 +170,8 @@ namespace JalraTo.ViewModels
                 {
                     var end = value;
                     var o = end.Date;
-                    // Only the date part is kept. ScheduledFor is then set from this date plus
-                    // EndTime's time of day.
+                    // Only the date part is kept. ScheduledFor holds the start, so it is left as it is.
                     SetProperty(ref _endDate, o);
-                    Review.ScheduledFor = _endDate.Add(EndTime.TimeOfDay);
                 }
             }
         }
@@ -186,9 +185,6 @@ namespace JalraTo.ViewModels
                 if (_endTime != value)
                 {
                     SetProperty(ref _endTime, value);
-                    // Setting the end time recomputes ScheduledFor from EndDate plus this time of
-                    // day.
-                    Review.ScheduledFor = EndDate.Add(_endTime.TimeOfDay);
                 }
             }
         }
