@@ -368,12 +368,12 @@ namespace JalraTo.ViewModels
 
         /// <summary>
         /// The employer's sign buttons need both earlier signatures and no employer signature.
-        /// Unlike the other panels, this check does not look at whether the review is unlocked.
+        /// Like the other panels, the review must also be unlocked.
         /// </summary>
         private void OnEmployerShowButtonCommand(object obj)
         {
             ShowEmployerSignature = !ShowEmployerSignature;
-            ShowEmployerSignatureButtons = ShowEmployerSignature && Review.AssessorSignature != null && Review.LearnerSignature != null && Review.EmployerSignature == null;
+            ShowEmployerSignatureButtons = ShowEmployerSignature && Review.AssessorSignature != null && Review.LearnerSignature != null && Review.EmployerSignature == null && Unlocked;
         }
 
         /// <summary>
@@ -445,7 +445,7 @@ namespace JalraTo.ViewModels
                 // mentor, and an assessor session may edit while it is with an assessor.
                 User withWho = _reviewUtilService.WhosReviewWith(Review);
 
-                if (_appStateHolder.LoggedInUser.Role == Meldaro.Enums.RoleType.Learner || withWho.Role == Meldaro.Enums.RoleType.Mentor)
+                if (_appStateHolder.LoggedInUser.Role == Meldaro.Enums.RoleType.Learner || _appStateHolder.LoggedInUser.Role == Meldaro.Enums.RoleType.Mentor)
                 {
                     Enabled = (withWho.Role == Meldaro.Enums.RoleType.Learner || withWho.Role == Meldaro.Enums.RoleType.Mentor);
                 }
