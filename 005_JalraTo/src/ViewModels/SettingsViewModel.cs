@@ -62,11 +62,11 @@ namespace JalraTo.ViewModels
         private bool _autoSave;
         public bool AutoSave
         {
-            // The getter also pushes the cached value into AutoSaveToGallery, so any binding read
-            // keeps the shared state equal to this field.
+            // The getter refreshes the cached value from AutoSaveToGallery, so any binding read
+            // keeps this field equal to the shared state.
             get
             {
-                _appStateHolder.AutoSaveToGallery = _autoSave;
+                _autoSave = _appStateHolder.AutoSaveToGallery;
                 return _autoSave;
             }
             set
