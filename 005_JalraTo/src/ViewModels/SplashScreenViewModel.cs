@@ -59,10 +59,18 @@ namespace JalraTo.ViewModels
 
             // The chosen locale is not passed to the speech options, so the platform default voice
             // is used.
-            var locales = await TextToSpeech.GetLocalesAsync();
+            try
+            {
+                var locales = await TextToSpeech.GetLocalesAsync();
 
-            // Grab the first locale
-            var locale = locales.FirstOrDefault();
+                // Grab the first locale
+                var locale = locales.FirstOrDefault();
+            }
+            catch (System.Exception)
+            {
+                NavigateToLoginSocialView();
+                return;
+            }
 
             var settings = new SpeechOptions()
             {
