@@ -268,11 +268,15 @@ namespace JalraTo.ViewModels
         }
 
         /// <summary>
-        /// This handler sets ProgressString directly, without marshalling to the main thread.
+        /// This handler sets ProgressString on the main thread.
         /// </summary>
         private void OnSyncSupportTextProgressCallback(object sender, string progress)
         {
-            ProgressString = progress + "%";
+            // Update UI in the main thread
+            Device.BeginInvokeOnMainThread(() =>
+            {
+                ProgressString = progress + "%";
+            });
         }
 
         private void OnSyncSupportProgressCallback(object sender, float progress)
