@@ -1,6 +1,7 @@
 using JalraTo.Behaviors;
 using JalraTo.ViewModels;
 using System.ComponentModel;
+using System.Linq;
 using Xamarin.CommunityToolkit.UI.Views;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
@@ -25,9 +26,12 @@ namespace JalraTo.Views
         {
             base.OnAppearing();
 
-            assessorFeedbackRichTextEditor.Behaviors.Add(new PickImageBehavior());
-            learnerFeedbackRichTextEditor.Behaviors.Add(new PickImageBehavior());
-            employerFeedbackRichTextEditor.Behaviors.Add(new PickImageBehavior());
+            if (!assessorFeedbackRichTextEditor.Behaviors.OfType<PickImageBehavior>().Any())
+                assessorFeedbackRichTextEditor.Behaviors.Add(new PickImageBehavior());
+            if (!learnerFeedbackRichTextEditor.Behaviors.OfType<PickImageBehavior>().Any())
+                learnerFeedbackRichTextEditor.Behaviors.Add(new PickImageBehavior());
+            if (!employerFeedbackRichTextEditor.Behaviors.OfType<PickImageBehavior>().Any())
+                employerFeedbackRichTextEditor.Behaviors.Add(new PickImageBehavior());
 
             (BindingContext as AssessmentFeedbackViewModel).AssessorFeedbackRichTextEditor = assessorFeedbackRichTextEditor;
             (BindingContext as AssessmentFeedbackViewModel).LearnerFeedbackRichTextEditor = learnerFeedbackRichTextEditor;
