@@ -1,3 +1,4 @@
+using System.Linq;
 using JalraTo.Behaviors;
 using JalraTo.ViewModels;
 using Xamarin.Forms;
@@ -21,7 +22,8 @@ namespace JalraTo.Views
         protected override void OnAppearing()
         {
             base.OnAppearing();
-            richTextEditor.Behaviors.Add(new PickImageBehavior());
+            if (!richTextEditor.Behaviors.OfType<PickImageBehavior>().Any())
+                richTextEditor.Behaviors.Add(new PickImageBehavior());
             ((AssessmentWrittenEvidenceViewModel)BindingContext).RadRichTextEditor = richTextEditor;
             ((AssessmentWrittenEvidenceViewModel)BindingContext).RadRichTextSource = richTextEditor.Source;
             ((AssessmentWrittenEvidenceViewModel)BindingContext).OnAppearing();
