@@ -76,7 +76,10 @@ namespace JalraTo.Views
             Grid.SetColumn(scrollView, 0);
             mainGrid.Children.Add(scrollView);
 
-            mainGrid.Children.Add(new BackNextNavigationView());
+            var backNextNavigationView = new BackNextNavigationView();
+            Grid.SetRow(backNextNavigationView, 2);
+            Grid.SetColumn(backNextNavigationView, 0);
+            mainGrid.Children.Add(backNextNavigationView);
 
             rootGrid.Children.Add(mainGrid);
             Content = rootGrid;
