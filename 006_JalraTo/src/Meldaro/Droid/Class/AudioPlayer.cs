@@ -7,6 +7,7 @@ namespace Meldaro.Droid.Class
     public class AudioPlayer
     {
         private MediaPlayer mediaPlayer;
+        private bool isStopped;
         public event EventHandler FinishedPlaying;
         public AudioPlayer()
         {
@@ -19,6 +20,7 @@ namespace Meldaro.Droid.Class
             {
                 mediaPlayer.Completion -= MediaPlayer_Completion;
                 mediaPlayer.Stop();
+                isStopped = true;
             }
 
             // A null path only stops current playback; the player is kept for later reuse.
@@ -39,6 +41,7 @@ namespace Meldaro.Droid.Class
                 mediaPlayer.Reset(); // This function resets the player so that it can point to another source
                 mediaPlayer.SetDataSource(pathToAudioFile); // Give the file's path to the player
                 mediaPlayer.PrepareAsync(); // Using 'PrepareAsync' we resolve BLOCKING the UI until the file is fully loaded
+                isStopped = false;
             }
         }
 
@@ -54,6 +57,13 @@ namespace Meldaro.Droid.Class
 
         public void Play()
         {
+            if (mediaPlayer != null && isStopped)
+            {
+                // A stopped player must be prepared again; the Prepared handler starts it.
+                isStopped = false;
+                mediaPlayer.PrepareAsync();
+                return;
+            }
             mediaPlayer?.Start();
         }
     }
