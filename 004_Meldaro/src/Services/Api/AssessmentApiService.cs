@@ -127,7 +127,7 @@ namespace Meldaro.Services.Api
                     // Copies each downloaded record into a database Assessment, stamping
                     // SyncOnDate with the local download time and mapping Messages onto
                     // FeedbackIDs.
-                    foreach (var item in assessments)
+                    foreach (var item in assessments ?? new List<AssessmentDownload>())
                     {
                         Assessment a = new Assessment
                         {

@@ -63,9 +63,9 @@ namespace Meldaro.Services.Api
                 {
                     var planTasks = response.Deserialize<List<PlanTask>>();
 
-                    // If the body deserialises to null this throws a NullReferenceException, which
-                    // escapes the JsonException handler.
-                    foreach (var task in planTasks)
+                    // A null list from Deserialize is treated as an empty list, so no tasks are
+                    // added.
+                    foreach (var task in planTasks ?? new List<PlanTask>())
                     {
                         if (task.StartOn.HasValue)
                         {

@@ -109,15 +109,14 @@ namespace Meldaro.Services.Api
             {
                 if(response.StatusCode != HttpStatusCode.NoContent)
                 {
-                    // Only a JsonException is caught here; if the body holds JSON null, temp is
-                    // null and the foreach throws a NullReferenceException that neither event
-                    // reports.
+                    // A null list from Deserialize is treated as an empty list, so no reviews are
+                    // added.
                     var temp = response.Deserialize<List<Review>>();
 
                     List<Review> reviews = new List<Review>();
                     // iterate and rebuild
 
-                    foreach (var review in temp)
+                    foreach (var review in temp ?? new List<Review>())
                     {
                         // Null entries in the server array are dropped, so the list passed on can
                         // be shorter than the array that was received.
