@@ -1496,8 +1496,9 @@ namespace Meldaro.Services.Util
 
         /// <summary>
         /// The server returns a MobileID and ServerID pair for each uploaded child record, and each
-        /// local row gets its server ID this way. A feedback or visit MobileID with no local row
-        /// fails on the null object. The plan's own ID is updated last.
+        /// local row gets its server ID this way. A feedback MobileID with no local row is skipped;
+        /// a visit MobileID with no local row fails on the null object. The plan's own ID is
+        /// updated last.
         /// </summary>
         public bool UpdatePlanUploaded(PlanUploadResponse response)
         {
@@ -1506,6 +1507,10 @@ namespace Meldaro.Services.Util
                 foreach (var messageResponse in response.Messages)
                 {
                     Feedback msg = _feedbackDataService.GetFeedbackByMobileID(messageResponse.MobileID);
+                    if (msg == null)
+                    {
+                        continue;
+                    }
                     msg.ID = messageResponse.ServerID;
                     _feedbackDataService.InsertUpdateFeedback(msg);
                 }

@@ -1706,8 +1706,8 @@ namespace Meldaro.Services.Util
 
         /// <summary>
         /// This maps each MobileID to its ServerID for feedback, form field data, field items and
-        /// the visit, and then for the review. It expects every MobileID in the response to exist
-        /// locally.
+        /// the visit, and then for the review. A feedback MobileID with no local row is skipped;
+        /// every other MobileID in the response is expected to exist locally.
         /// </summary>
         public bool UpdateReviewUploaded(ReviewUploadResponse response)
         {
@@ -1717,6 +1717,10 @@ namespace Meldaro.Services.Util
                 foreach (FeedbackResponse fb in response.Messages)
                 {
                     Feedback eFB = _feedbackDataService.GetFeedbackByMobileID(fb.MobileID);
+                    if (eFB == null)
+                    {
+                        continue;
+                    }
 
                     eFB.ID = fb.ServerID;
                     _feedbackDataService.InsertUpdateFeedback(eFB);
