@@ -574,12 +574,15 @@ namespace Meldaro.Services.Database
         }
 
         /// <summary>
-        /// Looks up only untrashed reviews, so the review must exist and not be trashed for the
-        /// server ID to be stored.
+        /// GetReviewByMobileID excludes trashed reviews, so the review is looked up directly here.
         /// </summary>
         public void UpdateReviewID(int mobileId, int id)
         {
-            var review = GetReviewByMobileID(mobileId);
+            var review = Review.FirstOrDefault(e => e.MobileID == mobileId);
+            if (review == null)
+            {
+                return;
+            }
             review.ID = id;
             _connection.DbMain.Update(review);
         }

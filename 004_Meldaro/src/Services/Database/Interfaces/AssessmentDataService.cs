@@ -329,7 +329,7 @@ namespace Meldaro.Services.Database.Interfaces
         {
             // Several rows can share one ID with different versions. This returns the highest
             // Version among them.
-            return Assessment.Where(e => e.ID == id).OrderByDescending(o => o.Version).FirstOrDefault().Version;
+            return Assessment.Where(e => e.ID == id).OrderByDescending(o => o.Version).Select(o => o.Version).FirstOrDefault();
         }
 
         public Assessment GetAssessmentByID(int id)
