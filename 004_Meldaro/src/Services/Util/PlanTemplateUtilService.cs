@@ -260,7 +260,7 @@ namespace Meldaro.Services.Util
                 // The learner is reloaded from the database by ID, so the user picked from app
                 // state is replaced by its stored record. That record supplies the full name used
                 // in the feedback title.
-                learner = _userDataService.GetUserById(learner.ID);
+                learner = _userDataService.GetUserById(learner.ID) ?? learner;
                 DateTime currentDateTimeUtc = DateTime.UtcNow;
                 // The organisation default drives both the plan's next assessment date and the
                 // default due date of each task. For example, a value of 14 set at 09:00 UTC on
