@@ -141,7 +141,7 @@ namespace JalraTo.ViewModels
                     this.ShowSyncButton = this.ReviewsSelected;
                     this.ShowSyncAllButton = !this.ReviewsSelected;
                 }
-                if (this.ScheduledSelected || this.PendingSelected)
+                if (this.ScheduledSelected || this.RememberScheduledSelected || this.PendingSelected)
                 {
                     this.ShowDeleteButton = this.ReviewsSelected;
                 }
