@@ -651,10 +651,13 @@ namespace JalraTo.ViewModels
         {
             if (Assessment != null)
             {
-                // The list is rebuilt from scratch on every call. Only the assessor, learner and
-                // employer feedback held by this view model end up in it, and a role whose
-                // feedback is null is left out of the saved list.
-                Assessment.Feedbacks = new List<Feedback>();
+                // Feedback held by this view model is taken out of the list and added back below;
+                // feedback that was not loaded here is kept.
+                List<Feedback> keptFeedbacks = new List<Feedback>(Assessment.Feedbacks ?? new List<Feedback>());
+                keptFeedbacks.Remove(AssessorFeedback);
+                keptFeedbacks.Remove(LearnerFeedback);
+                keptFeedbacks.Remove(EmployerFeedback);
+                Assessment.Feedbacks = keptFeedbacks;
 
                 if (AssessorFeedback != null && AssessorFeedbackRichTextEditor != null)
                 {
