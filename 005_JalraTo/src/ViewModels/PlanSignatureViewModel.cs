@@ -235,7 +235,7 @@ namespace JalraTo.ViewModels
         {
             ShowEmployerSignature = !ShowEmployerSignature;
             // The employer signs last, after both assessor and learner signatures exist.
-            ShowEmployerSignatureButtons = ShowEmployerSignature && Plan.AssessorSignature != null && Plan.LearnerSignature != null;
+            ShowEmployerSignatureButtons = ShowEmployerSignature && Plan.AssessorSignature != null && Plan.LearnerSignature != null && Unlocked;
         }
 
         async void OnBackButtonCommand(object obj)
