@@ -131,7 +131,7 @@ namespace JalraTo.ViewModels
 
                 if (Control.ControlTypeID == ControlType.SingleLine || Control.ControlTypeID == ControlType.MultiLine)
                 {
-                    Title = reviewFormsControl.Name;
+                    Title = reviewFormsControl?.Name;
                     Label = Control.Name;
                     PlaceHolder = CanEditReviewCDF ? @"enter text here." : "readonly.";
                     Enabled = CanEditReviewCDF;
@@ -140,8 +140,8 @@ namespace JalraTo.ViewModels
                 }
                 else
                 {
-                    Title = reviewFormsControl.Name;
-                    Label = reviewFormsControl.Name;
+                    Title = reviewFormsControl?.Name;
+                    Label = reviewFormsControl?.Name;
                     PlaceHolder = "";
                     Enabled = false;
                     EditorVisible = false;
