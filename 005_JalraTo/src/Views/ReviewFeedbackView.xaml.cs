@@ -1,3 +1,4 @@
+using System.Linq;
 using JalraTo.Resources;
 using JalraTo.Shared;
 using JalraTo.ViewModels;
@@ -49,9 +50,12 @@ namespace JalraTo.Views
         {
             base.OnAppearing();
 
-            assessorFeedbackRichTextEditor.Behaviors.Add(new Behaviors.PickImageBehavior());
-            learnerFeedbackRichTextEditor.Behaviors.Add(new Behaviors.PickImageBehavior());
-            employerFeedbackRichTextEditor.Behaviors.Add(new Behaviors.PickImageBehavior());
+            if (!assessorFeedbackRichTextEditor.Behaviors.OfType<Behaviors.PickImageBehavior>().Any())
+                assessorFeedbackRichTextEditor.Behaviors.Add(new Behaviors.PickImageBehavior());
+            if (!learnerFeedbackRichTextEditor.Behaviors.OfType<Behaviors.PickImageBehavior>().Any())
+                learnerFeedbackRichTextEditor.Behaviors.Add(new Behaviors.PickImageBehavior());
+            if (!employerFeedbackRichTextEditor.Behaviors.OfType<Behaviors.PickImageBehavior>().Any())
+                employerFeedbackRichTextEditor.Behaviors.Add(new Behaviors.PickImageBehavior());
 
             ((ViewModels.ReviewFeedbackViewModel)BindingContext).AssessorFeedbackRichTextEditor = assessorFeedbackRichTextEditor;
             ((ViewModels.ReviewFeedbackViewModel)BindingContext).LearnerFeedbackRichTextEditor = learnerFeedbackRichTextEditor;
