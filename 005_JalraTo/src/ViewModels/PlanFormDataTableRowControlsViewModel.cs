@@ -125,16 +125,15 @@ namespace JalraTo.ViewModels
 
                             if (control.ControlTypeID == ControlType.MultiLine || control.ControlTypeID == ControlType.SingleLine)
                             {
-                                if (control.ControlData.Count > 0)
+                                if (control.ControlData.Count > 0 && Row <= control.ControlData.Count)
                                 {
                                    // Text values go into the same Data field that the date and
-                                   // boolean controls use; Row must not be greater than
-                                   // ControlData.Count or this index throws.
+                                   // boolean controls use; a Row past the end leaves it empty.
                                    DateValueString = control.ControlData[Row - 1].Data;
                                 }
                             }
 
-                            if (control.ControlTypeID == ControlType.Checkbox && control.ControlData.Count > 0)
+                            if (control.ControlTypeID == ControlType.Checkbox && control.ControlData.Count > 0 && Row <= control.ControlData.Count)
                             {
                                 var data = control.ControlData[Row-1];
                                 // Unparsable text leaves BooleanValue false and Data null, so the
@@ -145,7 +144,7 @@ namespace JalraTo.ViewModels
                                 }
                             }
 
-                            if (control.ControlTypeID == ControlType.Date && control.ControlData.Count > 0)
+                            if (control.ControlTypeID == ControlType.Date && control.ControlData.Count > 0 && Row <= control.ControlData.Count)
                             {
                                 var data = control.ControlData[Row-1];
                                 // On a failed parse, TryParse sets DateValue to its default and
@@ -165,7 +164,7 @@ namespace JalraTo.ViewModels
 
                             // For a data table column, the title shows the evidence count for this
                             // row's data entry, for example "Photos  [2]".
-                            if (control.ControlTypeID == ControlType.Attachment && control != null && control.ControlData != null && control.ControlData.Count > 0)
+                            if (control.ControlTypeID == ControlType.Attachment && control != null && control.ControlData != null && control.ControlData.Count > 0 && Row <= control.ControlData.Count)
                             {
                                 var data = control.ControlData[Row-1];
                                 var evidence = _evidenceDataService.GetPlanCDFEvidenceByControlMobileID(data.MobileID);
@@ -180,7 +179,7 @@ namespace JalraTo.ViewModels
                                 var ctrlData = control.ControlData;
                                 var controlDataItems = new List<ControlDataItem>();
 
-                                if (control != null && control.ControlData != null && control.ControlData.Count > 0)
+                                if (control != null && control.ControlData != null && control.ControlData.Count > 0 && Row <= control.ControlData.Count)
                                 {
                                     controlDataItems = control.ControlData[Row-1].DataItems;
                                 }
