@@ -112,6 +112,7 @@ namespace JalraTo.Tests
             Do("tap", "<Secondary methods>");
             WaitFor<AssessmentSecondaryMethodsView>();
             TapNear("Professional discussion", false);
+            TapNear("Written questions", false);
             Do("tap", "<Done>");
             WaitFor<AssessmentCreateView>();
             Do("tap", "Per criteria");
@@ -122,7 +123,8 @@ namespace JalraTo.Tests
             Assert.Contains("Secondary methods|Professional discussion,", Shown);
             var assessment = Stored("Phone call observation");
             Assert.Equal((true, 1, AssessmentType.PerCriteria), (assessment.Started, assessment.MethodID, assessment.AssessmentType));
-            Assert.Equal(new[] { 2 }, assessment.SecondaryMethods);
+            Assert.Equal(new[] { 2, 3 }, assessment.SecondaryMethods);
+            Assert.Equal("Professional discussion, Written questions, ", assessment.SecondaryMethodsString);
         }
 
         [Fact]

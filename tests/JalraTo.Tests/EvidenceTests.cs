@@ -87,6 +87,22 @@ namespace JalraTo.Tests
         }
 
         [Fact]
+        public void ChosenFilesOfTheSameNameKeepTheirOwnContent()
+        {
+            var gallery = OpenGallery();
+            foreach (var text in new[] { "first", "second" })
+            {
+                var file = Path.Combine(Directory.CreateDirectory(Path.Combine(Home, text)).FullName, "notes.txt");
+                System.IO.File.WriteAllText(file, text);
+                Create("Choose File");
+                Answer(file);
+            }
+
+            Assert.True(Screen.RunUntil(() => gallery.EvidencesUI.Count == 2, TimeSpan.FromSeconds(10)));
+            Assert.Equal(new[] { "first", "second" }, gallery.EvidencesUI.Select(tile => System.IO.File.ReadAllText(tile.Evidence.FullPath)).OrderBy(text => text));
+        }
+
+        [Fact]
         public void UploadFromTheDetailsStoresTheServersId()
         {
             var gallery = OpenGallery();

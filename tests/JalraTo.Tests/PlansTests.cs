@@ -229,6 +229,9 @@ namespace JalraTo.Tests
             Do("tap", "<Close>");
             WaitFor<PlansListView>();
             Util.MakeSyncReadySavePlan(Util.LoadPlan(Pending.Single(p => p.Title == "Closed at once").MobileID));
+            var undated = Util.LoadPlan(Pending.Single().MobileID).PlanTasks.First();
+            undated.DueOn = null;
+            App.Container.Get<IPlanTaskDataService>().InsertUpdatePlanTask(undated);
             MakeSeededPlanSyncReady();
             Do("tap", "<Sync Ready>");
             Do("tap", "- item 1");

@@ -182,12 +182,17 @@ namespace JalraTo.Tests
         }
 
         [Fact]
-        public void TypedFeedbackIsSaved()
+        public void TypedFeedbackIsSavedAndTheLearnersIsKept()
         {
-            OpenStartedReviewAt<ReviewFeedbackView>();
+            OpenReviews();
+            var started = Util.GetAllStartedReviews(AppState.LoggedInUser, AppState.SelectedUser).Single();
+            App.Container.Get<IReviewDataService>().InsertReviewFeedback(started.MobileID,
+                new Feedback { FromUserID = 201, ToUserID = 100, Subject = "Review Feedback", Text = "<p>Learner note</p>" });
+            NextTo<ReviewFeedbackView>();
             Do("type", "[rich text:", "Keep taking notes.");
 
             Assert.Contains(Current.Feedbacks, f => f.FromUserID == 100 && f.Text == "<p>Keep taking notes.</p>");
+            Assert.Contains(Current.Feedbacks, f => f.FromUserID == 201 && f.Text == "<p>Learner note</p>");
         }
 
         [Fact]
