@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Net;
 using Newtonsoft.Json;
+using Meldaro.Api.Enums;
 using Meldaro.Api.Requests;
 using Meldaro.Api.Responses;
 using Meldaro.Api.Services;
@@ -306,8 +307,8 @@ namespace Meldaro.Services.Api
             if(temp != null)
             {
                 _utilService.OutputObjectToConsole(temp);
-                // check for token errors
-                if(temp.Code == -260 || temp.Code == -259) // token error
+                // a review placed in or already in conflict counts as uploaded
+                if(temp.Code == (int)WebApiResults.ReviewPlacedInConflict || temp.Code == (int)WebApiResults.ReviewAlreadyInConflict)
                 {
                     OnSyncReviewUpSuccess?.Invoke(this, null);
                     return;
