@@ -73,10 +73,10 @@ namespace JalraTo.ViewModels
 
         private void OnTestPressedCommand(object obj)
         {
-            var tt = _customFormDataDataService.GetAllCustomFormDataEvidenceForPlanUpload(Plan);
-            _utilService.OutputObjectToConsole(tt);
-            var q2p = _customFormDataDataService.GetAllCustomFormDataForPlanUpload(Plan);
-            _utilService.OutputObjectToConsole(q2p);
+            var formDataEvidenceUploads = _customFormDataDataService.GetAllCustomFormDataEvidenceForPlanUpload(Plan);
+            _utilService.OutputObjectToConsole(formDataEvidenceUploads);
+            var formDataUploads = _customFormDataDataService.GetAllCustomFormDataForPlanUpload(Plan);
+            _utilService.OutputObjectToConsole(formDataUploads);
         }
 
         private ObservableCollection<object> _selectedCDF;

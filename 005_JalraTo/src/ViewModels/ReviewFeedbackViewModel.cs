@@ -218,23 +218,23 @@ namespace JalraTo.ViewModels
 
                 // Each enabled review section adds one to count; custom forms count only when they
                 // are available for this review.
-                bool kSlots = _organisationUtilService.GetOrganisationSettingFlag("ReviewDisplayReviewSingleUnit");
-                count = count + (kSlots ? 1 : 0);
+                bool singleUnitEnabled = _organisationUtilService.GetOrganisationSettingFlag("ReviewDisplayReviewSingleUnit");
+                count = count + (singleUnitEnabled ? 1 : 0);
 
-                bool aSlots = _organisationUtilService.GetOrganisationSettingFlag("ReviewDisplayReviewAllUnits");
-                count = count + (aSlots ? 1 : 0);
+                bool allUnitsEnabled = _organisationUtilService.GetOrganisationSettingFlag("ReviewDisplayReviewAllUnits");
+                count = count + (allUnitsEnabled ? 1 : 0);
                 
-                bool aPhotos = _organisationUtilService.GetOrganisationSettingFlag("ReviewDisplayAttachments");
-                count = count + (aPhotos ? 1 : 0);
+                bool attachmentsEnabled = _organisationUtilService.GetOrganisationSettingFlag("ReviewDisplayAttachments");
+                count = count + (attachmentsEnabled ? 1 : 0);
 
-                bool bLessons = _organisationUtilService.GetOrganisationSettingFlag("ReviewDisplayAgreedAction");
-                count = count + (bLessons ? 1 : 0);
+                bool actionsEnabled = _organisationUtilService.GetOrganisationSettingFlag("ReviewDisplayAgreedAction");
+                count = count + (actionsEnabled ? 1 : 0);
 
-                bool cForms = _customFormDataService.CDFAvailableForReviews(Review);
-                count = count + (cForms ? 1 : 0);
+                bool formsAvailable = _customFormDataService.CDFAvailableForReviews(Review);
+                count = count + (formsAvailable ? 1 : 0);
 
-                bool dFeedback = _organisationUtilService.GetOrganisationSettingFlag("ReviewDisplayFeedback");
-                count = count + (dFeedback ? 1 : 0);
+                bool feedbackEnabled = _organisationUtilService.GetOrganisationSettingFlag("ReviewDisplayFeedback");
+                count = count + (feedbackEnabled ? 1 : 0);
 
                 // The circle shows this step's position, which is the number of enabled sections
                 // counted above. Any count outside 1 to 5, including 0, falls through to the

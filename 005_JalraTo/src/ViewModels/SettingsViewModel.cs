@@ -356,20 +356,20 @@ namespace JalraTo.ViewModels
 
             // Each flag becomes a display line, e.g. true gives "'ReviewSingleUnit' Setting :
             // Enabled".
-            string ss = reviewSingleUnit ? "Enabled" : "Disabled";
-            ReviewSingleUnit = "'ReviewSingleUnit' Setting : "+ss;
+            string singleUnitState = reviewSingleUnit ? "Enabled" : "Disabled";
+            ReviewSingleUnit = "'ReviewSingleUnit' Setting : "+singleUnitState;
 
-            string aa = reviewAllUnits ? "Enabled" : "Disabled";
-            ReviewAllUnits = "'ReviewAllUnits' Setting: "+aa;
+            string allUnitsState = reviewAllUnits ? "Enabled" : "Disabled";
+            ReviewAllUnits = "'ReviewAllUnits' Setting: "+allUnitsState;
 
-            string bb = reviewAttachments ? "Enabled" : "Disabled";
-            ReviewAttachments = "'ReviewAttachments' Setting : "+bb; 
+            string attachmentsState = reviewAttachments ? "Enabled" : "Disabled";
+            ReviewAttachments = "'ReviewAttachments' Setting : "+attachmentsState; 
             
-            string cc = reviewActions ? "Enabled" : "Disabled";
-            ReviewActions = "'ReviewActions' Setting : "+cc;
+            string actionsState = reviewActions ? "Enabled" : "Disabled";
+            ReviewActions = "'ReviewActions' Setting : "+actionsState;
             
-            string dd = reviewFeedback ? "Enabled" : "Disabled";
-            ReviewFeedback = "'ReviewFeedback' Setting : "+dd;
+            string feedbackState = reviewFeedback ? "Enabled" : "Disabled";
+            ReviewFeedback = "'ReviewFeedback' Setting : "+feedbackState;
            
         }
 
