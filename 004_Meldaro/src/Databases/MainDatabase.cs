@@ -141,7 +141,7 @@ namespace Meldaro.Databases
             // True when the file is already on disk, so it means an existing database that needs
             // upgrading, not a new one. It is read before connecting so that the connect step
             // cannot affect the answer.
-            var newDB = File.Exists(MainDatabase.GetPath(type, userId, "maindb.sqlite"));
+            var databaseExists = File.Exists(MainDatabase.GetPath(type, userId, "maindb.sqlite"));
 
             // Any exception from connecting, creating or upgrading is passed on to the caller, so
             // no object is returned.
@@ -152,7 +152,7 @@ namespace Meldaro.Databases
                 // No file yet: build the version 1 schema, then run every later CreateTables step
                 // in order. Each step writes its own version, so a fresh database ends at version
                 // 5 with one log row per step.
-                if (!newDB)
+                if (!databaseExists)
                 {
                     this.CreateTables();
                     this.CreateTables2();

@@ -187,7 +187,7 @@ namespace Meldaro.Services.Api
         public void SyncPlanUp(Plan plan)
         {
             // Base route for the upload; the server ID is appended below when known.
-            var ID = "AssessmentPlan";
+            var url = "AssessmentPlan";
             try
             {
                 var newPlan = new PlanUpload
@@ -228,9 +228,9 @@ namespace Meldaro.Services.Api
                 // An ID of zero or less means the server has not seen this plan yet, so it is
                 // posted to the base route; otherwise it is posted to AssessmentPlan/{ID}.
                 if (plan.ID > 0)
-                    ID += "/" + plan.ID;
+                    url += "/" + plan.ID;
 
-                var request = EportfolioApiRequest.ForPost(ID, SessionID, Server);
+                var request = EportfolioApiRequest.ForPost(url, SessionID, Server);
 
                 _apiService.Request<PlanUpload>(request, newPlan, OnSyncUpSuccessCallback, OnSyncUpErrorCallback);
             }

@@ -180,10 +180,10 @@ namespace Meldaro.Services.Util
             // The assessment range is read again from app state here, not from RangeEnd. This
             // overload also works when called directly, with UserId left over from the previous
             // SyncAssessmentsDown.
-            int RangeStart = _appStateHolder.AssessmentRange;
+            int rangeEnd = _appStateHolder.AssessmentRange;
             _assessmentApiService.OnSyncAssessmentSuccess += SyncAssessmentDownSuccessFuncCallback;
             _assessmentApiService.OnSyncAssessmentError += SyncAssessmentDownErrorFuncCallback;
-            _assessmentApiService.SyncAssessmentDown(UserId, RangeStart);
+            _assessmentApiService.SyncAssessmentDown(UserId, rangeEnd);
         }
 
         private void SyncAssessmentDownSuccessFuncCallback(object sender, List<Assessment> assessments)
