@@ -54,7 +54,7 @@ namespace JalraTo.ViewModels
                 // but leaves the previous enabled state.
                 try
                 {
-                    var jj = Int32.Parse(value);
+                    _ = Int32.Parse(value);
                     ContinueEnabled = value.Length >= 6;
                 }
                 catch (Exception e) when (e is FormatException || e is OverflowException)
@@ -123,7 +123,7 @@ namespace JalraTo.ViewModels
             // The skip date and keychain are saved only once the code has been accepted.
             try
             {
-                var jj = Int32.Parse(VerifyCodeMFA);
+                _ = Int32.Parse(VerifyCodeMFA);
                 if (VerifyCodeMFA.Length >= 6)
                 {
                     // The code is put in app state before validation is started.
