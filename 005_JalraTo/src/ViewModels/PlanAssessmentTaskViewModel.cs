@@ -997,7 +997,7 @@ namespace JalraTo.ViewModels
 
                 foreach (AssessmentTemplate template in AssessmentTemplateList)
                 {
-                    template.AssessmentTitle = template.AssessmentTitle; ;
+                    template.AssessmentTitle = template.AssessmentTitle;
                     TemplateUI.Add(template);
                 }
 

@@ -118,7 +118,7 @@ namespace JalraTo.ViewModels
 
             // The control is found by the editor selection kept in app state. The section lookup
             // above only supplies the title.
-            Control = _customFormDataService.GetPlanControlByMobileID(ReviewMobileID, selectedControlMobileID, formDataMobileId); ;
+            Control = _customFormDataService.GetPlanControlByMobileID(ReviewMobileID, selectedControlMobileID, formDataMobileId);
 
             if (Control != null && Control.ControlData != null)
             {
