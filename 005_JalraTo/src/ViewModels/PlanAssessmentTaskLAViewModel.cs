@@ -145,8 +145,7 @@ namespace JalraTo.ViewModels
                 else
                     LearningAimUI.Clear();
 
-                // Plan.LearnerID must have a value here, since the cast throws otherwise.
-                User learnerUser = _userDataService.GetUserById((int)Plan.LearnerID);
+                User learnerUser = _userDataService.GetUserById(Plan.LearnerID);
 
                 if (learnerUser != null)
                 {
