@@ -215,8 +215,7 @@ namespace JalraTo.ViewModels
         {
             if (!_appStateHolder.PoppingViews)
             {
-                bool _learnerOffTheJobAvailableFlag = _organisationUtilService.GetOrganisationSettingFlag("RecordTimeSpentOffTheJob");
-                LearnerOffTheJobAvailable = _learnerOffTheJobAvailableFlag;
+                LearnerOffTheJobAvailable = _organisationUtilService.GetOrganisationSettingFlag("RecordTimeSpentOffTheJob");
                 // Resets the one-time pass so each fresh visit must show the alert again before a
                 // missing learner time is allowed through.
                 ShowMessageOnce = false;

@@ -136,11 +136,9 @@ namespace JalraTo.ViewModels
             {
                 if (_startDate != value)
                 {
-                    var start = value;
                     // Only the date part is kept. ScheduledFor is rebuilt from this date plus the
                     // stored start time of day.
-                    var o = start.Date;
-                    SetProperty(ref _startDate, o);
+                    SetProperty(ref _startDate, value.Date);
                     Review.ScheduledFor = _startDate.Add(_startTime.TimeOfDay);
                 }
             }
@@ -168,10 +166,8 @@ namespace JalraTo.ViewModels
             {
                 if (_endDate != value)
                 {
-                    var end = value;
-                    var o = end.Date;
                     // Only the date part is kept. ScheduledFor holds the start, so it is left as it is.
-                    SetProperty(ref _endDate, o);
+                    SetProperty(ref _endDate, value.Date);
                 }
             }
         }

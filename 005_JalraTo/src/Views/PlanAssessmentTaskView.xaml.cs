@@ -397,8 +397,7 @@ namespace JalraTo.Views
                         viewModel.SelectedPrimaryMethod = Meldaro.Models.Database.Method.NoMethodAssigned();
                         viewModel.PrimaryMethodForDBDisplay = new System.Collections.ObjectModel.ObservableCollection<Method> { Meldaro.Models.Database.Method.NoMethodAssigned() };
 
-                        string encodedTile = viewModel.SelectedPrimaryMethod.Name + " (" + viewModel.SelectedPrimaryMethod.Version + ")";
-                        viewModel.PrimaryMethodPickerTitle = encodedTile;
+                        viewModel.PrimaryMethodPickerTitle = viewModel.SelectedPrimaryMethod.Name + " (" + viewModel.SelectedPrimaryMethod.Version + ")";
 
                         // This records for the view model that the task was left without a primary
                         // method.
