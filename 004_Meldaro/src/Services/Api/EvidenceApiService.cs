@@ -249,7 +249,7 @@ namespace Meldaro.Services.Api
                         // the catch below.
                         Client = new HttpClient()
                         {
-                            Timeout = new TimeSpan(0, 0, 120)
+                            Timeout = TimeSpan.FromSeconds(Constants.ApiConstants.EVIDENCE_UPLOAD_TIMEOUT_IN_SECONDS)
                         };
                         Client.DefaultRequestHeaders.Add("X-SessionID", SessionID);
                         // The ApiEvidenceType value is sent in its string form as a header.

@@ -62,9 +62,9 @@ namespace Meldaro.Services.Api
         {
             // A stored range of zero means unset, so 30 is sent in its place; any non-zero value,
             // including a negative one, is sent as stored.
-            var rangeStart = _appStateHolder.PlanFromRange == 0 ? 30 : _appStateHolder.PlanFromRange;
+            var rangeStart = _appStateHolder.PlanFromRange == 0 ? Constants.Constants.DefaultPlanRangeFrom : _appStateHolder.PlanFromRange;
             // Same rule as the start: zero becomes 30, otherwise the stored value is used.
-            var rangeEnd = _appStateHolder.PlanToRange == 0 ? 30 : _appStateHolder.PlanToRange;
+            var rangeEnd = _appStateHolder.PlanToRange == 0 ? Constants.Constants.DefaultPlanRangeTo : _appStateHolder.PlanToRange;
 
             System.Console.WriteLine($"SyncPlanDown: userId: {userId}, rangeStart: {rangeStart}, rangeEnd: {rangeEnd}");
 
@@ -267,8 +267,8 @@ namespace Meldaro.Services.Api
         /// </summary>
         public void SyncPlanFeedbackDown(string url, int userId)
         {
-            var rangeStart = _appStateHolder.PlanFromRange == 0 ? 30 : _appStateHolder.PlanFromRange;
-            var rangeEnd = _appStateHolder.PlanToRange == 0 ? 30 : _appStateHolder.PlanToRange;
+            var rangeStart = _appStateHolder.PlanFromRange == 0 ? Constants.Constants.DefaultPlanRangeFrom : _appStateHolder.PlanFromRange;
+            var rangeEnd = _appStateHolder.PlanToRange == 0 ? Constants.Constants.DefaultPlanRangeTo : _appStateHolder.PlanToRange;
 
             var requestBody = new PlanRange
             {

@@ -100,13 +100,13 @@ namespace Meldaro.Services.Util
                 if (organisationSetting != null)
                 {
                     maxUploadMB = int.Parse(organisationSetting.Value);
-                    return maxUploadMB * 1024 * 1024;
+                    return maxUploadMB * Constants.Constants.MegaByte;
                 }
                     
-                return maxUploadMB * 1024 * 1024;
+                return maxUploadMB * Constants.Constants.MegaByte;
             }
 
-            return 30 * 1024 * 1024;
+            return Constants.Constants.DefaultMaxUpload;
         }
 
         /// <summary>
