@@ -13,6 +13,7 @@ using Meldaro.Services.Util.Interfaces;
 using Meldaro.Services.Api.Interfaces;
 using System.Collections.Generic;
 using Meldaro.Api.Responses;
+using Meldaro.Constants;
 
 namespace JalraTo.ViewModels
 {
@@ -381,7 +382,7 @@ namespace JalraTo.ViewModels
 
 			if (result)
 			{
-				_appStateHolder.MFADate = DateTime.Now.AddDays(30);
+				_appStateHolder.MFADate = DateTime.Now.AddDays(AppConstants.MFA_ADD_DAYS);
 			}
 
 			PerformSync();

@@ -2,6 +2,7 @@ using System;
 using System.Windows.Input;
 using Ninject;
 using Meldaro.Api.Responses;
+using Meldaro.Constants;
 using Meldaro.Services.Database.Interfaces;
 using Meldaro.Services.Util.Interfaces;
 using JalraTo.Views;
@@ -218,7 +219,7 @@ namespace JalraTo.ViewModels
             ErrorMessage = "Authentication successful!";
             // save the date for the 30 day MFA code skip window
             if (DontAskAgain)
-                _appStateHolder.MFADate = DateTime.UtcNow.AddDays(30);
+                _appStateHolder.MFADate = DateTime.UtcNow.AddDays(AppConstants.MFA_ADD_DAYS);
             else
                 _appStateHolder.MFADate = DateTime.UtcNow;
 
