@@ -52,7 +52,7 @@ namespace Meldaro.Services.Database
 
             // With no such entry a fixed fallback is returned; DateTime.Parse uses the current
             // culture, so the day and month order depends on the device settings.
-            return DateTime.Parse("1/1/2023 0:0:0").ToUniversalTime();
+            return DateTime.Parse(Constants.StringConstants.EARLIEST_DATE).ToUniversalTime();
         }
     }
 }

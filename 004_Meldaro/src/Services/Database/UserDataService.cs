@@ -226,8 +226,8 @@ namespace Meldaro.Services.Database
             var childList = GetLearnerIdsForRelated(mobileId).Select(t => t.ChildMobileID).ToList();
             // Parsed with the current culture. Learners whose LastSynced is on or before this date
             // count as never synced.
-            var ealiestDate = DateTime.Parse("1/1/2023 0:0:0");
-            var syncPeriod = ealiestDate;
+            var earliestDate = DateTime.Parse(Constants.StringConstants.EARLIEST_DATE);
+            var syncPeriod = earliestDate;
             var classroomID = _appStateHolder.FilterByClassID;
 
             // Sync filters are checked in order: last month wins over last week, and both override
@@ -258,7 +258,7 @@ namespace Meldaro.Services.Database
                 {
                     users = User.Where(u => childList.Contains(u.MobileID))
                         .Where(u => u.ClassroomID == classroomID)
-                        .Where(u => u.LastSynced <= ealiestDate)
+                        .Where(u => u.LastSynced <= earliestDate)
                         .OrderByDescending(o => o.LastSynced)
                         .ThenBy(o => o.LastName)
                         .ToList();
@@ -285,7 +285,7 @@ namespace Meldaro.Services.Database
                 else if (_appStateHolder.SyncNever)
                 {
                     users = User.Where(u => childList.Contains(u.MobileID))
-                        .Where(u => u.LastSynced <= ealiestDate)
+                        .Where(u => u.LastSynced <= earliestDate)
                         .OrderByDescending(o => o.LastSynced)
                         .ThenBy(o => o.LastName)
                         .ToList();

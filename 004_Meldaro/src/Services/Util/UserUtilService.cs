@@ -460,7 +460,7 @@ namespace Meldaro.Services.Util
                 else
                 {
                     user.HasHadFirstSync = false;
-                    user.LastSynced = DateTime.Parse("1/1/2023 0:0:0").ToLocalTime();
+                    user.LastSynced = DateTime.Parse(Constants.StringConstants.EARLIEST_DATE).ToLocalTime();
                 }
 
                 _userDataService.InsertUpdateUser(user);
