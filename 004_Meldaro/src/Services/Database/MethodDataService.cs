@@ -53,7 +53,6 @@ namespace Meldaro.Services.Database
                OrganisationID = method.OrganisationID,
                Ref = method.Ref
              });
-      ;
       // Methods with setting 53 set to true are left out of the result; any method whose setting
       // 53 value is not "true" or "false" makes bool.Parse throw.
       var excludeSupportMethods = _connection.DbMain

@@ -51,7 +51,7 @@ namespace Meldaro.Services.Database
 
         public Standard GetStandardById(int id)
         {
-            return Standard.FirstOrDefault(s => s.ID == id); ;            
+            return Standard.FirstOrDefault(s => s.ID == id);            
         }
     }
 }
