@@ -426,7 +426,7 @@ namespace JalraTo.ViewModels
                                             {
                                                 // A box starts ticked when the assessment holds a
                                                 // criterion for this rule id.
-                                                bool isChecked = CheckCriteriExists(rule.ID);
+                                                bool isChecked = CheckCriteriaExists(rule.ID);
 
                                                 string ruleString = rule.Ref + ". " + rule.PlainText;
 
@@ -497,7 +497,7 @@ namespace JalraTo.ViewModels
         /// <summary>
         /// Matches on RuleID alone, not on the assessment's MobileID.
         /// </summary>
-        private bool CheckCriteriExists(int ruleID)
+        private bool CheckCriteriaExists(int ruleID)
         {
             if (Assessment != null)
             {

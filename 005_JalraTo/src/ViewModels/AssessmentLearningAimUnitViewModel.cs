@@ -248,7 +248,7 @@ namespace JalraTo.ViewModels
                                     {
                                         foreach (Rule rule in element.Rules)
                                         {
-                                            bool isChecked = CheckCriteriExists(rule.ID);
+                                            bool isChecked = CheckCriteriaExists(rule.ID);
 
                                             string ruleString = rule.Ref + ". " + rule.PlainText;
 
@@ -296,7 +296,7 @@ namespace JalraTo.ViewModels
         /// Matches on RuleID alone, the same way as the outcome screen, so both screens agree on
         /// which rules count as ticked.
         /// </summary>
-        private bool CheckCriteriExists(int ruleID)
+        private bool CheckCriteriaExists(int ruleID)
         {
             if (Assessment != null)
             {

@@ -136,7 +136,7 @@ namespace JalraTo.ViewModels
         {
             ruleCheckbox.IsChecked = true;
             _planTaskDataService.InsertPlanTaskCriteria(planTaskMobileId, ruleCheckbox.RuleID);
-            ReCalcuateCount();
+            RecalculateCount();
         }
 
         /// <summary>
@@ -147,7 +147,7 @@ namespace JalraTo.ViewModels
         {
             ruleCheckbox.IsChecked = false;
             _planTaskDataService.DeletePlanTaskCriteria(planTaskMobileId, ruleCheckbox.RuleID);
-            ReCalcuateCount();
+            RecalculateCount();
         }
 
         public void OnDisappearing()
@@ -194,7 +194,7 @@ namespace JalraTo.ViewModels
 
             foreach (var rule in ruleItems)
             {
-                var checkBool = CheckCriteriExists(rule.ID);
+                var checkBool = CheckCriteriaExists(rule.ID);
 
                 // For example, Ref "3.1" and text "Plan work" give "3.1. Plan work".
                 var ruleText = rule.Ref + ". " + rule.PlainText;
@@ -219,7 +219,7 @@ namespace JalraTo.ViewModels
         /// Counts saved criteria from the store rather than from the ticked boxes, so the text
         /// matches what was persisted.
         /// </summary>
-        private void ReCalcuateCount()
+        private void RecalculateCount()
         {
             var overAllCount = 0;
             var elementMobileID = _elementDataService.GetElementByElementID(_appStateHolder.PlanTaskSelectedElementID).MobileID;
@@ -227,7 +227,7 @@ namespace JalraTo.ViewModels
 
             foreach (var rule in ruleItems)
             {
-                if (CheckCriteriExists(rule.ID))
+                if (CheckCriteriaExists(rule.ID))
                 {
                     overAllCount++;
                 }
@@ -255,7 +255,7 @@ namespace JalraTo.ViewModels
         /// Re-reads the plan task's criteria on every call, so a row inserted or deleted just
         /// before is seen.
         /// </summary>
-        private bool CheckCriteriExists(int ruleID)
+        private bool CheckCriteriaExists(int ruleID)
         {
             var planTaskMobileID = _appStateHolder.PlanTaskMobileID;
             var ptRuleUnitElementInfo = _planTaskUtilService.GetCriteriaPlanTaskMobileID(planTaskMobileID).Where(pt => pt.RuleID == ruleID).ToList();

@@ -317,7 +317,7 @@ namespace JalraTo.ViewModels
                                     {
                                         foreach (var rule in element.Rules)
                                         {
-                                            if (CheckCriteriExists(rule.ID))
+                                            if (CheckCriteriaExists(rule.ID))
                                             {
                                                 count++;
                                             }
@@ -376,7 +376,7 @@ namespace JalraTo.ViewModels
         /// <summary>
         /// Makes one lookup per rule. True if at least one stored criterion has this rule ID.
         /// </summary>
-        private bool CheckCriteriExists(int ruleID)
+        private bool CheckCriteriaExists(int ruleID)
         {
             var planTaskMobileId = _appStateHolder.PlanTaskMobileID;
             var existingPlanElement = _planTaskUtilService.GetCriteriaPlanTaskMobileID(planTaskMobileId)

@@ -199,9 +199,9 @@ namespace JalraTo.ViewModels
                 // available, which means only the two and three circle images can be chosen here.
                 int cdfCount = 0;
                 var hideAssessorCDF = true;
-                var hideLeanerCDF = true;
+                var hideLearnerCDF = true;
                 cdfCount += hideAssessorCDF ? 1 : 0;
-                cdfCount += hideLeanerCDF ? 1 : 0;
+                cdfCount += hideLearnerCDF ? 1 : 0;
                 var cdfsAvailable = _customFormDataService.CDFAvailableForPlans(Plan);
                 cdfCount += cdfsAvailable ? 1 : 0;
 

@@ -111,8 +111,8 @@ namespace JalraTo.ViewModels
                 var customformsavailableforreviews = _customFormDataService.CDFAvailableForReviews(Review);
                 numSteps += customformsavailableforreviews ? 1 : 0;
 
-                var ReviewDisplayFeeback = _organisationUtilService.GetOrganisationSettingFlag("ReviewDisplayFeedback");
-                numSteps += ReviewDisplayFeeback ? 1 : 0;
+                var ReviewDisplayFeedback = _organisationUtilService.GetOrganisationSettingFlag("ReviewDisplayFeedback");
+                numSteps += ReviewDisplayFeedback ? 1 : 0;
 
                 numSteps += 1;
 

@@ -24,7 +24,7 @@ namespace JalraTo.ViewModels
         private Meldaro.Models.Database.ReviewType _selectedReviewType;
         private ObservableCollection<object> _reviewTypesUI;
 
-        private ObservableCollection<object> _vistTypeUI;        
+        private ObservableCollection<object> _visitTypeUI;        
         private VisitTypeModel _selectedVisitType;
         private int _selectedVisitTypeIndex;
         private bool _showLocationTextField;
@@ -86,8 +86,8 @@ namespace JalraTo.ViewModels
 
         public ObservableCollection<object> VisitTypeUI
         {
-            get => _vistTypeUI;
-            set => SetProperty(ref _vistTypeUI, value);
+            get => _visitTypeUI;
+            set => SetProperty(ref _visitTypeUI, value);
         }
 
         public VisitTypeModel SelectedVisitType
