@@ -18,7 +18,7 @@ namespace Meldaro.Services.Database
         /// Returns true only for a stored row with a positive MobileID. A null argument, or an
         /// unmatched or zero MobileID, counts as missing.
         /// </summary>
-        private bool CheckDocumentVerionExists(DocumentVersion documentVersion)
+        private bool CheckDocumentVersionExists(DocumentVersion documentVersion)
         {
             if (documentVersion != null)
             {
@@ -55,7 +55,7 @@ namespace Meldaro.Services.Database
         /// </summary>
         public void InsertUpdateDocumentVersion(DocumentVersion documentVersion)
         {
-            if (!CheckDocumentVerionExists(documentVersion))
+            if (!CheckDocumentVersionExists(documentVersion))
             {
                 InsertDocumentVersion(documentVersion);
             }

@@ -279,7 +279,7 @@ namespace Meldaro.Services.Database
             foreach (var learningAimsElement in learningAimsElements)
             {
                 learningAimsElement.Rules = GetLearningAimRulesByUnitElementID(learningAimsElement.UnitMobileID, learningAimsElement.MobileID);
-                learningAimsElement.RuleCategory = GetLearningAimRuleCategorByUnitElementID(learningAimsElement.UnitMobileID, learningAimsElement.MobileID);
+                learningAimsElement.RuleCategory = GetLearningAimRuleCategoryByUnitElementID(learningAimsElement.UnitMobileID, learningAimsElement.MobileID);
             }
 
             return learningAimsElements;
@@ -290,7 +290,7 @@ namespace Meldaro.Services.Database
             return _connection.DbMain.Rule.Where(r => r.UnitMobileID == unitMobileID && r.ElementMobileID == elementMobileID).OrderBy(o => o.ID).ToList();
         }
 
-        List<RuleCategory> GetLearningAimRuleCategorByUnitElementID(int unitMobileID, int elementMobileID)
+        List<RuleCategory> GetLearningAimRuleCategoryByUnitElementID(int unitMobileID, int elementMobileID)
         {
             return _connection.DbMain.RuleCategory.Where(r => r.UnitMobileID == unitMobileID && r.ElementMobileID == elementMobileID).OrderBy(o => o.ID).ToList();
         }
