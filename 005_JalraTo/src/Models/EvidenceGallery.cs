@@ -50,7 +50,7 @@ namespace JalraTo.Models
                 Evidence = evidence,
                 ShowPhoto = photo,
                 ShowIcon = !photo,
-                ImageSource = photo ? utilityService.RetriveImageFromLocation(evidence.Path, evidence.FileName) : null,
+                ImageSource = photo ? utilityService.RetrieveImageFromLocation(evidence.Path, evidence.FileName) : null,
                 SvgImageSource = photo ? null : SvgImageSource.FromResource(evidence.MimeCategory == MimeCategory.Audio ? "JalraTo.Resources.Svgs.thumbnail.audio.svg"
                     : evidence.MimeCategory == MimeCategory.Movie ? "JalraTo.Resources.Svgs.thumbnail.video.svg" : "JalraTo.Resources.Svgs.thumbnail.file.svg"),
                 ShowOnline = evidence.ID > 0

@@ -271,7 +271,7 @@ namespace JalraTo.ViewModels
                                 if (evidence.Path != null && evidence.FileName != null)
                                 {
                                     eg.ShowPhoto = true;
-                                    eg.ImageSource = _utilityService.RetriveImageFromLocation(evidence.Path, evidence.FileName);
+                                    eg.ImageSource = _utilityService.RetrieveImageFromLocation(evidence.Path, evidence.FileName);
                                 }
                                 else
                                 {

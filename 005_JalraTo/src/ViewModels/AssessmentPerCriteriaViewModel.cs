@@ -305,7 +305,7 @@ namespace JalraTo.ViewModels
                                 ShowIcon = false
 
                             };
-                            evidenceUI.ImageSource = _utilityService.RetriveImageFromLocation(evidence.Path, evidence.FileName);
+                            evidenceUI.ImageSource = _utilityService.RetrieveImageFromLocation(evidence.Path, evidence.FileName);
 
                         }
                         else

@@ -106,7 +106,7 @@ namespace JalraTo.ViewModels
                 // The image is reloaded from the evidence path and file name on every read.
                 if (SelectedEvidence != null)
                 {
-                    _selectedImageSource = _utilityService.RetriveImageFromLocation(SelectedEvidence.Path, SelectedEvidence.FileName);
+                    _selectedImageSource = _utilityService.RetrieveImageFromLocation(SelectedEvidence.Path, SelectedEvidence.FileName);
                 }
                 return _selectedImageSource;
             }

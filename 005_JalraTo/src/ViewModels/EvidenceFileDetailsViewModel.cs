@@ -132,7 +132,7 @@ namespace JalraTo.ViewModels
                 {
                     // The image is fetched again from disk on every read while evidence is
                     // selected.
-                    _selectedImageSource = _utilityService.RetriveImageFromLocation(SelectedEvidence.Path, SelectedEvidence.FileName);
+                    _selectedImageSource = _utilityService.RetrieveImageFromLocation(SelectedEvidence.Path, SelectedEvidence.FileName);
                 }
                 return _selectedImageSource;
             }

@@ -235,7 +235,7 @@ namespace JalraTo.ViewModels
             {
                 if (SelectedEvidence != null)
                 {
-                    _selectedImageSource = _utilityService.RetriveImageFromLocation(SelectedEvidence.Path, SelectedEvidence.FileName);
+                    _selectedImageSource = _utilityService.RetrieveImageFromLocation(SelectedEvidence.Path, SelectedEvidence.FileName);
                 }
                 return _selectedImageSource;
             }
@@ -620,7 +620,7 @@ namespace JalraTo.ViewModels
 
             if (SelectedEvidence.MimeCategory == MimeCategory.Picture)
             {
-                SelectedImageSource = _utilityService.RetriveImageFromLocation(SelectedEvidence.Path, SelectedEvidence.FileName);
+                SelectedImageSource = _utilityService.RetrieveImageFromLocation(SelectedEvidence.Path, SelectedEvidence.FileName);
 
             }
 

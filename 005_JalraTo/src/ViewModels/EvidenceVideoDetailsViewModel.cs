@@ -141,7 +141,7 @@ namespace JalraTo.ViewModels
                 {
                     // The image is rebuilt from the evidence location on every read while an
                     // evidence is selected.
-                    _selectedImageSource = _utilityService.RetriveImageFromLocation(SelectedEvidence.Path, SelectedEvidence.FileName);
+                    _selectedImageSource = _utilityService.RetrieveImageFromLocation(SelectedEvidence.Path, SelectedEvidence.FileName);
                 }
                 return _selectedImageSource;
             }

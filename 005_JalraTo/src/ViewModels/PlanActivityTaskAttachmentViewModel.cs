@@ -217,7 +217,7 @@ namespace JalraTo.ViewModels
                                 if (loopEvidence.Path != null && loopEvidence.FileName != null)
                                 {
                                     eg.ShowPhoto = true;
-                                    eg.ImageSource = _utilityService.RetriveImageFromLocation(loopEvidence.Path, loopEvidence.FileName);
+                                    eg.ImageSource = _utilityService.RetrieveImageFromLocation(loopEvidence.Path, loopEvidence.FileName);
                                 }
                                 else
                                 {

@@ -167,7 +167,7 @@ namespace JalraTo.ViewModels
                                 if (evd.Path != null && evd.FileName != null)
                                 {
                                     eg.ShowPhoto = true;
-                                    eg.ImageSource = _utilityService.RetriveImageFromLocation(evd.Path, evd.FileName);
+                                    eg.ImageSource = _utilityService.RetrieveImageFromLocation(evd.Path, evd.FileName);
                                 }
                                 else
                                 {

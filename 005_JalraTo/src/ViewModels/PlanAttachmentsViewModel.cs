@@ -339,11 +339,11 @@ namespace JalraTo.ViewModels
                                     newEvidenceUI = new EvidenceGallery
                                     {
                                         Evidence = evidence,
-                                        ImageSource = _utilityService.RetriveImageFromLocation(evidence.Path, evidence.FileName),
+                                        ImageSource = _utilityService.RetrieveImageFromLocation(evidence.Path, evidence.FileName),
                                         ShowPhoto = true,
                                         ShowIcon = false
                                     };
-                                    newEvidenceUI.ImageSource = _utilityService.RetriveImageFromLocation(evidence.Path, evidence.FileName);
+                                    newEvidenceUI.ImageSource = _utilityService.RetrieveImageFromLocation(evidence.Path, evidence.FileName);
                                 }
                                 else
                                 {

@@ -279,12 +279,12 @@ namespace JalraTo.ViewModels
                                         item = new EvidenceGallery
                                         {
                                             Evidence = evidence,
-                                            ImageSource = _utilityService.RetriveImageFromLocation(evidence.Path, evidence.FileName),
+                                            ImageSource = _utilityService.RetrieveImageFromLocation(evidence.Path, evidence.FileName),
                                             ShowPhoto = true,
                                             ShowIcon = false
                                         };
 
-                                        item.ImageSource = _utilityService.RetriveImageFromLocation(evidence.Path, evidence.FileName);
+                                        item.ImageSource = _utilityService.RetrieveImageFromLocation(evidence.Path, evidence.FileName);
                                     }
                                     else
                                     {

@@ -375,12 +375,12 @@ namespace JalraTo.ViewModels
                                     egObject = new EvidenceGallery
                                     {
                                         Evidence = evidence,
-                                        ImageSource = _utilityService.RetriveImageFromLocation(evidence.Path, evidence.FileName),
+                                        ImageSource = _utilityService.RetrieveImageFromLocation(evidence.Path, evidence.FileName),
                                         ShowPhoto = true,
                                         ShowIcon = false,
                                     };
                                     egObject.ImageSource =
-                                        _utilityService.RetriveImageFromLocation(evidence.Path, evidence.FileName);
+                                        _utilityService.RetrieveImageFromLocation(evidence.Path, evidence.FileName);
                                 }
                                 else
                                 {

@@ -230,13 +230,13 @@ namespace JalraTo.ViewModels
                                         evidenceGallery = new EvidenceGallery
                                         {
                                             Evidence = evidence,
-                                            ImageSource = _utilityService.RetriveImageFromLocation(evidence.Path, evidence.FileName),
+                                            ImageSource = _utilityService.RetrieveImageFromLocation(evidence.Path, evidence.FileName),
                                             ShowPhoto = true,
                                             ShowIcon = false
                                         };
                                         // This assignment repeats the ImageSource value already
                                         // set in the initializer, so the image is retrieved twice.
-                                        evidenceGallery.ImageSource = _utilityService.RetriveImageFromLocation(evidence.Path, evidence.FileName);
+                                        evidenceGallery.ImageSource = _utilityService.RetrieveImageFromLocation(evidence.Path, evidence.FileName);
                                     }
                                     else
                                     {

@@ -7,6 +7,6 @@ namespace JalraTo.Services.Interfaces
         /// <summary>
         /// The image stored at path (relative to the documents folder) and fileName.
         /// </summary>
-        ImageSource RetriveImageFromLocation(string path, string fileName);
+        ImageSource RetrieveImageFromLocation(string path, string fileName);
     }
 }

@@ -10,7 +10,7 @@ namespace JalraTo.Droid.Services
         /// <summary>
         /// Evidence paths are kept relative to the app's documents folder.
         /// </summary>
-        public ImageSource RetriveImageFromLocation(string path, string fileName)
+        public ImageSource RetrieveImageFromLocation(string path, string fileName)
         {
             return ImageSource.FromFile(Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.Personal), path ?? "", fileName ?? ""));
         }
