@@ -53,14 +53,14 @@ namespace Meldaro.Services.Api
         public void SyncAssessmentFeedbackDown(string url, int userId, int rangeEnd)
         {
             UserID = userId;
-            AssessmentRange pArray = new AssessmentRange()
+            AssessmentRange assessmentRange = new AssessmentRange()
             {
                 RangeEnd = rangeEnd,
                 UserID = userId
             };
             
             EportfolioApiRequest request = EportfolioApiRequest.ForPost(url, SessionID, Server);
-            _apiService.Request(request, pArray, OnSyncAssessmentFeedbackDownSuccessCallback, OnSyncAssessmentFeedbackDownErrorCallback);
+            _apiService.Request(request, assessmentRange, OnSyncAssessmentFeedbackDownSuccessCallback, OnSyncAssessmentFeedbackDownErrorCallback);
         }
         
         private void OnSyncAssessmentFeedbackDownSuccessCallback(JsonResponseObject response)
@@ -102,14 +102,14 @@ namespace Meldaro.Services.Api
         
         public void SyncAssessmentDown(int userId, int rangeEnd)
         {
-            AssessmentRange pArray = new AssessmentRange()
+            AssessmentRange assessmentRange = new AssessmentRange()
             {
                 RangeEnd = rangeEnd,
                 UserID = userId
             };
             
             EportfolioApiRequest request = EportfolioApiRequest.ForPost("assessment/search", SessionID, Server);
-            _apiService.Request(request, pArray, OnSyncSuccessCallback, OnSyncErrorCallback);
+            _apiService.Request(request, assessmentRange, OnSyncSuccessCallback, OnSyncErrorCallback);
         }
 
         private void OnSyncSuccessCallback(JsonResponseObject response)
@@ -122,7 +122,7 @@ namespace Meldaro.Services.Api
                 if (response.StatusCode != HttpStatusCode.NoContent)
                 {
                     List<AssessmentDownload> assessments = response.Deserialize<List<AssessmentDownload>>();
-                    List<Assessment> _assessment= new List<Assessment>();
+                    List<Assessment> downloadedAssessments= new List<Assessment>();
 
                     // Copies each downloaded record into a database Assessment, stamping
                     // SyncOnDate with the local download time and mapping Messages onto
@@ -177,9 +177,9 @@ namespace Meldaro.Services.Api
                             SupportMethods = item.SupportMethods,
                             IsOffTheJob = item.IsOffTheJob
                         };
-                        _assessment.Add(a);
+                        downloadedAssessments.Add(a);
                     }
-                    OnSyncAssessmentSuccess?.Invoke(this, _assessment);
+                    OnSyncAssessmentSuccess?.Invoke(this, downloadedAssessments);
                 }
                 else
                 {

@@ -87,7 +87,7 @@ namespace Meldaro.Services.Api
         {
             UserID = userId;
 
-            ReviewRange ReviewRanges = new ReviewRange()
+            ReviewRange reviewRange = new ReviewRange()
             {
                 RangeStart = fromRange,
                 RangeEnd = toRange,
@@ -97,7 +97,7 @@ namespace Meldaro.Services.Api
 
             var request = EportfolioApiRequest.ForPost("review/search", SessionID, Server);
 
-            _apiService.Request(request, ReviewRanges, OnSyncSuccessCallback, OnSyncErrorCallback);
+            _apiService.Request(request, reviewRange, OnSyncSuccessCallback, OnSyncErrorCallback);
         }
 
         /// <summary>
@@ -112,12 +112,12 @@ namespace Meldaro.Services.Api
                 {
                     // A null list from Deserialize is treated as an empty list, so no reviews are
                     // added.
-                    var temp = response.Deserialize<List<Review>>();
+                    var downloadedReviews = response.Deserialize<List<Review>>();
 
                     List<Review> reviews = new List<Review>();
                     // iterate and rebuild
 
-                    foreach (var review in temp ?? new List<Review>())
+                    foreach (var review in downloadedReviews ?? new List<Review>())
                     {
                         // Null entries in the server array are dropped, so the list passed on can
                         // be shorter than the array that was received.
@@ -126,7 +126,7 @@ namespace Meldaro.Services.Api
                             // Started is taken from whether StartedOn has a value and SyncOnDate
                             // is set to the local time of download; all other fields are copied as
                             // received.
-                            Review temp2 = new Review
+                            Review syncReview = new Review
                             {
                                 MobileID = review.MobileID,
                                 ID = review.ID,
@@ -176,7 +176,7 @@ namespace Meldaro.Services.Api
                                 VisitMobileID = review.VisitMobileID,
                             };
 
-                            reviews.Add(temp2);
+                            reviews.Add(syncReview);
 
                         }
                     }
@@ -216,7 +216,7 @@ namespace Meldaro.Services.Api
         {
             string url = "review";
 
-            ReviewUpload temp = new ReviewUpload()
+            ReviewUpload reviewUpload = new ReviewUpload()
             {
                 MobileID = review.MobileID,
                 ID = review.ID,
@@ -259,7 +259,7 @@ namespace Meldaro.Services.Api
                 ReviewTypeDescription = review.ReviewTypeDescription
             };
 
-            _utilService.OutputObjectToConsole(temp);
+            _utilService.OutputObjectToConsole(reviewUpload);
 
             // A positive ID means the server already holds this review, so it is posted to
             // review/{ID}; zero or a negative ID posts to review, for example ID 42 goes to
@@ -275,7 +275,7 @@ namespace Meldaro.Services.Api
 
             var request = EportfolioApiRequest.ForPost(url, SessionID, Server);
 
-            _apiService.Request(request, temp, OnSyncUpSuccessCallback, OnSyncUpErrorCallback);
+            _apiService.Request(request, reviewUpload, OnSyncUpSuccessCallback, OnSyncUpErrorCallback);
         }
 
         /// <summary>
@@ -301,14 +301,14 @@ namespace Meldaro.Services.Api
 
             // HttpStatusCode.Value throws if the error carries no status code, as with a failure
             // that produced no HTTP response.
-            var ErrorBody = new ErrorMessageBody { Body = obj.Body, Code = obj.HttpStatusCode.Value, Message = obj.Message };
-            var temp = ErrorBody.Deserialize<ErrorMessageBody>();
+            var errorBody = new ErrorMessageBody { Body = obj.Body, Code = obj.HttpStatusCode.Value, Message = obj.Message };
+            var errorMessage = errorBody.Deserialize<ErrorMessageBody>();
 
-            if(temp != null)
+            if(errorMessage != null)
             {
-                _utilService.OutputObjectToConsole(temp);
+                _utilService.OutputObjectToConsole(errorMessage);
                 // a review placed in or already in conflict counts as uploaded
-                if(temp.Code == (int)WebApiResults.ReviewPlacedInConflict || temp.Code == (int)WebApiResults.ReviewAlreadyInConflict)
+                if(errorMessage.Code == (int)WebApiResults.ReviewPlacedInConflict || errorMessage.Code == (int)WebApiResults.ReviewAlreadyInConflict)
                 {
                     OnSyncReviewUpSuccess?.Invoke(this, null);
                     return;
@@ -326,15 +326,15 @@ namespace Meldaro.Services.Api
         {
             UserID = userId;
 
-            ReviewRange ReviewRanges = new ReviewRange()
+            ReviewRange reviewRange = new ReviewRange()
             {
                 RangeStart = fromRange,
                 RangeEnd = toRange,
                 UserID = userId
             };
 
-            EportfolioApiRequest temp = EportfolioApiRequest.ForPost(url, SessionID, Server);
-            _apiService.Request(temp, ReviewRanges, OnSyncReviewFeedbackDownSuccessCallback, OnSyncReviewFeedbackDownErrorCallback);
+            EportfolioApiRequest request = EportfolioApiRequest.ForPost(url, SessionID, Server);
+            _apiService.Request(request, reviewRange, OnSyncReviewFeedbackDownSuccessCallback, OnSyncReviewFeedbackDownErrorCallback);
         }
 
         private void OnSyncReviewFeedbackDownSuccessCallback(JsonResponseObject response)
@@ -349,12 +349,12 @@ namespace Meldaro.Services.Api
                     var newFeedbackList = response.Deserialize<List<Feedback>>();
                     // The Link header travels with the feedback so the caller can request the next
                     // page.
-                    FeedbackLink temp = new FeedbackLink()
+                    FeedbackLink feedbackLink = new FeedbackLink()
                     {
                         Feedback = newFeedbackList,
                         LinkHeader = response.Links
                     };
-                    OnSyncReviewFeedbackSuccess?.Invoke(this, temp);
+                    OnSyncReviewFeedbackSuccess?.Invoke(this, feedbackLink);
                 }
                 else
                 {
@@ -383,7 +383,7 @@ namespace Meldaro.Services.Api
         /// </summary>
         public void SyncReviewTypesDown(bool Archive)
         {
-            ReviewTypeRequest ReviewRequests = new ReviewTypeRequest()
+            ReviewTypeRequest reviewTypeRequest = new ReviewTypeRequest()
             {
                 OrganisationID = _appStateHolder.OrganisationID,
                 Archive = Archive
@@ -391,7 +391,7 @@ namespace Meldaro.Services.Api
 
             var request = EportfolioApiRequest.ForPost("review/types", SessionID, Server);
 
-            _apiService.Request(request, ReviewRequests, OnSyncReviewTypeSuccessCallback, OnSyncReviewTypeErrorCallback);
+            _apiService.Request(request, reviewTypeRequest, OnSyncReviewTypeSuccessCallback, OnSyncReviewTypeErrorCallback);
         }
 
         private void OnSyncReviewTypeSuccessCallback(JsonResponseObject response)
