@@ -271,7 +271,7 @@ namespace Meldaro.Services.Database
 
             foreach (var wq in GetWrittenQuestionsByFormID(writtenQuestionForm.ID))
             {
-                WrittenQuestionCriteria.Delete(wqf => (wqf.WrittenQuestionID == wq.ID));
+                WrittenQuestionCriteria.Delete(wqc => (wqc.WrittenQuestionID == wq.ID));
             }
 
             if (writtenQuestionForm.Questions != null && writtenQuestionForm.Questions.Count > 0)
@@ -311,20 +311,20 @@ namespace Meldaro.Services.Database
             // question is matched by ID and takes the stored MobileID.
             if (writtenQuestion.MobileID > 0)
             {
-                var wqf = _connection.DbMain.WrittenQuestion.FirstOrDefault(e => (e.MobileID == writtenQuestion.MobileID));
+                var existingQuestion = _connection.DbMain.WrittenQuestion.FirstOrDefault(e => (e.MobileID == writtenQuestion.MobileID));
 
-                if (wqf != null && wqf.MobileID > 0)
+                if (existingQuestion != null && existingQuestion.MobileID > 0)
                 {
                     return true;
                 }
             }
             else
             {
-                var wqf = _connection.DbMain.WrittenQuestion.FirstOrDefault(e => (e.ID == writtenQuestion.ID));
+                var existingQuestion = _connection.DbMain.WrittenQuestion.FirstOrDefault(e => (e.ID == writtenQuestion.ID));
 
-                if (wqf != null && wqf.ID > 0)
+                if (existingQuestion != null && existingQuestion.ID > 0)
                 {
-                    writtenQuestion.MobileID = wqf.MobileID;
+                    writtenQuestion.MobileID = existingQuestion.MobileID;
                     return true;
                 }
             }
@@ -465,12 +465,12 @@ namespace Meldaro.Services.Database
                 // No duplicate check is done: a rule ID listed twice is stored as two rows.
                 foreach (var criteria in writtenQuestionCriterias)
                 {
-                    WrittenQuestionCriteria wcq = new WrittenQuestionCriteria()
+                    WrittenQuestionCriteria wqc = new WrittenQuestionCriteria()
                     {
                         WrittenQuestionID = writtenQuestionID,
                         RuleID = criteria
                     };
-                    _connection.DbMain.Insert(wcq);
+                    _connection.DbMain.Insert(wqc);
                 }
             }
         }
