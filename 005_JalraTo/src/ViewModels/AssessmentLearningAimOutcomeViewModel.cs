@@ -468,10 +468,10 @@ namespace JalraTo.ViewModels
                 {
                     // The explicit cast throws if OutcomesUI holds anything other than an
                     // OutcomeGroup.
-                    List<RuleCheckbox> selans = (OutcomeGroup)outcomeLA;
-                    if (selans != null && selans.Count > 0)
+                    List<RuleCheckbox> outcomeGroup = (OutcomeGroup)outcomeLA;
+                    if (outcomeGroup != null && outcomeGroup.Count > 0)
                     {
-                        foreach (RuleCheckbox ruleCheckbox in selans)
+                        foreach (RuleCheckbox ruleCheckbox in outcomeGroup)
                         {
                             if (ruleCheckbox.IsChecked)
                             {
@@ -503,9 +503,9 @@ namespace JalraTo.ViewModels
             {
                 if (Assessment.Criteria != null)
                 {
-                    foreach (AssessmentCriteria criteri in Assessment.Criteria)
+                    foreach (AssessmentCriteria criterion in Assessment.Criteria)
                     {
-                        if (criteri.RuleID == ruleID)
+                        if (criterion.RuleID == ruleID)
                         {
                             return true;
                         }

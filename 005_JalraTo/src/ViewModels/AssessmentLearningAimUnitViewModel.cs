@@ -302,9 +302,9 @@ namespace JalraTo.ViewModels
             {
                 if (Assessment.Criteria != null)
                 {
-                    foreach (AssessmentCriteria criteri in Assessment.Criteria)
+                    foreach (AssessmentCriteria criterion in Assessment.Criteria)
                     {
-                        if (criteri.RuleID == ruleID)
+                        if (criterion.RuleID == ruleID)
                         {
                             return true;
                         }

@@ -126,18 +126,18 @@ namespace JalraTo.ViewModels
             var setupInfo = tfa.GenerateSetupCode(issuer, "user@example.com", KeyMFA, false, 3);
             string qrCodeImageUrl = setupInfo.QrCodeSetupImageUrl;
             //Required to display the pin to the UI instead.
-            string tempUrl = setupInfo.ManualEntryKey;
+            string manualEntryKey = setupInfo.ManualEntryKey;
 
             // The QR URL is a PNG data URI. Removing the prefix leaves plain base64 for
             // Convert.FromBase64String.
-            string imageurl = qrCodeImageUrl.Replace("data:image/png;base64,", "");
-            LblManualSetupCode = tempUrl;
+            string qrCodeBase64 = qrCodeImageUrl.Replace("data:image/png;base64,", "");
+            LblManualSetupCode = manualEntryKey;
 
-            byte[] imageData = Convert.FromBase64String(imageurl);
-            Stream _stream = new MemoryStream(imageData);
+            byte[] imageData = Convert.FromBase64String(qrCodeBase64);
+            Stream qrCodeStream = new MemoryStream(imageData);
             // The factory returns the single stream built above rather than a new one on each
             // call.
-            var imageSource = ImageSource.FromStream(() => _stream);
+            var imageSource = ImageSource.FromStream(() => qrCodeStream);
             ImageQRCode = imageSource;
 
             // store the key for the validation - could do it back a secure service endpoint, but we would then need to connect to the server for operations

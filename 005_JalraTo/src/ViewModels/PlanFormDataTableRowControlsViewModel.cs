@@ -30,17 +30,17 @@ namespace JalraTo.ViewModels
 
         private void SetupUI()
         {
-            var _planMobileID = _appStateHolder.PlanMobileID;
-            var _customFormMobileID = _appStateHolder.CDF_FormSelectedID;
+            var planMobileID = _appStateHolder.PlanMobileID;
+            var customFormMobileID = _appStateHolder.CDF_FormSelectedID;
 
-            var formDataMobileId = _customFormDataService.GetFormDataMobileIdByCustomFormIDForPlan(_planMobileID, _customFormMobileID);
+            var formDataMobileId = _customFormDataService.GetFormDataMobileIdByCustomFormIDForPlan(planMobileID, customFormMobileID);
             var dataTableControlMobileID = _appStateHolder.CDF_EditorSelectedControlMobileID;
 
-            var ct = _customFormDataService.GetPlanControlByMobileID(_planMobileID, dataTableControlMobileID, formDataMobileId);
+            var dataTableControl = _customFormDataService.GetPlanControlByMobileID(planMobileID, dataTableControlMobileID, formDataMobileId);
 
-            if (ct != null)
+            if (dataTableControl != null)
             {
-                Title = ct.Name;
+                Title = dataTableControl.Name;
             }
 
             // The row object is set by PlanFormDataTableRowsViewModel.OnSelectRowCommand; if it is

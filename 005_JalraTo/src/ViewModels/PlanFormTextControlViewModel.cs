@@ -117,12 +117,12 @@ namespace JalraTo.ViewModels
             // get form mobile id from selected control id and plan
             var parentControl = _customFormDataService.GetPlanControlByMobileID(selectedPlanMobileID, selectedControlMobileID, formDataMobileID);
 
-            int selectedControlMobileIDToGetI = _appStateHolder.CDF_EditorSelectedControlMobileID;
-            System.Console.WriteLine($"PlanFormTextControlViewModel - Setup - selectedControlMobileID: {selectedControlMobileIDToGetI}");
+            int editorSelectedControlMobileID = _appStateHolder.CDF_EditorSelectedControlMobileID;
+            System.Console.WriteLine($"PlanFormTextControlViewModel - Setup - selectedControlMobileID: {editorSelectedControlMobileID}");
 
             // The field itself comes from the editor selection, which differs from the section
             // selection above.
-            Control = _customFormDataService.GetPlanControlByMobileID(selectedPlanMobileID, selectedControlMobileIDToGetI, formDataMobileID);
+            Control = _customFormDataService.GetPlanControlByMobileID(selectedPlanMobileID, editorSelectedControlMobileID, formDataMobileID);
 
             // Nothing is shown when the control or its data is missing. When parentControl is
             // missing, its name is left empty.

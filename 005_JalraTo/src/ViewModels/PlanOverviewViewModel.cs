@@ -1156,11 +1156,11 @@ public class PlanOverviewViewModel : PlanBaseViewModel
         /// </summary>
         private void SetExistingVisit()
         {
-            foreach (var visitunknown in ExistingVisitUI.Cast<VisitUI>())
+            foreach (var visitUI in ExistingVisitUI.Cast<VisitUI>())
             {                        
-                if (visitunknown.Visit.MobileID == Plan.VisitMobileID)
+                if (visitUI.Visit.MobileID == Plan.VisitMobileID)
                 {
-                    SelectedExistingVisit = visitunknown;
+                    SelectedExistingVisit = visitUI;
                     return;
                 }
             }

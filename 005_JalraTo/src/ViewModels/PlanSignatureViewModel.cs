@@ -331,15 +331,15 @@ namespace JalraTo.ViewModels
                     }
                     // The plan's current holder decides which of learner or employer may sign next
                     // on this device.
-                    User thisplanfor = _planUtilService.WhosPlanWith(Plan);
+                    User withWho = _planUtilService.WhosPlanWith(Plan);
                     AssessorAvailable = true;
                     LearnerAvailable = true;
                     EmployerAvailable = false;
                     // The assessor signs first and only while the plan is unlocked. The learner
                     // can sign only after the assessor, and only when the plan is with a learner.
                     EnableAssessor = assessorSigned == false && Unlocked;
-                    EnableLearner = assessorSigned == true && learnerSigned == false && regionalSigned == false && thisplanfor.Role == RoleType.Learner && Unlocked;
-                    EnableEmployer = regionalSigned == true && assessorSigned == true && learnerSigned == true && regionalSigned == false && thisplanfor.Role == RoleType.Employer && Unlocked;
+                    EnableLearner = assessorSigned == true && learnerSigned == false && regionalSigned == false && withWho.Role == RoleType.Learner && Unlocked;
+                    EnableEmployer = regionalSigned == true && assessorSigned == true && learnerSigned == true && regionalSigned == false && withWho.Role == RoleType.Employer && Unlocked;
                     ShowAssessorSignatureButtons = ShowAssessorSignature == true && assessorSigned == false && Unlocked;
                     ShowLearnerSignatureButtons = ShowLearnerSignature == true && assessorSigned == true && learnerSigned == false && Unlocked;
                     ShowEmployerSignatureButtons = ShowEmployerSignature == true && assessorSigned == true && learnerSigned == true && regionalSigned == false && Unlocked;

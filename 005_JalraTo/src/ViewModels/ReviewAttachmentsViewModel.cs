@@ -245,8 +245,8 @@ namespace JalraTo.ViewModels
                 // screens are enabled. For example, single unit off, all units on and attachments
                 // on gives 2. Any count other than 1 or 2, including 0, shows the third circle.
                 int screenCnt = 0;
-                bool rvUser = _organisationUtilService.GetOrganisationSettingFlag("ReviewDisplayReviewSingleUnit");
-                screenCnt += (rvUser == true) ? 1 : 0;
+                bool rvSingleUnit = _organisationUtilService.GetOrganisationSettingFlag("ReviewDisplayReviewSingleUnit");
+                screenCnt += (rvSingleUnit == true) ? 1 : 0;
 
                 bool rvAll = _organisationUtilService.GetOrganisationSettingFlag("ReviewDisplayReviewAllUnits");
                 screenCnt += (rvAll == true) ? 1 : 0;

@@ -35,7 +35,7 @@ namespace JalraTo.ViewModels
 				List<Control> controls = _customFormDataService.GetCDFControlsByParentMobileID(control.MobileID, formDataMobileId);
 
 				CustomDataFormControlListUI = new ObservableCollection<CustomDataFormUI>();
-				foreach (var control2 in controls)
+				foreach (var childControl in controls)
 				{
 					DateTime dateValue = new DateTime();
 					string data = null;
@@ -44,22 +44,22 @@ namespace JalraTo.ViewModels
 					string validationText = "";
 					// Controls with no row data get one created, so the later read of
 					// ControlData[0] has a row to index. The second condition dereferences
-					// control2 without a null check.
-					if ((control2 != null && control2.ControlData == null) || (control2.ControlData != null && control2.ControlData.Count == 0))
+					// childControl without a null check.
+					if ((childControl != null && childControl.ControlData == null) || (childControl.ControlData != null && childControl.ControlData.Count == 0))
 					{
-						_customFormDataDataService.CreateControlData(control2, formDataMobileId, FeatureType.Reviews);
+						_customFormDataDataService.CreateControlData(childControl, formDataMobileId, FeatureType.Reviews);
 					}
-					if (control2 != null)
+					if (childControl != null)
 					{
-						var controlData = control2?.ControlData[0];
+						var controlData = childControl?.ControlData[0];
 
 						// Each setting is looked up with Find and read straight away. A missing
 						// setting leaves nothing to read its Value from.
-						bool mandatory = Convert.ToBoolean(control2.ControlSettings.Find(s => s.SettingID == Settings.Mandatory).Value);
-						int minimum = control2.ControlSettings.Find(s => s.SettingID == Settings.MinLength).Value;
-						int maximum = control2.ControlSettings.Find(s => s.SettingID == Settings.MaxLength).Value;
-						int columns = control2.ControlSettings.Find(s => s.SettingID == Settings.Columns).Value;
-						int height2 = control2.ControlSettings.Find(s => s.SettingID == Settings.Rows).Value;
+						bool mandatory = Convert.ToBoolean(childControl.ControlSettings.Find(s => s.SettingID == Settings.Mandatory).Value);
+						int minimum = childControl.ControlSettings.Find(s => s.SettingID == Settings.MinLength).Value;
+						int maximum = childControl.ControlSettings.Find(s => s.SettingID == Settings.MaxLength).Value;
+						int columns = childControl.ControlSettings.Find(s => s.SettingID == Settings.Columns).Value;
+						int height2 = childControl.ControlSettings.Find(s => s.SettingID == Settings.Rows).Value;
 						int attachments = 0;
 						string title = "";
 						if (mandatory)
@@ -82,28 +82,28 @@ namespace JalraTo.ViewModels
 							validationText = string.Format("<={0}{1}", maximum, validationText);
 						}
 						// A Label control sets the page title and is never added to the list.
-						if (control2.ControlTypeID == ControlType.Label)
+						if (childControl.ControlTypeID == ControlType.Label)
 						{
-							Title = control2.Name;
+							Title = childControl.Name;
 						}
 						else
 						{
 							var pickerControl = new PickerControl();
 							RichTextSource source = null;
 
-							title = control2.Name ?? "";
+							title = childControl.Name ?? "";
 
-							if (control2.ControlTypeID == ControlType.SingleLine || control2.ControlTypeID == ControlType.MultiLine)
+							if (childControl.ControlTypeID == ControlType.SingleLine || childControl.ControlTypeID == ControlType.MultiLine)
 							{
-								if (control2.ControlData.Count > 0)
+								if (childControl.ControlData.Count > 0)
 								{
-									data = control2.ControlData[0].Data;
+									data = childControl.ControlData[0].Data;
 								}
 
 							}
-							if (control2.ControlTypeID == ControlType.Checkbox && control2.ControlData.Count > 0)
+							if (childControl.ControlTypeID == ControlType.Checkbox && childControl.ControlData.Count > 0)
 							{
-								var radioData = control2.ControlData[0];
+								var radioData = childControl.ControlData[0];
 								// TryParse fills booleanValue even when the data is not a valid
 								// bool, leaving it false. Data stays null in that case.
 								if (bool.TryParse(radioData.Data, out booleanValue))
@@ -111,11 +111,11 @@ namespace JalraTo.ViewModels
 									data = radioData.Data;
 								}
 							}
-							if (control2.ControlTypeID == ControlType.Date)
+							if (childControl.ControlTypeID == ControlType.Date)
 							{
-								if (control2.ControlData.Count > 0)
+								if (childControl.ControlData.Count > 0)
 								{
-									var tempData = control2.ControlData[0];
+									var tempData = childControl.ControlData[0];
 									// Unparsable or absent date data falls back to a fixed date
 									// string, so the date field always has a value.
 									if (DateTime.TryParse(tempData.Data, out dateValue))
@@ -132,20 +132,20 @@ namespace JalraTo.ViewModels
 									data = new DateTime(2023, 1, 1).ToString();
 								}
 							}
-							if (control2.ControlTypeID == ControlType.RichText)
+							if (childControl.ControlTypeID == ControlType.RichText)
 							{
-								source = RichTextSource.FromString(control2.Name);
+								source = RichTextSource.FromString(childControl.Name);
 								// Forces images to full width. When the lengths are equal, no
 								// image was present.
-								string replacement = control2.Name.Replace("<img ", "<img width=\"100%\" height=\"auto\" ");
-								if (control2.Name.Length == replacement.Length)
+								string replacement = childControl.Name.Replace("<img ", "<img width=\"100%\" height=\"auto\" ");
+								if (childControl.Name.Length == replacement.Length)
 								{
-									int length1 = RemoveHtmlTags(control2.Name).Length;
+									int textLength = RemoveHtmlTags(childControl.Name).Length;
 									// Without images, height grows in steps of 30 with the
 									// stripped text length. For example, 95 characters gives 30 ×
 									// 3 = 90. Text of 1 to 29 characters gives 0, and empty text
 									// gives 30.
-									height = length1 > 0 ? 30 * (length1 / 30) : 30;
+									height = textLength > 0 ? 30 * (textLength / 30) : 30;
 								}
 								else
 								{
@@ -154,46 +154,46 @@ namespace JalraTo.ViewModels
 								}
 								source = replacement;
 							}
-							if (control2.ControlTypeID == ControlType.Attachment)
+							if (childControl.ControlTypeID == ControlType.Attachment)
 							{
-								if (control2 != null)
+								if (childControl != null)
 								{
-									if (control2.ControlData != null)
+									if (childControl.ControlData != null)
 									{
-										if (control2.ControlData.Count > 0)
+										if (childControl.ControlData.Count > 0)
 										{
-											ControlData controlData2 = control2.ControlData[0];
+											ControlData controlData2 = childControl.ControlData[0];
 											List<Evidence> evidences = _evidenceDataService.GetReviewCDFEvidenceByControlMobileID(controlData2.MobileID);
 											attachments = (evidences != null) ? evidences.Count : 0;
 											// The count is shown in the title, for example "Photos
 											// [3]". With no row data, the title stays the bare
 											// name.
-											title = $"{control2.Name}  [{attachments}]";
+											title = $"{childControl.Name}  [{attachments}]";
 										}
 									}
 								}
 							}
-							if (control2.ControlTypeID == ControlType.MultiChoice)
+							if (childControl.ControlTypeID == ControlType.MultiChoice)
 							{
-								List<string> data2 = new List<string>();
-								var data3 = control2.ControlItems;
+								List<string> values = new List<string>();
+								var controlItems = childControl.ControlItems;
 								List<ControlDataItem> dataItems = new List<ControlDataItem>();
-								if (control2 != null)
+								if (childControl != null)
 								{
-									if (control2.ControlData != null)
+									if (childControl.ControlData != null)
 									{
-										if (control2.ControlData.Count > 0)
+										if (childControl.ControlData.Count > 0)
 										{
-											dataItems = control2.ControlData[0].DataItems;
+											dataItems = childControl.ControlData[0].DataItems;
 										}
 									}
 								}
 								ObservableCollection<ControlCheckbox> controlCheckBoxs = new ObservableCollection<ControlCheckbox>();
 								ObservableCollection<ControlRadioButton> controlRadioButtons = new ObservableCollection<ControlRadioButton>();
 								ObservableCollection<ControlListBox> controlListBoxes = new ObservableCollection<ControlListBox>();
-								if (control2.Type == MultiChoiceListType.CheckBox)
+								if (childControl.Type == MultiChoiceListType.CheckBox)
 								{
-									foreach (var controlItem in data3)
+									foreach (var controlItem in controlItems)
 									{
 										// An option counts as selected when the saved data has an
 										// item with the same OptionID.
@@ -201,10 +201,10 @@ namespace JalraTo.ViewModels
 										bool isDataChecked = controlDataItem != null;
 										// Only checkbox lists fill Values. Other list types pass
 										// an empty Values list.
-										data2.Add(controlItem.Text);
+										values.Add(controlItem.Text);
 										var controlCheckbox = new ControlCheckbox
 										{
-											Control = control2,
+											Control = childControl,
 											ControlItem = controlItem,
 											Label = controlItem.Text,
 											IsChecked = isDataChecked
@@ -212,15 +212,15 @@ namespace JalraTo.ViewModels
 										controlCheckBoxs.Add(controlCheckbox);
 									}
 								}
-								if (control2.Type == MultiChoiceListType.RadioButton)
+								if (childControl.Type == MultiChoiceListType.RadioButton)
 								{
-									foreach (var controlItem in data3)
+									foreach (var controlItem in controlItems)
 									{
 										var controlDataItem = dataItems.Find(c => c.OptionID == controlItem.OptionID);
 										bool isDataChecked = controlDataItem != null;
 										var controlRadio = new ControlRadioButton
 										{
-											Control = control2,
+											Control = childControl,
 											ControlItem = controlItem,
 											Label = controlItem.Text,
 											IsSelected = isDataChecked,
@@ -231,16 +231,16 @@ namespace JalraTo.ViewModels
 									}
 								}
 
-								if (control2.Type == MultiChoiceListType.ListBox)
+								if (childControl.Type == MultiChoiceListType.ListBox)
 								{
-									foreach (var controlItem in data3)
+									foreach (var controlItem in controlItems)
 									{
 										var controlDataItem = dataItems.Find(c => c.OptionID == controlItem.OptionID);
 										bool isDataChecked = controlDataItem != null;
 
 										var controlListbox = new ControlListBox
 										{
-											Control = control2,
+											Control = childControl,
 											ControlItem = controlItem,
 											Label = controlItem.Text,
 											IsSelected = isDataChecked,
@@ -252,16 +252,16 @@ namespace JalraTo.ViewModels
 								}
 								// Dropdown items reuse the radio-button collection and are told
 								// apart only by a green highlight in place of blue.
-								if (control2.Type == MultiChoiceListType.DropDown)
+								if (childControl.Type == MultiChoiceListType.DropDown)
 								{
 
-									foreach (var controlItem in data3)
+									foreach (var controlItem in controlItems)
 									{
 										var controlDataItem = dataItems.Find(c => c.OptionID == controlItem.OptionID);
 										bool isDataChecked = controlDataItem != null;
 										var controlRadio = new ControlRadioButton
 										{
-											Control = control2,
+											Control = childControl,
 											ControlItem = controlItem,
 											Label = controlItem.Text,
 											IsSelected = isDataChecked,
@@ -274,9 +274,9 @@ namespace JalraTo.ViewModels
 								height = 100;
 								pickerControl = new PickerControl
 								{
-									PickerControlID = control2.ID,
-									Title = control2.Name,
-									Values = data2,
+									PickerControlID = childControl.ID,
+									Title = childControl.Name,
+									Values = values,
 									Height = height,
 									ControlCheckboxes = controlCheckBoxs,
 									ControlRadioButtons = controlRadioButtons,
@@ -284,11 +284,11 @@ namespace JalraTo.ViewModels
 								};
 							}
 							// Deleted controls are processed but never added to the list.
-							if (!control2.Deleted)
+							if (!childControl.Deleted)
 							{
 								CustomDataFormControlListUI.Add(new CustomDataFormUI()
 								{
-									Control = control2,
+									Control = childControl,
 									Title = title,
 									Data = data,
 									IsChecked = booleanValue,

@@ -43,8 +43,8 @@ namespace JalraTo.Views
         /// </summary>
         public static readonly BindableProperty BindingProperty = BindableProperty.Create(nameof(Binding), typeof(object), typeof(PlanAssessmentTaskView), null, propertyChanged: (bindable, oldValue, newValue) =>
         {
-            var plv = bindable as PlanAssessmentTaskView;
-            plv.BindingContext = newValue;
+            var view = bindable as PlanAssessmentTaskView;
+            view.BindingContext = newValue;
         });
 
         public object Binding

@@ -190,13 +190,13 @@ namespace JalraTo.Views
 
         private void OnPropertyChanged(object sender, PropertyChangedEventArgs e)
         {
-            var labViewModel = (PlanSignatureViewModel) BindingContext;
+            var viewModel = (PlanSignatureViewModel) BindingContext;
             if (e.PropertyName == nameof(PlanSignatureViewModel.ShowSyncDialogue))
             {
                 // The "rotate" name must match between Commit and AbortAnimation. Commit's repeat
                 // callback always returns true, so the spin loops every 1000 ms until it is
                 // aborted, and its finished callback then resets the spinner to 0 degrees.
-                if (!labViewModel.ShowSyncDialogue)
+                if (!viewModel.ShowSyncDialogue)
                 {
                     // stop rotation
                     this.AbortAnimation("rotate");
