@@ -83,7 +83,6 @@ namespace JalraTo.Droid
             DependencyService.Register<IWebViewService, WebViewService>();
             DependencyService.Register<IBioMetricService, BioMetricService>();
 
-            var context = global::Android.App.Application.Context;
             // Alpha 255 makes the bar fully opaque; the colour is pure blue (R 0, G 0, B 255).
             Window.SetStatusBarColor(Android.Graphics.Color.Argb(255, 0,0,255));
             }
