@@ -163,13 +163,13 @@ namespace Meldaro.Services.Database
         /// 
         private void InsertForPlan(int mobileId, int customFormId)
         {
-            PlanForm rf = new PlanForm
+            PlanForm planForm = new PlanForm
             {
                 PlanMobileID = mobileId,
                 CustomFormID = customFormId
             };
 
-            _connection.DbMain.Insert(rf);
+            _connection.DbMain.Insert(planForm);
         }
 
         /// <summary>
@@ -184,13 +184,13 @@ namespace Meldaro.Services.Database
         /// 
         private void InsertForPlanTemplate(int planTemplateID, int customFormId)
         {
-            PlanTemplateForm rf = new PlanTemplateForm
+            PlanTemplateForm planTemplateForm = new PlanTemplateForm
             {
                 PlanTemplateID = planTemplateID,
                 CustomFormID = customFormId
             };
 
-            _connection.DbMain.Insert(rf);
+            _connection.DbMain.Insert(planTemplateForm);
         }
 
 

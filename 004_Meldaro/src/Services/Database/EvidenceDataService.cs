@@ -209,43 +209,43 @@ namespace Meldaro.Services.Database
             // Where chain below re-runs the Evidence query when it is enumerated.
             evidences.ToList();
 
-            IEnumerable<AssessmentCriteriaAttachment> criteria1 = 
+            IEnumerable<AssessmentCriteriaAttachment> assessmentCriteriaLinks = 
                 from ace1 in AssessmentCriteriaEvidence
                 select ace1;
 
-            IEnumerable<AssessmentEvidence> criteria2 =
+            IEnumerable<AssessmentEvidence> assessmentLinks =
                 from ace2 in AssessmentEvidence
                 select ace2;
 
-            IEnumerable<FeedbackEvidence> criteria3 =
+            IEnumerable<FeedbackEvidence> feedbackLinks =
                 from ace3 in FeedbackEvidence
                 select ace3;
 
-            IEnumerable<ReviewEvidence> criteria4 =
-                from review in ReviewEvidence
-                select review;
+            IEnumerable<ReviewEvidence> reviewLinks =
+                from reviewEvidence in ReviewEvidence
+                select reviewEvidence;
 
-            IEnumerable<ControlDataEvidence> criteria5 =
+            IEnumerable<ControlDataEvidence> controlDataLinks =
                 from cdfEvidence in ControlDataEvidence
                 select cdfEvidence;
 
-            IEnumerable<PlanEvidence> criteria6 =
+            IEnumerable<PlanEvidence> planLinks =
                 from planEvidence in PlanEvidence
                 select planEvidence;
 
-            IEnumerable<PlanTaskEvidence> criteria7 =
+            IEnumerable<PlanTaskEvidence> planTaskLinks =
                 from planTaskEvidence in PlanTaskEvidence 
                 select planTaskEvidence;
 
-            // Each criteria sequence is a TableQuery, so every Any here re-queries its link table
+            // Each link sequence is a TableQuery, so every Any here re-queries its link table
             // for each candidate evidence row; the cost grows with candidates times seven tables.
-            return evidences.Where(f => criteria1.Any(f1 => f1.EvidenceMobileID == f.MobileID) == false
-            ).Where(f => criteria2.Any(f2 => f2.EvidenceMobileID == f.MobileID) == false
-            ).Where(f => criteria3.Any(f3 => f3.EvidenceMobileID == f.MobileID) == false
-            ).Where(f => criteria4.Any(f3 => f3.EvidenceMobileID == f.MobileID) == false
-            ).Where(f => criteria5.Any(f4 => f4.EvidenceMobileID == f.MobileID) == false
-            ).Where(f => criteria6.Any(f5 => f5.EvidenceMobileID == f.MobileID) == false
-            ).Where(f => criteria7.Any(f6 => f6.EvidenceMobileID == f.MobileID) == false
+            return evidences.Where(f => assessmentCriteriaLinks.Any(f1 => f1.EvidenceMobileID == f.MobileID) == false
+            ).Where(f => assessmentLinks.Any(f2 => f2.EvidenceMobileID == f.MobileID) == false
+            ).Where(f => feedbackLinks.Any(f3 => f3.EvidenceMobileID == f.MobileID) == false
+            ).Where(f => reviewLinks.Any(f3 => f3.EvidenceMobileID == f.MobileID) == false
+            ).Where(f => controlDataLinks.Any(f4 => f4.EvidenceMobileID == f.MobileID) == false
+            ).Where(f => planLinks.Any(f5 => f5.EvidenceMobileID == f.MobileID) == false
+            ).Where(f => planTaskLinks.Any(f6 => f6.EvidenceMobileID == f.MobileID) == false
             ).OrderBy(f => f.Extension).ThenByDescending(f => f.CreatedOn).ToList();
         }
 
@@ -288,43 +288,43 @@ namespace Meldaro.Services.Database
             // runs again when the return value is built.
             evidences.ToList();
 
-            IEnumerable<AssessmentCriteriaAttachment> criteria1 = 
+            IEnumerable<AssessmentCriteriaAttachment> assessmentCriteriaLinks = 
                 from ace1 in AssessmentCriteriaEvidence
                 select ace1;
 
-            IEnumerable<AssessmentEvidence> criteria2 =
+            IEnumerable<AssessmentEvidence> assessmentLinks =
                 from ace2 in AssessmentEvidence
                 select ace2;
 
-            IEnumerable<FeedbackEvidence> criteria3 =
+            IEnumerable<FeedbackEvidence> feedbackLinks =
                 from ace3 in FeedbackEvidence
                 select ace3;
 
-            IEnumerable<ReviewEvidence> criteria4 =
-                from review in ReviewEvidence
-                select review;
+            IEnumerable<ReviewEvidence> reviewLinks =
+                from reviewEvidence in ReviewEvidence
+                select reviewEvidence;
 
-            IEnumerable<ControlDataEvidence> criteria5 =
+            IEnumerable<ControlDataEvidence> controlDataLinks =
                 from cdfEvidence in ControlDataEvidence
                 select cdfEvidence;
 
-            IEnumerable<PlanEvidence> criteria6 =
+            IEnumerable<PlanEvidence> planLinks =
                 from planEvidence in PlanEvidence
                 select planEvidence;
 
-            IEnumerable<PlanTaskEvidence> criteria7 =
+            IEnumerable<PlanTaskEvidence> planTaskLinks =
                 from planTaskEvidence in PlanTaskEvidence 
                 select planTaskEvidence;
 
             // Trashed evidence that is still linked to an assessment, feedback, review, control
             // data or plan is left out of this list.
-            return evidences.Where(f => criteria1.Any(f1 => f1.EvidenceMobileID == f.MobileID) == false
-            ).Where(f => criteria2.Any(f2 => f2.EvidenceMobileID == f.MobileID) == false
-            ).Where(f => criteria3.Any(f3 => f3.EvidenceMobileID == f.MobileID) == false
-            ).Where(f => criteria4.Any(f3 => f3.EvidenceMobileID == f.MobileID) == false
-            ).Where(f => criteria5.Any(f4 => f4.EvidenceMobileID == f.MobileID) == false
-            ).Where(f => criteria6.Any(f5 => f5.EvidenceMobileID == f.MobileID) == false
-            ).Where(f => criteria7.Any(f6 => f6.EvidenceMobileID == f.MobileID) == false
+            return evidences.Where(f => assessmentCriteriaLinks.Any(f1 => f1.EvidenceMobileID == f.MobileID) == false
+            ).Where(f => assessmentLinks.Any(f2 => f2.EvidenceMobileID == f.MobileID) == false
+            ).Where(f => feedbackLinks.Any(f3 => f3.EvidenceMobileID == f.MobileID) == false
+            ).Where(f => reviewLinks.Any(f3 => f3.EvidenceMobileID == f.MobileID) == false
+            ).Where(f => controlDataLinks.Any(f4 => f4.EvidenceMobileID == f.MobileID) == false
+            ).Where(f => planLinks.Any(f5 => f5.EvidenceMobileID == f.MobileID) == false
+            ).Where(f => planTaskLinks.Any(f6 => f6.EvidenceMobileID == f.MobileID) == false
             ).OrderBy(f => f.Extension).ThenByDescending(f => f.CreatedOn).ToList();
         }
 

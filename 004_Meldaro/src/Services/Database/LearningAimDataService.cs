@@ -345,15 +345,15 @@ namespace Meldaro.Services.Database
         /// </summary>
         public LearningAim GetLearningAimByLAID(int learningAimID)
         {
-            var learningAims = _connection.DbMain.LearningAim.FirstOrDefault(l => l.ID == learningAimID);
-            if (learningAims == null)
+            var learningAim = _connection.DbMain.LearningAim.FirstOrDefault(l => l.ID == learningAimID);
+            if (learningAim == null)
             {
                 return null;
             }
-            learningAims.Standard = _standardDataService.GetStandardById(learningAims.StandardID);
-            learningAims.Units = GetLearningAimUnitsByLAID(learningAims.ID);
+            learningAim.Standard = _standardDataService.GetStandardById(learningAim.StandardID);
+            learningAim.Units = GetLearningAimUnitsByLAID(learningAim.ID);
 
-            return learningAims;
+            return learningAim;
         }
 
         /// <summary>

@@ -114,12 +114,12 @@ namespace Meldaro.Services.Database
                 return existingPlan != null && existingPlan.MobileID > 0;
             }
 
-            var _moduleFromMobileID = Plan.FirstOrDefault(e => e.ID == plan.ID);
-            if (_moduleFromMobileID != null && _moduleFromMobileID.ID > 0)
+            var existingPlanById = Plan.FirstOrDefault(e => e.ID == plan.ID);
+            if (existingPlanById != null && existingPlanById.ID > 0)
             {
                 // This writes the local MobileID back into the caller's plan, so a later Update
                 // targets the stored row. Callers rely on this side effect.
-                plan.MobileID = _moduleFromMobileID.MobileID;
+                plan.MobileID = existingPlanById.MobileID;
                 return true;
             }
             return false;

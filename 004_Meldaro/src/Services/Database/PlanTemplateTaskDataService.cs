@@ -59,18 +59,18 @@ namespace Meldaro.Services.Database
         /// </summary>
         public void InsertUpdatePlanTemplateTasks(int planTemplateId, List<int> planTemplateTasks)
         {
-            foreach (var pTTask in planTemplateTasks)
+            foreach (var planTemplateTaskId in planTemplateTasks)
             {
-                var pTT = GetPlanTemplateTaskByID(pTTask);
-                if (pTT != null)
+                var planTemplateTask = GetPlanTemplateTaskByID(planTemplateTaskId);
+                if (planTemplateTask != null)
                 {
-                    var evidenceLinks = PlanTemplateTaskEvidence.Where(e => e.PlanTemplateTaskID == pTT.ID).ToList();
-                    pTT.PlanTemplateID = planTemplateId;
-                    InsertUpdatePlanTemplateTask(pTT);
+                    var evidenceLinks = PlanTemplateTaskEvidence.Where(e => e.PlanTemplateTaskID == planTemplateTask.ID).ToList();
+                    planTemplateTask.PlanTemplateID = planTemplateId;
+                    InsertUpdatePlanTemplateTask(planTemplateTask);
                     foreach (var link in evidenceLinks)
                     {
-                        if (!pTT.TaskAttachments.Any(a => a.MobileID == link.EvidenceMobileID))
-                            InsertPlanTemplateTaskEvidence(pTT.ID, link.EvidenceMobileID);
+                        if (!planTemplateTask.TaskAttachments.Any(a => a.MobileID == link.EvidenceMobileID))
+                            InsertPlanTemplateTaskEvidence(planTemplateTask.ID, link.EvidenceMobileID);
                     }
                 }
             }

@@ -67,18 +67,18 @@ namespace Meldaro.Services.Database
             foreach (var item in reviewFeedback)
             {
                 // Get FeedbackItem and nested FeedbackEvidence
-                var item1 = _feedbackDataService.GetFeedbackByMobileID(item.FeedbackMobileID);
+                var feedback = _feedbackDataService.GetFeedbackByMobileID(item.FeedbackMobileID);
 
-                if (item1 != null)
+                if (feedback != null)
                 {
-                    item1.FeedbackEvidence = GetFeedbackEvidenceLinkForReview(item1.MobileID);
-                    if (item1.FeedbackEvidence != null)
+                    feedback.FeedbackEvidence = GetFeedbackEvidenceLinkForReview(feedback.MobileID);
+                    if (feedback.FeedbackEvidence != null)
                     {
-                        item1.Evidence = _evidenceDataService.GetEvidenceByMobileIDExcludeTrashed(item1.FeedbackEvidence.EvidenceMobileID);
-                        if (item1.Evidence == null)
-                            item1.FeedbackEvidence = null;
+                        feedback.Evidence = _evidenceDataService.GetEvidenceByMobileIDExcludeTrashed(feedback.FeedbackEvidence.EvidenceMobileID);
+                        if (feedback.Evidence == null)
+                            feedback.FeedbackEvidence = null;
                     }
-                    feedbackList.Add(item1);
+                    feedbackList.Add(feedback);
                 }
             }
             return feedbackList;
@@ -285,14 +285,14 @@ namespace Meldaro.Services.Database
         {
             if (forUser != null && currentUser != null)
             {
-                var my = forUser.ID == currentUser.ID;
-                if ((forUser.Role == RoleType.Assessor || forUser.Role == RoleType.TraineeAssessor) && my)
+                var isCurrentUser = forUser.ID == currentUser.ID;
+                if ((forUser.Role == RoleType.Assessor || forUser.Role == RoleType.TraineeAssessor) && isCurrentUser)
                 {
                     var reviews = _connection.DbMain.Review
 						.Where(k => k.AssessorID == forUser.ID && !k.IsTrashed).OrderByDescending(o => o.CreatedOn).ToList();
                     return reviews;
                 }
-                else if (forUser.Role == RoleType.Learner && my)
+                else if (forUser.Role == RoleType.Learner && isCurrentUser)
                 {
                     var reviews = _connection.DbMain.Review
                         .Where(k => k.LearnerID == forUser.ID && !k.IsTrashed).OrderByDescending(o => o.CreatedOn).ToList();
@@ -316,13 +316,13 @@ namespace Meldaro.Services.Database
         {
             if (forUser != null && currentUser != null)
             {
-                var my = forUser.ID == currentUser.ID;
-                if ((forUser.Role == RoleType.Assessor || forUser.Role == RoleType.TraineeAssessor) && my)
+                var isCurrentUser = forUser.ID == currentUser.ID;
+                if ((forUser.Role == RoleType.Assessor || forUser.Role == RoleType.TraineeAssessor) && isCurrentUser)
                 {
                     var reviews = Review.Where(k => k.AssessorID == forUser.ID && k.Status == ReviewStatus.Scheduled && !k.SyncReady && !k.IsTrashed).OrderByDescending(o => o.ScheduledFor).ToList();
                     return reviews;
                 }
-                else if (forUser.Role == RoleType.Learner && my)
+                else if (forUser.Role == RoleType.Learner && isCurrentUser)
                 {
                     var reviews = Review.Where(k => k.LearnerID == forUser.ID && k.Status == ReviewStatus.Scheduled && !k.SyncReady && !k.IsTrashed).OrderByDescending(o => o.ScheduledFor).ToList();
                     return reviews;
@@ -346,13 +346,13 @@ namespace Meldaro.Services.Database
         {
             if (forUser != null && currentUser != null)
             {
-                var my = forUser.ID == currentUser.ID;
-                if ((forUser.Role == RoleType.Assessor || forUser.Role == RoleType.TraineeAssessor) && my)
+                var isCurrentUser = forUser.ID == currentUser.ID;
+                if ((forUser.Role == RoleType.Assessor || forUser.Role == RoleType.TraineeAssessor) && isCurrentUser)
                 {
                     var reviews = Review.Where(k => k.AssessorID == forUser.ID && (k.Status == ReviewStatus.Started || k.Status == ReviewStatus.LearnerSigned) && !k.SyncReady && !k.IsTrashed).OrderByDescending(o => o.ScheduledFor).ToList();
                     return reviews;
                 }
-                else if (forUser.Role == RoleType.Learner && my)
+                else if (forUser.Role == RoleType.Learner && isCurrentUser)
                 {
                     var reviews = Review.Where(k => k.LearnerID == forUser.ID && k.Status == ReviewStatus.AssessorSigned && !k.SyncReady && !k.IsTrashed).OrderByDescending(o => o.ScheduledFor).ToList();
                     return reviews;
@@ -374,13 +374,13 @@ namespace Meldaro.Services.Database
         {
             if (forUser != null && currentUser != null)
             {
-                var my = forUser.ID == currentUser.ID;
-                if ((forUser.Role == RoleType.Assessor || forUser.Role == RoleType.TraineeAssessor) && my)
+                var isCurrentUser = forUser.ID == currentUser.ID;
+                if ((forUser.Role == RoleType.Assessor || forUser.Role == RoleType.TraineeAssessor) && isCurrentUser)
                 {
                     var reviews = Review.Where(k => k.AssessorID == forUser.ID && (k.Status == ReviewStatus.Scheduled || k.Status == ReviewStatus.Started || k.Status == ReviewStatus.LearnerSigned) && k.SyncReady && !k.IsTrashed).OrderByDescending(o => o.ScheduledFor).ToList();
                     return reviews;
                 }
-                else if (forUser.Role == RoleType.Learner && my)
+                else if (forUser.Role == RoleType.Learner && isCurrentUser)
                 {
                     var reviews = Review.Where(k => k.LearnerID == forUser.ID && k.Status == ReviewStatus.AssessorSigned && k.SyncReady && !k.IsTrashed).OrderByDescending(o => o.ScheduledFor).ToList();
                     return reviews;

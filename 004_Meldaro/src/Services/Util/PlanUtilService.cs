@@ -976,11 +976,11 @@ namespace Meldaro.Services.Util
 
             plan.PlanTaskUnits = new List<PlanTaskUnits>();
 
-            List<LearningAimStandard> learningAimStandaards = _learningAimDataService.GetLearningAimWithStandardByUserID(plan.LearnerID);
+            List<LearningAimStandard> learningAimStandards = _learningAimDataService.GetLearningAimWithStandardByUserID(plan.LearnerID);
 
-            if (learningAimStandaards != null)
+            if (learningAimStandards != null)
             {
-                foreach (LearningAimStandard learningAimStandard in learningAimStandaards)
+                foreach (LearningAimStandard learningAimStandard in learningAimStandards)
                 {
                     if (learningAimStandard != null)
                     {

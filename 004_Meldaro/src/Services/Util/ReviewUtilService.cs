@@ -956,8 +956,8 @@ namespace Meldaro.Services.Util
         /// </summary>
         public bool CanStartReview(Review review)
         {
-            var testResults = _learningAimDataService.GetLearningAimWithStandardByUserID(review.LearnerID);
-            if (testResults != null && testResults.Count > 0)
+            var learningAimStandards = _learningAimDataService.GetLearningAimWithStandardByUserID(review.LearnerID);
+            if (learningAimStandards != null && learningAimStandards.Count > 0)
             {
                 return true;
             }

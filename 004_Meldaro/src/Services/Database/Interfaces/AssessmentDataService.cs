@@ -451,8 +451,8 @@ namespace Meldaro.Services.Database.Interfaces
                 // is absent from the incoming list is deleted. For example, stored rules 1, 2, 3
                 // with incoming rules 1, 3 deletes only rule 2. Rules that are only in the
                 // incoming list have already been inserted by the loop above.
-                var removedCritera = previousCriteria.Select(x => x.RuleID).Except(assessment.Criteria.Select(y => y.RuleID)).ToList();
-                foreach (var id in removedCritera)
+                var removedRuleIds = previousCriteria.Select(x => x.RuleID).Except(assessment.Criteria.Select(y => y.RuleID)).ToList();
+                foreach (var id in removedRuleIds)
                 {
                     AssessmentCriteria.Delete(x => x.AssessmentMobileID == assessment.MobileID && x.RuleID == id);
                 }
