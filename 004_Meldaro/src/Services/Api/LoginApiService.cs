@@ -51,14 +51,14 @@ namespace Meldaro.Services.Api
         public event ErrorHandler<ErrorEventArgs> SessionTokenRefreshFailedReceived;
 
         public LoginApiService(IAppStateHolder appStateHolder, IApiService apiService, IUtilService utilService,
-            ILoginDataService loginDataService, IErrorUtilService errorUtilService, IUserDataService userDataUtil, IFirebaseAnalyticService firebaseAnalyticService, IAppVersionAndBuild appVersionAndBuild)
+            ILoginDataService loginDataService, IErrorUtilService errorUtilService, IUserDataService userDataService, IFirebaseAnalyticService firebaseAnalyticService, IAppVersionAndBuild appVersionAndBuild)
         {
             _appStateHolder = appStateHolder;
             _apiService = apiService;
             _utilService = utilService;
             _loginDataService = loginDataService;
             _errorUtilService = errorUtilService;
-            _userDataService = userDataUtil;
+            _userDataService = userDataService;
             _firebaseAnalyticService = firebaseAnalyticService;
             _appVersionAndBuild = appVersionAndBuild;
         }
@@ -408,8 +408,8 @@ namespace Meldaro.Services.Api
             {
                 if (exception.InnerException != null)
                 {
-                    var exception1 = exception.InnerException;
-                    _errorUtilService.AddErrorMessage(exception1.Message, exception1.Message);
+                    var innerException = exception.InnerException;
+                    _errorUtilService.AddErrorMessage(innerException.Message, innerException.Message);
                 }
                 else
                 {
@@ -429,7 +429,7 @@ namespace Meldaro.Services.Api
         public async Task<byte[]> GetProfileImageAsync(int userID)
         {
             // Example: user 120 requests "Mugshot/120".
-            var request = new EportfolioApiRequest($"{"Mugshot"}/{userID}", SyncMethods.GET, _appStateHolder.SelectedServer);
+            var request = new EportfolioApiRequest($"Mugshot/{userID}", SyncMethods.GET, _appStateHolder.SelectedServer);
             request.Headers.SessionId = _appStateHolder.SessionID;
 
             var responseBytes = await _apiService.RequestBytesAsync(request);
