@@ -491,7 +491,7 @@ namespace JalraTo.ViewModels
 
             _appStateHolder.SelectedLearnerFromPicker = user;
 
-            if (_appStateHolder.UseAssesssmentTemplate)
+            if (_appStateHolder.UseAssessmentTemplate)
             {
                 await SelectAssessmentTemplateFirst();
             }
@@ -546,14 +546,14 @@ namespace JalraTo.ViewModels
         }
 
         /// <summary>
-        /// UseAssesssmentTemplate is set before the learner picker opens because
+        /// UseAssessmentTemplate is set before the learner picker opens because
         /// LearnerSelectionCompleted reads it to decide whether the template picker comes next.
         /// </summary>
         private async void OnCreateAssessment()
         {
             _assessmentUtilService.ClearAssessmentDraft();
 
-            _appStateHolder.UseAssesssmentTemplate = false;
+            _appStateHolder.UseAssessmentTemplate = false;
             _appStateHolder.AssessmentTemplateID = 0;
 
             // When starting from the assessor dashboard with no learner chosen, creation stops
@@ -578,7 +578,7 @@ namespace JalraTo.ViewModels
         {
             _assessmentUtilService.ClearAssessmentDraft();
 
-            _appStateHolder.UseAssesssmentTemplate = true;
+            _appStateHolder.UseAssessmentTemplate = true;
             _appStateHolder.AssessmentTemplateID = 0;
             
             if(_appStateHolder.LoggedInUser.Role == RoleType.Assessor || _appStateHolder.LoggedInUser.Role == RoleType.TrainingProvider)

@@ -354,10 +354,10 @@ namespace JalraTo.ViewModels
 
             _appStateHolder.SelectedLearnerFromPicker = user;
 
-            // UseAssesssmentTemplate is set by OnCreateReview (false) or
+            // UseAssessmentTemplate is set by OnCreateReview (false) or
             // OnCreateReviewFromTemplate (true) before the picker opens, so it selects the path
             // taken after the learner is chosen.
-            if (_appStateHolder.UseAssesssmentTemplate)
+            if (_appStateHolder.UseAssessmentTemplate)
             {
                 await SelectReviewTemplateFirst();
             }
@@ -423,7 +423,7 @@ namespace JalraTo.ViewModels
         {
             this._reviewUtilService.ClearReviewDraft();
 
-            _appStateHolder.UseAssesssmentTemplate = false;
+            _appStateHolder.UseAssessmentTemplate = false;
             _appStateHolder.ReviewTemplateID = 0;
 
             if (_appStateHolder.LoggedInUser.Role == RoleType.Assessor || _appStateHolder.LoggedInUser.Role == RoleType.LearnerAssessor)
@@ -447,7 +447,7 @@ namespace JalraTo.ViewModels
         {
             this._reviewUtilService.ClearReviewDraft();
 
-            _appStateHolder.UseAssesssmentTemplate = true;
+            _appStateHolder.UseAssessmentTemplate = true;
             _appStateHolder.ReviewTemplateID = 0;
 
             if (_appStateHolder.LoggedInUser.Role == RoleType.Assessor || _appStateHolder.LoggedInUser.Role == RoleType.LearnerAssessor)

@@ -106,7 +106,7 @@ namespace Meldaro.Models.Models
         public int AssessmentMobileID { get; set; }
         public int ReviewMobileID { get; set; }
         public int PlanMobileID { get; set; }
-        public bool UseAssesssmentTemplate { get; set; }
+        public bool UseAssessmentTemplate { get; set; }
         public bool UsePlanTemplate { get; set; }
         public Method PrimaryMethod { get; set; }
         public int AssessmentRange { get; set; }

@@ -112,7 +112,7 @@ namespace Meldaro.Models.Models.Interfaces
         int AssessmentMobileID { get; set; }
         int ReviewMobileID { get; set; }
         int PlanMobileID { get; set; }
-        bool UseAssesssmentTemplate { get; set; }
+        bool UseAssessmentTemplate { get; set; }
         bool UsePlanTemplate { get; set; }
         Method PrimaryMethod { get; set; }
         /// <summary>
