@@ -52,9 +52,9 @@ namespace Meldaro.Services.Api
                 // well as a list.
                 if (response.StatusCode != HttpStatusCode.NoContent)
                 {
-                    var planTemplates = response.Deserialize<List<PlanTemplateTask>>();
+                    var planTemplateTasks = response.Deserialize<List<PlanTemplateTask>>();
 
-                    OnSyncPlanTemplateTaskSuccess?.Invoke(this, planTemplates);
+                    OnSyncPlanTemplateTaskSuccess?.Invoke(this, planTemplateTasks);
                 }
                 else
                 {

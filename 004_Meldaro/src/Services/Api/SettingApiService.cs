@@ -41,9 +41,9 @@ namespace Meldaro.Services.Api
         /// </summary>
         public void Sync()
         {
-            var temp = EportfolioApiRequest.ForGet("Setting", SessionID, Server);
+            var request = EportfolioApiRequest.ForGet("Setting", SessionID, Server);
 
-            _apiService.Request(temp, OnSyncSuccessCallback, OnSyncErrorCallback);
+            _apiService.Request(request, OnSyncSuccessCallback, OnSyncErrorCallback);
         }
 
         private void OnSyncSuccessCallback(JsonResponseObject response)

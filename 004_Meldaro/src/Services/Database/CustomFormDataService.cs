@@ -427,8 +427,7 @@ namespace Meldaro.Services.Database
             var control = _connection.DbMain.Control.FirstOrDefault(cd => cd.MobileID == mobileId);
             if (control != null)
             {
-                var control_Attached = control;
-                AttachChildrenToControl(formDataMobileId, control_Attached);
+                AttachChildrenToControl(formDataMobileId, control);
                 return control;
             }
 

@@ -27,16 +27,14 @@ namespace Meldaro.Services.Database
 
         public Feedback GetFeedbackWithMobileID(int mobileId)
         {
-            var feedback = _connection.DbMain.Feedback.FirstOrDefault(f => f.MobileID == mobileId);
-            return feedback;
+            return _connection.DbMain.Feedback.FirstOrDefault(f => f.MobileID == mobileId);
         }
 
         public Feedback GetFeedbackByID(int id)
         {
             if (id > 0)
             {
-                var feedback = _connection.DbMain.Feedback.FirstOrDefault(f => f.ID == id);
-                return feedback;
+                return _connection.DbMain.Feedback.FirstOrDefault(f => f.ID == id);
             }
 
             return null;
@@ -46,8 +44,7 @@ namespace Meldaro.Services.Database
         {
             if (mobileId > 0)
             {
-                var feedback = _connection.DbMain.Feedback.FirstOrDefault(f => f.MobileID == mobileId);
-                return feedback;
+                return _connection.DbMain.Feedback.FirstOrDefault(f => f.MobileID == mobileId);
             }
 
             return null;

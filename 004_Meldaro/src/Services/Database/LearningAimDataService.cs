@@ -361,8 +361,7 @@ namespace Meldaro.Services.Database
         /// </summary>
         public LearningAimRule GetLearningAimRuleByRuleID(int RuleID)
         {
-            var LearningAimRule = _connection.DbMain.LearningAimRule.FirstOrDefault(u => u.RuleID == RuleID);
-            return LearningAimRule;
+            return _connection.DbMain.LearningAimRule.FirstOrDefault(u => u.RuleID == RuleID);
         }
 
         #endregion

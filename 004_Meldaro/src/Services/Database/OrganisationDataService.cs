@@ -39,8 +39,7 @@ namespace Meldaro.Services.Database
 
 		public Organisation Get(int organisationId)
 		{
-			var organisation = Organisation.FirstOrDefault(o => o.ID == organisationId);
-			return organisation;
+			return Organisation.FirstOrDefault(o => o.ID == organisationId);
 		}
 
 		public void Insert(Organisation organisation)

@@ -41,8 +41,7 @@ namespace Meldaro.Services.Database
         public List<PlanTemplate> GetMyTemplatesByUserId(int userId)
         {
             // Personal templates are matched by owner, and centre templates by organisation.
-            var hQueryableClass = PlanTemplate.Where(at => at.UserID == userId && at.Type == Enums.PlanTemplateType.User).ToList();
-            return hQueryableClass;
+            return PlanTemplate.Where(at => at.UserID == userId && at.Type == Enums.PlanTemplateType.User).ToList();
         }
 
         public List<int> GetTemplateFormsByTemplateId(int templateId)

@@ -71,9 +71,7 @@ namespace Meldaro.Services.Database
         }
         public List<Rule> GetRulesByElementMobileID(int ElementMobileID)
         {
-            var list = Rule.Where(r => r.ElementMobileID == ElementMobileID).ToList();
-
-            return list;
+            return Rule.Where(r => r.ElementMobileID == ElementMobileID).ToList();
         }
 
     }

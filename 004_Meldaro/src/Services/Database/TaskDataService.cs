@@ -22,9 +22,7 @@ namespace Meldaro.Services.Database
 
         public Models.Database.Task CreateTask(Models.Database.Task task)
         {
-            Models.Database.Task localTask = InsertUpdateTask(task);
-
-            return localTask;
+            return InsertUpdateTask(task);
         }
 
         /// <summary>

@@ -137,12 +137,12 @@ namespace Meldaro.Services.Util
                 // on an error.
                 if (!string.IsNullOrEmpty(linkHeader.NextLink))
                 {
-                    var _server = Configuration.Utils.ServerUtil.GetServer(_appStateHolder.SelectedServer);
-                    var URLApi = _server.BaseUrl + _server.Mobile;
+                    var server = Configuration.Utils.ServerUtil.GetServer(_appStateHolder.SelectedServer);
+                    var serverUrl = server.BaseUrl + server.Mobile;
                     // The next link comes back as an absolute URL. Removing the base and mobile
                     // prefix, ignoring case, turns it back into the relative form the API service
                     // expects.
-                    string url = linkHeader.NextLink.Replace(URLApi, "", System.StringComparison.CurrentCultureIgnoreCase);
+                    string url = linkHeader.NextLink.Replace(serverUrl, "", System.StringComparison.CurrentCultureIgnoreCase);
                     SyncAssessmentFeedbackDown(url, UserId, RangeEnd);
                 }
                 else

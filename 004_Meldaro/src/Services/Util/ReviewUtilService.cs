@@ -991,15 +991,13 @@ namespace Meldaro.Services.Util
                                 {
                                     if (unit != null)
                                     {
-                                        string emptyStr = "";
-                                        string progress = unit.Progress;
                                         var ru = new ReviewUnit()
                                         {
                                             ID = 0,
                                             ReviewMobileID = review.MobileID,
                                             UnitID = unit.UnitID,
-                                            Comment = emptyStr,
-                                            Progress = progress,
+                                            Comment = "",
+                                            Progress = unit.Progress,
                                             Grade = null,
                                             PreviousGrade = "0",
                                             IsBTEC = false

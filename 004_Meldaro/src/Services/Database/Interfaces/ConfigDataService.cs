@@ -18,8 +18,6 @@ namespace Meldaro.Services.Database.Interfaces
         }
 
         private bool CheckConfigStorageExists(ConfigStorage configStorage){
-            SQLite.SQLiteConnection x = _connection.DbConfig.GetConnection();
-            SQLite.TableQuery<ConfigStorage> y =  ConfigStorage;
             // One query by ID; a match copies the stored MobileID onto the caller's object so the
             // following Update targets the existing row.
             ConfigStorage result = ConfigStorage.FirstOrDefault(c => c.ID == configStorage.ID);
