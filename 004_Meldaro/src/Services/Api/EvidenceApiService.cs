@@ -262,7 +262,7 @@ namespace Meldaro.Services.Api
                             {
                                 // Percent of bytes sent. Example: 512 of 2048 bytes gives 25.
                                 // Math.Max clamps negative values to 0.
-                                float calc = (((float)sent / (float)total) * 100);
+                                float calc = (((float)sent / total) * 100);
                                 var sentPercentage = (int)Math.Max(0, calc);
                                 OnSyncProgress?.Invoke(this, sentPercentage);
                             }
