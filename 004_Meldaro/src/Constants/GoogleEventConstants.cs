@@ -94,7 +94,7 @@ namespace Meldaro.Constants
         /// same entity, each is a separate event with its own value.
         /// </summary>
         public const string Error_Sync_Assessment_Feedback_Down_Failed = "ErrorSyncAssessmentFeedbackDownFailed";
-        public const string Error_Plan_Sync_Feeedback_Down_Failed = "ErrorPlanSyncFeeedbackDownFailed";
+        public const string Error_Plan_Sync_Feedback_Down_Failed = "ErrorPlanSyncFeeedbackDownFailed";
         public const string Error_Sync_Plan_Task_Up_Evidence_Failed = "ErrorSyncPlanTaskUpEvidenceFailed";
         public const string Error_Sync_Plan_CDF_Up_Evidence_Failed = "ErrorSyncPlanCDFUpEvidenceFailed";
         public const string Error_Sync_Review_Feedback_Down_Failed = "ErrorSyncReviewFeedbackDownFailed";
@@ -310,7 +310,7 @@ namespace Meldaro.Constants
         public const string Review_Cancel_Button_Pressed = "ReviewCancelButtonPressed";
         public const string Review_Continue_Later_Button_Pressed = "ReviewContinueLaterButtonPressed";
 
-        public const string Review_Compeleted_Assessment_Button_Pressed = "ReviewCompeletedAssessmentButtonPressed";
+        public const string Review_Completed_Assessment_Button_Pressed = "ReviewCompeletedAssessmentButtonPressed";
         public const string Review_Units_Signed_Off_Button_Pressed = "ReviewUnitsSignedOffButtonPressed";
         //add or edit criteria dialog buttons
         public const string Review_Criteria_Select_Button_Pressed = "ReviewCriteriaSelectButtonPressed";

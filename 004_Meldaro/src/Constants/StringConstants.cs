@@ -109,7 +109,7 @@ namespace Meldaro.Constants
         public const string DELETE_POST_ATTACHMENT_CANCEL = "Cancel";
 
         /// <summary>
-        /// DESCRIPTION_DATE_FORMAT and DATAEBASE_DATE_FORMAT are the same 24-hour, zero-padded
+        /// DESCRIPTION_DATE_FORMAT and DATABASE_DATE_FORMAT are the same 24-hour, zero-padded
         /// pattern, e.g. "2024-03-05 14:07:09", which also sorts correctly as text.
         /// </summary>
         public const string DESCRIPTION_DATE_FORMAT = "yyyy-MM-dd HH:mm:ss";
@@ -117,7 +117,7 @@ namespace Meldaro.Constants
         /// Changing this pattern after data is stored would stop existing stored date strings from
         /// parsing with it.
         /// </summary>
-        public const string DATAEBASE_DATE_FORMAT = "yyyy-MM-dd HH:mm:ss";
+        public const string DATABASE_DATE_FORMAT = "yyyy-MM-dd HH:mm:ss";
         /// <summary>
         /// "tt" adds an AM/PM designator after a 24-hour "HH" value, e.g. "5 Mar 24, 14:07:09PM";
         /// the designator depends on the current culture.
