@@ -653,11 +653,7 @@ namespace JalraTo.ViewModels
             {
                 // Feedback held by this view model is taken out of the list and added back below;
                 // feedback that was not loaded here is kept.
-                List<Feedback> keptFeedbacks = new List<Feedback>(Assessment.Feedbacks ?? new List<Feedback>());
-                keptFeedbacks.Remove(AssessorFeedback);
-                keptFeedbacks.Remove(LearnerFeedback);
-                keptFeedbacks.Remove(EmployerFeedback);
-                Assessment.Feedbacks = keptFeedbacks;
+                Assessment.Feedbacks = FeedbackNotLoadedHere(Assessment.Feedbacks, AssessorFeedback, LearnerFeedback, EmployerFeedback);
 
                 if (AssessorFeedback != null && AssessorFeedbackRichTextEditor != null)
                 {

@@ -395,6 +395,15 @@ namespace JalraTo.ViewModels
 		public virtual void PerformSync() { }
 
 		/// <summary>
+		/// The feedback in the list that the page did not load, so saving the page's own feedback
+		/// keeps what other users wrote.
+		/// </summary>
+		protected static List<Meldaro.Models.Database.Feedback> FeedbackNotLoadedHere(List<Meldaro.Models.Database.Feedback> feedbacks, params Meldaro.Models.Database.Feedback[] loaded)
+		{
+			return (feedbacks ?? new List<Meldaro.Models.Database.Feedback>()).FindAll(f => Array.IndexOf(loaded, f) < 0);
+		}
+
+		/// <summary>
 		/// This clears Busy, so a flow started by RenewSessionTokenFirst does not stay busy when
 		/// there is no internet.
 		/// </summary>

@@ -602,18 +602,7 @@ namespace JalraTo.ViewModels
 
                 // The list is rebuilt from the other existing entries, employer feedback
                 // included, followed by the assessor and learner feedback.
-                var existingFeedbacks = Plan.Feedbacks;
-                Plan.Feedbacks = new System.Collections.Generic.List<Feedback>();
-                if (existingFeedbacks != null)
-                {
-                    foreach (Feedback existing in existingFeedbacks)
-                    {
-                        if (!ReferenceEquals(existing, AssessorFeedback) && !ReferenceEquals(existing, LearnerFeedback))
-                        {
-                            Plan.Feedbacks.Add(existing);
-                        }
-                    }
-                }
+                Plan.Feedbacks = FeedbackNotLoadedHere(Plan.Feedbacks, AssessorFeedback, LearnerFeedback);
                 if (AssessorFeedback != null)
                 {
                     // Feedback whose text is exactly "<p></p>" is treated as empty and left out.

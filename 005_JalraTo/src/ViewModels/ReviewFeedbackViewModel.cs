@@ -302,11 +302,7 @@ namespace JalraTo.ViewModels
 
                 // Feedback loaded on this page is taken out of the list and added back only if it
                 // passes the empty check below; feedback that was not loaded here is kept.
-                List<Feedback> keptFeedbacks = new List<Feedback>(Review.Feedbacks ?? new List<Feedback>());
-                keptFeedbacks.Remove(AssessorFeedback);
-                keptFeedbacks.Remove(LearnerFeedback);
-                keptFeedbacks.Remove(EmployerFeedback);
-                Review.Feedbacks = keptFeedbacks;
+                Review.Feedbacks = FeedbackNotLoadedHere(Review.Feedbacks, AssessorFeedback, LearnerFeedback, EmployerFeedback);
 
                 Console.WriteLine("ReviewFeedbackViewModel - MapUIBackToFeedback - Assessor");
 
