@@ -1,6 +1,12 @@
 using System;
 using System.Collections.Generic;
 using System.IO;
+using System.Net;
+using System.Net.Http;
+using System.Net.Http.Headers;
+using System.Threading;
+using System.Threading.Tasks;
+using Meldaro.Api.Client.Interfaces;
 using Meldaro.Api.Enums;
 using Meldaro.Api.Requests;
 using Meldaro.Api.Services;
@@ -49,6 +55,29 @@ namespace JalraTo.Tests
             Assert.Equal("http://localhost:14688/api/v2.1/mobile/", request.BaseUrl);
             Assert.Equal(SyncMethods.GET, request.Method);
             Assert.Throws<InvalidOperationException>(() => EportfolioApiRequest.ForGet("Organisation", "s1", ServerType.None).BaseUrl);
+
+            // A ready body is sent as it is.
+            var client = new RecordingClient();
+            string sent = null;
+            new ApiService(client).Request(new EportfolioApiRequest("Support", SyncMethods.POST, ServerType.Development), (HttpContent)new StringContent("TicketID=7"),
+                response => sent = client.Body, error => sent = error.Message);
+            Assert.True(SpinWait.SpinUntil(() => sent != null, 5000));
+            Assert.Equal("TicketID=7", sent);
+        }
+
+        private class RecordingClient : IHttpClientWrapper
+        {
+            public string Body;
+
+            public HttpRequestHeaders DefaultRequestHeaders { get; } = new HttpRequestMessage().Headers;
+
+            public Task<HttpResponseMessage> GetAsync(Uri uri) => throw new NotSupportedException();
+
+            public async Task<HttpResponseMessage> PostAsync(Uri uri, HttpContent content)
+            {
+                Body = await content.ReadAsStringAsync();
+                return new HttpResponseMessage(HttpStatusCode.OK) { Content = new StringContent("") };
+            }
         }
     }
 }

@@ -4,6 +4,7 @@ using System.Linq;
 using System.Net;
 using System.Net.Http;
 using System.Net.NetworkInformation;
+using System.Threading;
 using System.Threading.Tasks;
 using Meldaro.Api.Client.Interfaces;
 using Meldaro.Api.Content;
@@ -20,7 +21,8 @@ namespace Meldaro.Api.Services
     public class ApiService : IApiService
     {
         /// <summary>
-        /// Static, so every ApiService instance shares one queue and one running count.
+        /// Static, so every ApiService instance shares one queue and one running count. Callers
+        /// and request continuations run on different threads, so both are used under its lock.
         /// </summary>
         private static readonly Queue<ApiRequestDataModel> _syncQueue = new Queue<ApiRequestDataModel>();
         /// <summary>
@@ -33,6 +35,10 @@ namespace Meldaro.Api.Services
         /// SYNC_THREAD_COUNT.
         /// </summary>
         private static int _runningRequestCount;
+        /// <summary>
+        /// Held from setting the shared default headers until the response arrives.
+        /// </summary>
+        private static readonly SemaphoreSlim _sendLock = new SemaphoreSlim(1, 1);
 
         private readonly IHttpClientWrapper _client;
 
@@ -73,7 +79,7 @@ namespace Meldaro.Api.Services
 
         public void Request(EportfolioApiRequest request, HttpContent body, Action<JsonResponseObject> successCallback, Action<ErrorEventArgs> errorCallback)
         {
-            Request(request, request.Headers, new JsonContent<HttpContent>(body), successCallback, errorCallback);
+            Request(request, request.Headers, body, successCallback, errorCallback);
         }
 
         /// <summary>
@@ -106,24 +112,27 @@ namespace Meldaro.Api.Services
         /// </summary>
         public void CancelSync()
         {
-            while (_syncQueue.Count > 0)
+            lock (_syncQueue)
             {
-                _runningRequestCount++;
-
-                var apiRequest = _syncQueue.Dequeue();
-                var response = new JsonResponseObject
+                while (_syncQueue.Count > 0)
                 {
-                    Body = "User cancelled request",
-                    Message = "User cancelled request",
-                    StatusCode = HttpStatusCode.BadRequest
-                };
-                // A request queued from inside this callback is cancelled by this same loop. The
-                // raised count stops ProcessQueue from starting it.
-                apiRequest.ErrorCallback?.Invoke(new ErrorEventArgs(response));
+                    _runningRequestCount++;
 
-                if (_runningRequestCount > 0)
-                {
-                    _runningRequestCount--;
+                    var apiRequest = _syncQueue.Dequeue();
+                    var response = new JsonResponseObject
+                    {
+                        Body = "User cancelled request",
+                        Message = "User cancelled request",
+                        StatusCode = HttpStatusCode.BadRequest
+                    };
+                    // A request queued from inside this callback is cancelled by this same loop. The
+                    // raised count stops ProcessQueue from starting it.
+                    apiRequest.ErrorCallback?.Invoke(new ErrorEventArgs(response));
+
+                    if (_runningRequestCount > 0)
+                    {
+                        _runningRequestCount--;
+                    }
                 }
             }
         }
@@ -134,15 +143,18 @@ namespace Meldaro.Api.Services
         /// </summary>
         private void ClearSyncWithNoResponse()
         {
-            while (_syncQueue.Count > 0)
+            lock (_syncQueue)
             {
-                _runningRequestCount++;
-
-                _syncQueue.Dequeue();
-
-                if (_runningRequestCount > 0)
+                while (_syncQueue.Count > 0)
                 {
-                    _runningRequestCount--;
+                    _runningRequestCount++;
+
+                    _syncQueue.Dequeue();
+
+                    if (_runningRequestCount > 0)
+                    {
+                        _runningRequestCount--;
+                    }
                 }
             }
         }
@@ -154,11 +166,20 @@ namespace Meldaro.Api.Services
         /// </summary>
         private void ProcessQueue()
         {
-            while (_syncQueue.Count > 0 && _runningRequestCount < SYNC_THREAD_COUNT)
+            while (true)
             {
-                // Taken before starting so the loop condition already sees the slot as used.
-                _runningRequestCount++;
-                RunRequest(_syncQueue.Dequeue());
+                ApiRequestDataModel apiRequest;
+                lock (_syncQueue)
+                {
+                    if (!(_syncQueue.Count > 0 && _runningRequestCount < SYNC_THREAD_COUNT))
+                    {
+                        return;
+                    }
+                    // Taken before starting so the loop condition already sees the slot as used.
+                    _runningRequestCount++;
+                    apiRequest = _syncQueue.Dequeue();
+                }
+                RunRequest(apiRequest);
                 System.Threading.Thread.Sleep(100);
             }
         }
@@ -174,7 +195,10 @@ namespace Meldaro.Api.Services
             if (NetworkInterface.GetIsNetworkAvailable())
             {
                 var apiRequest = new ApiRequestDataModel(request, headers, body, successCallback, errorCallback);
-                _syncQueue.Enqueue(apiRequest);
+                lock (_syncQueue)
+                {
+                    _syncQueue.Enqueue(apiRequest);
+                }
                 ProcessQueue();
             }
             else
@@ -258,7 +282,10 @@ namespace Meldaro.Api.Services
                     // The slot is freed only after the callback returns. An exception thrown by a
                     // callback lands in the catch below, which frees the slot and then calls the
                     // error callback.
-                    _runningRequestCount--;
+                    lock (_syncQueue)
+                    {
+                        _runningRequestCount--;
+                    }
                     ProcessQueue();
                 }
             }
@@ -290,9 +317,12 @@ namespace Meldaro.Api.Services
                 }
 
                 // Guarded so the count never drops below zero.
-                if (_runningRequestCount > 0)
+                lock (_syncQueue)
                 {
-                    _runningRequestCount--;
+                    if (_runningRequestCount > 0)
+                    {
+                        _runningRequestCount--;
+                    }
                 }
 
                 // Reported as status 500 with the exception message and an empty body.
@@ -308,31 +338,40 @@ namespace Meldaro.Api.Services
             // QueryParams adds the leading "?" or nothing.
             var uri = new Uri(requestData.Request.BaseUrl + requestData.Request.EndpointUrl + requestData.Request.QueryParams?.ToString());
             // Headers live on the client's defaults, so each send replaces the previous send's
-            // headers.
-            _client.DefaultRequestHeaders.Clear();
-
-            if (requestData.Headers.HasHeaders())
-            {
-                requestData.Headers.All.ForEach(header => { _client.DefaultRequestHeaders.Add(header.Key, header.Value); });
-            }
-
+            // headers. Awaitable and queued sends run on different threads, so one at a time
+            // sets the headers and sends.
             HttpResponseMessage httpResponse;
-            switch (requestData.Request.Method)
+            await _sendLock.WaitAsync();
+            try
             {
-                case SyncMethods.POST:
-                    // The body is disposed once the POST completes, so it cannot be sent a second
-                    // time.
-                    using (requestData.Body)
-                    {
-                        httpResponse = await _client.PostAsync(uri, requestData.Body);
-                    }
-                    break;
-                case SyncMethods.GET:
-                    httpResponse = await _client.GetAsync(uri);
-                    break;
-                default:
-                    // Only POST and GET are handled.
-                    throw new ArgumentOutOfRangeException();
+                _client.DefaultRequestHeaders.Clear();
+
+                if (requestData.Headers.HasHeaders())
+                {
+                    requestData.Headers.All.ForEach(header => { _client.DefaultRequestHeaders.Add(header.Key, header.Value); });
+                }
+
+                switch (requestData.Request.Method)
+                {
+                    case SyncMethods.POST:
+                        // The body is disposed once the POST completes, so it cannot be sent a second
+                        // time.
+                        using (requestData.Body)
+                        {
+                            httpResponse = await _client.PostAsync(uri, requestData.Body);
+                        }
+                        break;
+                    case SyncMethods.GET:
+                        httpResponse = await _client.GetAsync(uri);
+                        break;
+                    default:
+                        // Only POST and GET are handled.
+                        throw new ArgumentOutOfRangeException();
+                }
+            }
+            finally
+            {
+                _sendLock.Release();
             }
 
             return httpResponse;
