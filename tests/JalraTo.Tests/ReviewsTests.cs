@@ -268,6 +268,14 @@ namespace JalraTo.Tests
             Assert.DoesNotContain(Screen.TopPage.Navigation.NavigationStack, p => p is ReviewUnitListView || p is ReviewAllUnitsView);
             Do("tap", "<Next>");
             WaitFor<ReviewActionsView>();
+
+            // With attachments off too, the overview's Next goes straight to the agreed actions.
+            settings.Execute("INSERT INTO OrganisationSetting (OrganisationID, SettingID, Value) VALUES (?, ?, ?)", 1, 25, "false");
+            Screen.Execute("back");
+            Screen.Execute("back");
+            WaitFor<ReviewOverviewView>();
+            TapLast("<button>");
+            WaitFor<ReviewActionsView>();
         }
 
         [Fact]

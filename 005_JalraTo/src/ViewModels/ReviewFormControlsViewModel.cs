@@ -143,9 +143,8 @@ namespace JalraTo.ViewModels
 									int textLength = RemoveHtmlTags(childControl.Name).Length;
 									// Without images, height grows in steps of 30 with the
 									// stripped text length. For example, 95 characters gives 30 ×
-									// 3 = 90. Text of 1 to 29 characters gives 0, and empty text
-									// gives 30.
-									height = textLength > 0 ? 30 * (textLength / 30) : 30;
+									// 3 = 90. Text shorter than 30 characters, or none, gives 30.
+									height = textLength >= 30 ? 30 * (textLength / 30) : 30;
 								}
 								else
 								{

@@ -177,9 +177,8 @@ namespace JalraTo.ViewModels
 
                                 int htmlLength = modifiedString.Length;
                                 // Height steps in 30s from the length of the HTML text, rounded
-                                // down: 95 characters give 90, and under 30 characters give 0, not
-                                // 30.
-                                height = htmlLength > 0 ? 30 * (htmlLength / 30) : 30;
+                                // down: 95 characters give 90, and under 30 characters give 30.
+                                height = htmlLength >= 30 ? 30 * (htmlLength / 30) : 30;
 
                                 // The string with the resized images replaces the source built
                                 // from the raw name two lines up.

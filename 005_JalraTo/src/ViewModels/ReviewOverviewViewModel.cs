@@ -313,7 +313,7 @@ namespace JalraTo.ViewModels
             }
             else if (_organisationUtilService.GetOrganisationSettingFlag("ReviewDisplayAgreedAction"))
             {
-                await _navigationService.NavigateToAsync<ReviewAttachmentsViewModel>(this);
+                await _navigationService.NavigateToAsync<ReviewActionsViewModel>(this);
 
             }
             else if (_customFormDataService.CDFAvailableForReviews(Review))

@@ -44,8 +44,7 @@ namespace Meldaro.Services.Database
         /// </summary>
         public int GetReviewVersionFor(int id)
         {
-            var review = Review.Where(e => e.ID == id).OrderByDescending(o => o.Version).FirstOrDefault();
-            return review.Version;
+            return Review.Where(e => e.ID == id).OrderByDescending(o => o.Version).Select(o => o.Version).FirstOrDefault();
         }
 
         /// <summary>
