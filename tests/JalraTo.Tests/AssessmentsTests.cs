@@ -224,6 +224,11 @@ namespace JalraTo.Tests
             Do("type", "[Learner time", "40");
             Next(1);
             Sign("Learner");
+            Do("tap", "<Pass back to assessor>");
+            Do("tap", "<Finish>");
+            Do("tap", "<Pass to employer>");
+            Sign("Employer");
+            Do("tap", "<Finish>");
             Do("tap", "<Sync and save>");
             Until("Sync complete");
             Screen.Execute("OK");
@@ -233,6 +238,7 @@ namespace JalraTo.Tests
             var uploaded = OnServer(201).Single(a => a.ID == 601);
             Assert.NotNull(uploaded.AssessorSignature);
             Assert.NotNull(uploaded.LearnerSignature);
+            Assert.NotNull(uploaded.EmployerSignature);
             Assert.Equal(40, uploaded.LearnerTime);
             Assert.True(Assert.Single(uploaded.Attachments).ID > 0);
         }

@@ -162,10 +162,10 @@ namespace JalraTo.ViewModels
                 {
                     foreach (AssessmentCriteria assessmentCriteria in Assessment.Criteria)
                     {
-                        // Zero when the criterion has no attachment list.
-                        assessmentCriteria.NumberOfAttachments = (assessmentCriteria.Attachments != null) ? assessmentCriteria.Attachments.Count() : 0;
                         if (assessmentCriteria != null)
                         {
+                            // Zero when the criterion has no attachment list.
+                            assessmentCriteria.NumberOfAttachments = (assessmentCriteria.Attachments != null) ? assessmentCriteria.Attachments.Count() : 0;
                             // A criterion whose rule or unit cannot be found is left out of the
                             // list but stays in Assessment.Criteria.
                             Rule learningAimRule = _ruleDataService.GetLearningAimRuleByRuleID(assessmentCriteria.RuleID);

@@ -437,9 +437,9 @@ namespace JalraTo.ViewModels
                                                     IsChecked = isChecked
                                                 });
                                             }
+                                            string outcomeText = element.Ref + ". " + element.PlainTitle;
+                                            OutcomesUI.Add(new OutcomeGroup(outcomeText, ruleCheckboxes));
                                         }
-                                        string outcomeText = element.Ref + ". " + element.PlainTitle;
-                                        OutcomesUI.Add(new OutcomeGroup(outcomeText, ruleCheckboxes));
                                     }
                                 }
 

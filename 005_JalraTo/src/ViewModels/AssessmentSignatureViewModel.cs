@@ -161,6 +161,7 @@ namespace JalraTo.ViewModels
             }
 
             ShowDialogue = false;
+            UpdatePanelAndButtons();
         }
 
         private void OnFinishNowButtonCommand()
