@@ -94,10 +94,24 @@ namespace JalraTo.Tests
         public void ATapOpensAPlanALongPressSelectsItAndDeleteTrashesIt()
         {
             OpenPlans();
-            Do("tap", "<button>");
-            WaitFor<PlanOverviewView>();
-            Screen.Execute("back");
-            WaitFor<PlansListView>();
+            // The visit, 10:00 UTC, is 23:00 the day before here; opening and leaving keeps it.
+            var visitStart = Util.LoadPlan(Pending.Single().MobileID).Visit.DateFrom;
+            var zone = Environment.GetEnvironmentVariable("TZ");
+            Environment.SetEnvironmentVariable("TZ", "Pacific/Pago_Pago");
+            TimeZoneInfo.ClearCachedData();
+            try
+            {
+                Do("tap", "<button>");
+                WaitFor<PlanOverviewView>();
+                Screen.Execute("back");
+                WaitFor<PlansListView>();
+            }
+            finally
+            {
+                Environment.SetEnvironmentVariable("TZ", zone);
+                TimeZoneInfo.ClearCachedData();
+            }
+            Assert.Equal(visitStart, Util.LoadPlan(Pending.Single().MobileID).Visit.DateFrom);
 
             Do("hold", "<button>");
             Assert.IsType<PlansListView>(Top);

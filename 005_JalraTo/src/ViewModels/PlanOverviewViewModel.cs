@@ -1031,7 +1031,7 @@ public class PlanOverviewViewModel : PlanBaseViewModel
 
         /// <summary>
         /// Copies the plan's next visit to the screen, but only after setup and only when there is
-        /// a visit. Times are shown in local time.
+        /// a visit. Dates and times are shown in local time.
         /// </summary>
         private void UpdateUIVisit()
         {
@@ -1041,10 +1041,10 @@ public class PlanOverviewViewModel : PlanBaseViewModel
                 
                 NewRadioButtonLabel = "New:";
                 //Show visit info
-                NextStartDate = Plan.Visit.DateFrom.Value;
+                NextStartDate = Plan.Visit.DateFrom.Value.ToLocalTime();
                 NextStartTime = Plan.Visit.DateFrom.Value.ToLocalTime().TimeOfDay;
 
-                NextEndDate = Plan.Visit.DateTo.Value;
+                NextEndDate = Plan.Visit.DateTo.Value.ToLocalTime();
                 NextEndTime = Plan.Visit.DateTo.Value.ToLocalTime().TimeOfDay;
 
                 NextLocationEntry = Plan?.Visit?.Location;

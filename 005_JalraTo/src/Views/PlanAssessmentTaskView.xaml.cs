@@ -1,3 +1,4 @@
+using System.Linq;
 using Newtonsoft.Json;
 using Meldaro.Extensions;
 using Meldaro.Models;
@@ -261,10 +262,9 @@ namespace JalraTo.Views
                                         viewModel.WrittenQuestionUI = info.WrittenQuestionFormsSettings.WrittenQuestionForms;
                                         viewModel.WrittenQuestionVisible = true;
                                         // A written question method always preselects its first
-                                        // form, so it needs at least one form here; an empty list
-                                        // throws on index 0.
-                                        viewModel.SelectedWrittenQuestion = info.WrittenQuestionFormsSettings.WrittenQuestionForms[0];
-                                        viewModel.SelectedWrittenQuestionTitle = info.WrittenQuestionFormsSettings.WrittenQuestionForms[0].Name;
+                                        // form; with no forms nothing is selected.
+                                        viewModel.SelectedWrittenQuestion = info.WrittenQuestionFormsSettings.WrittenQuestionForms.FirstOrDefault();
+                                        viewModel.SelectedWrittenQuestionTitle = info.WrittenQuestionFormsSettings.WrittenQuestionForms.FirstOrDefault()?.Name;
                                     }
                                     else
                                     {
@@ -289,8 +289,8 @@ namespace JalraTo.Views
                                 {
                                     viewModel.WrittenQuestionUI = info.WrittenQuestionFormsSettings.WrittenQuestionForms;
                                     viewModel.WrittenQuestionVisible = true;
-                                    viewModel.SelectedWrittenQuestion = info.WrittenQuestionFormsSettings.WrittenQuestionForms[0];
-                                    viewModel.SelectedWrittenQuestionTitle = info.WrittenQuestionFormsSettings.WrittenQuestionForms[0].Name;
+                                    viewModel.SelectedWrittenQuestion = info.WrittenQuestionFormsSettings.WrittenQuestionForms.FirstOrDefault();
+                                    viewModel.SelectedWrittenQuestionTitle = info.WrittenQuestionFormsSettings.WrittenQuestionForms.FirstOrDefault()?.Name;
                                     viewModel.AssessorStartedVisible = false;
                                     viewModel.AssessorStartedBy = false;
                                     viewModel.LearnerStartedVisible = false;
@@ -333,8 +333,8 @@ namespace JalraTo.Views
                                 // first question, even if another question was picked before.
                                 viewModel.WrittenQuestionUI = info.WrittenQuestionFormsSettings.WrittenQuestionForms;
                                 viewModel.WrittenQuestionVisible = true;
-                                viewModel.SelectedWrittenQuestion = info.WrittenQuestionFormsSettings.WrittenQuestionForms[0];
-                                viewModel.SelectedWrittenQuestionTitle = info.WrittenQuestionFormsSettings.WrittenQuestionForms[0].Name;
+                                viewModel.SelectedWrittenQuestion = info.WrittenQuestionFormsSettings.WrittenQuestionForms.FirstOrDefault();
+                                viewModel.SelectedWrittenQuestionTitle = info.WrittenQuestionFormsSettings.WrittenQuestionForms.FirstOrDefault()?.Name;
                             }
                             else
                             {
@@ -465,10 +465,10 @@ namespace JalraTo.Views
             {
                 viewModel.LearnerStartedVisible = false;
                 viewModel.AssessorStartedVisible = false;
-                // SelectedWrittenQuestion must be set before this event runs, because its
-                // Name becomes the picker title. Choosing a question also turns off the
-                // start and feedback switches, since a written question task uses none of them.
-                viewModel.SelectedWrittenQuestionTitle = viewModel.SelectedWrittenQuestion.Name;
+                // SelectedWrittenQuestion is set before this event runs, because its Name becomes
+                // the picker title; a cleared list leaves no title. Choosing a question also turns
+                // off the start and feedback switches, since a written question task uses none of them.
+                viewModel.SelectedWrittenQuestionTitle = viewModel.SelectedWrittenQuestion?.Name;
                 viewModel.AssessorStartedBy = false;
                 viewModel.LearnerStartedBy = false;
                 viewModel.Holistic = false;
