@@ -190,9 +190,9 @@ namespace Meldaro.Constants
 
         //Assessor List of Learners
         public const string Assessor_List_Learners_Filter_Button_Pressed = "AssessorListLearnersFilterButtonPressed";
-        public const string Assessor_Additional_Assessor_Button_Pressed = "AssessorListLearnersFilterButtonPressed";
-        public const string Assessor_Unit_Assessor_Button_Pressed = "AssessorListLearnersFilterButtonPressed";
-        public const string Assessor_Learning_Aim_Assessor_Button_Pressed = "AssessorListLearnersFilterButtonPressed";
+        public const string Assessor_Additional_Assessor_Button_Pressed = "AssessorAdditionalAssessorButtonPressed";
+        public const string Assessor_Unit_Assessor_Button_Pressed = "AssessorUnitAssessorButtonPressed";
+        public const string Assessor_Learning_Aim_Assessor_Button_Pressed = "AssessorLearningAimAssessorButtonPressed";
         public const string Assessor_Dashboard_Plan_Button_Pressed = "AssessorDashboardPlanButtonPressed";
 
         //Assessments actions

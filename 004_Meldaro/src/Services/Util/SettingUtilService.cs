@@ -56,23 +56,24 @@ namespace Meldaro.Services.Util
                 _settingDataService.InsertUpdateSettings(settings);
             }
 
-            OnUtilSyncSuccess?.Invoke(this, null);
-
-            // Detaching after raising success lets a listener start the next sync without this
+            // Detaching before raising success lets a listener start the next sync without this
             // instance reacting twice.
             _settingApiService.OnSyncSuccess -= SyncSettingSuccessCallback;
             _settingApiService.OnSyncError -= SyncSettingErrorCallback;
+
+            OnUtilSyncSuccess?.Invoke(this, null);
         }
 
         private void SyncSettingErrorCallback(object sender, ErrorEventArgs e)
         {
             _errorUtilService.AddErrorMessage(sender, e, "ErrorSyncSettingsDownFailed");
-            OnUtilSyncError?.Invoke(this, e);
 
             // Both handlers are removed here as well, so a later success from the same API service
             // is not handled by this failed run.
             _settingApiService.OnSyncSuccess -= SyncSettingSuccessCallback;
             _settingApiService.OnSyncError -= SyncSettingErrorCallback;
+
+            OnUtilSyncError?.Invoke(this, e);
         }
     }
 }
