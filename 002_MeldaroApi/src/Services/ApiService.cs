@@ -171,11 +171,11 @@ namespace Meldaro.Api.Services
                 ApiRequestDataModel apiRequest;
                 lock (_syncQueue)
                 {
-                    if (!(_syncQueue.Count > 0 && _runningRequestCount < SYNC_THREAD_COUNT))
+                    if (_syncQueue.Count == 0 || _runningRequestCount >= SYNC_THREAD_COUNT)
                     {
                         return;
                     }
-                    // Taken before starting so the loop condition already sees the slot as used.
+                    // Taken before starting so the next check already sees the slot as used.
                     _runningRequestCount++;
                     apiRequest = _syncQueue.Dequeue();
                 }

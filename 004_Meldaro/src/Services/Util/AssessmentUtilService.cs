@@ -1251,8 +1251,8 @@ namespace Meldaro.Services.Util
         /// <summary>
         /// Moves the pass-around state one step. After the assessor signs, it goes to the learner.
         /// Once the learner has signed, it comes back to the assessor, then goes to the employer
-        /// when the method uses one. The same happens after the employer signs. On the learner side, every pass flag is cleared, and pass-back is locked
-        /// once the learner has signed.
+        /// when the method uses one. The same happens after the employer signs. On the learner
+        /// side, every pass flag is cleared, and pass-back is locked once the learner has signed.
         /// </summary>
         public void PerformPassTo(Assessment assessment)
         {
